@@ -1,0 +1,53 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Holds one cross-promotion screen, built once from a Resources prefab and kept hidden until
+/// ShowAd.
+/// </summary>
+public class CrossPromotionalAd
+{
+    public delegate void GenericEvent();
+    public event GenericEvent OnAdClosed;
+
+    private GameObject crossPromotionalAdScreen;
+
+    public CrossPromotionalAd()
+    {
+        try
+        {
+            crossPromotionalAdScreen = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CrossPromoScreen"));
+            crossPromotionalAdScreen.SetActive(false);
+        }
+        catch(Exception exception)
+        {
+
+        }
+
+    }
+
+    /// <summary>
+    /// Ready only when the prefab loaded and instantiated; a failed load leaves the screen null.
+    /// </summary>
+    public bool IsAdReady()
+    {
+        if (null != crossPromotionalAdScreen)
+        {
+            return true;
+        }
+        return false;
+    }
+
+    public void ShowAd()
+    {
+        if (IsAdReady())
+        {
+            // OnAdClosed is raised before the screen is activated.
+            if(null != OnAdClosed)
+            {
+                OnAdClosed();
+            }
+            crossPromotionalAdScreen.SetActive(true);
+        }
+    }
+}

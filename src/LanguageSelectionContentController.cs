@@ -1,0 +1,88 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LanguageSelectionContentController : MonoBehaviour 
+{
+    public Text languageNameText;
+    public Image tickImage;
+    public Image flagImage;
+    public Image BgImage;
+
+    public Color selectedColor;
+    public Color unselectedColor;
+
+    private string language;
+
+	// Use this for initialization
+	void Awake () 
+    {
+        this.gameObject.GetComponent<Button>().onClick.AddListener(Select);
+	}
+    
+
+    public void PopulateContent(string languageName, string displayName)
+    {
+        // Hindi names need the vowel sign reordered before display; other names are shown as
+        // given.
+        if(languageName == "Hindi")
+        {
+            languageNameText.text = changeHindiGlyph(displayName);
+        }
+        else
+        {
+            languageNameText.text = displayName;
+        }
+        this.language = languageName;
+    }
+
+    /// <summary>
+    /// Moves each U+093F vowel sign one position earlier in the word, so it is stored ahead of the
+    /// consonant it belongs to.
+    /// </summary>
+    string changeHindiGlyph(string originalText)
+    {
+        string[] wordArray = originalText.Split(' ');
+        for (int i = 0; i < wordArray.Length; i++)
+        {
+            if (wordArray[i].Contains("ि"))
+            {
+                char[] cArray = wordArray[i].ToCharArray();
+                // Stops before the last character, so a sign in final position is left alone; a
+                // sign at index 0 would read index -1.
+                for (int j = 0; j < cArray.Length - 1; j++)
+                {
+                    if (cArray[j] == (char)2367)
+                    {
+                        cArray[j] = cArray[j - 1];
+                        cArray[j - 1] = (char)2367;
+                    }
+                }
+                wordArray[i] = new string(cArray);
+            }
+        }
+        originalText = string.Join(" ", wordArray);
+        return originalText;
+    }
+
+    /// <summary>
+    /// Deselects every shown option first so that exactly one tick and highlight remain.
+    /// </summary>
+    public void Select()
+    {
+        foreach (var otherLanguageButton in UiManager.Instance.languageSelectionScreen.allShownLanguages)
+        {
+            otherLanguageButton.GetComponent<LanguageSelectionContentController>().Deselect();
+        }
+        BgImage.color = selectedColor;
+        this.tickImage.gameObject.SetActive(true);
+        UiManager.Instance.languageSelectionScreen.languageSelected = this.language;
+        // Records that the player chose a language rather than getting the default.
+        PlayerPrefs.SetInt("LanguageSelectedExplicitly", 1);
+    }
+
+    public void Deselect()
+    {
+        BgImage.color = unselectedColor;
+        this.tickImage.gameObject.SetActive(false);
+    }
+}

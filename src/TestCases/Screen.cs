@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using Core;
+
+namespace TestCases {
+    public class Screen : MonoBehaviour {
+        public void OnBackClicked() {
+            UIManager.Instance.DisplayScreen("MainScreen");
+        }
+    }
+}
