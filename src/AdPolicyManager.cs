@@ -145,7 +145,7 @@ public class AdPolicyManager :Singleton<AdPolicyManager>{
 		GameStateManager.Instance.OnGameEnd += HandleOnGameEnd;
 		GameStateManager.Instance.OnGameStart += HandleOnGameStart;
 		AdManager.Instance.OnVideoAdFinished += HandleOnAdFinished;
-		Core.RemoteConfig.Instance.ReloadConfig += ReloadConfig;
+		RemoteConfig.Instance.ReloadConfig += ReloadConfig;
 		ReadFromPlayerPrefs();
 	}
 

@@ -305,7 +305,7 @@ public class BlitzTimer : MonoBehaviour {
 
         foreach (Player player in PlayersManager.Instance.players)
         {
-            if (player.mode != Player.PlayerState.Off && player.playerProgression > highestProgression)
+            if (player.mode != PlayerMode.Off && player.playerProgression > highestProgression)
             {
                 leadingPlayer = player;
                 highestProgression = player.playerProgression;
@@ -341,7 +341,7 @@ public class BlitzTimer : MonoBehaviour {
             {
                 return false;
             }
-            if (player.mode != Player.PlayerState.Off || player.playerProgression == 100)
+            if (player.mode != PlayerMode.Off || player.playerProgression == 100)
             {
                 if (player.playerProgression < lowestProgression)
                 {

@@ -265,12 +265,12 @@ public class CPU : Singleton<CPU>
 		{
 			score = -10000;
 		}
-		else if (mode == PlayersManager.PawnMode.home
+		else if (mode == PlayersManager.PawnMode.base_
 			&& numbersToExitBase.Contains(diceNumber))
 		{
 			score += newPiece;
 		}
-		else if (mode == PlayersManager.PawnMode.home
+		else if (mode == PlayersManager.PawnMode.base_
 			&& !numbersToExitBase.Contains(diceNumber))
 		{
 			score = -10000;

@@ -517,7 +517,7 @@ public class Dice : MonoBehaviour
             // A streak never carries over to the next player.
             rolledSixOrOneInARow = 0;
 
-            if (PlayersManager.Instance.players[(int)PlayersManager.Instance.playerTurn].GameResult != PlayerGameResult.NotDecided)
+            if (PlayersManager.Instance.players[(int)PlayersManager.Instance.playerTurn].GameResult != GameResultEnum.Null)
             {
                 GamePlayManager.Instance.ChangePlayer();
                 return;
@@ -589,7 +589,7 @@ public class Dice : MonoBehaviour
         {
             // The "GodLike" cue plays only for the local player's colour, on an exit-base face
             // that is the second streak face in a row, and never in local multiplayer.
-            if (rolledSixOrOneInARow == 2 && numbersToExitBase.Contains(rolledNumber) && GameStateManager.Instance.CurrentGameMode != GameStateManager.GameMode.LocalMultiPlayer && PlayersManager.Instance.playerTurn == GamePlayManager.Instance.playerSelectedColor)
+            if (rolledSixOrOneInARow == 2 && numbersToExitBase.Contains(rolledNumber) && GameStateManager.Instance.CurrentGameMode != GameStateManager.GameMode.LocalMultiPlayer && (int)PlayersManager.Instance.playerTurn == (int)GamePlayManager.Instance.playerSelectedColor)
             {
                 UiManager.Instance.gamePlayScreen.GetComponentInChildren<GamePlayScreen>().inGameNotifications.GetComponent<Animator>().SetTrigger("GodLike");
                 AudioManager.Instance.PlayGodLike();
@@ -636,7 +636,7 @@ public class Dice : MonoBehaviour
             {
             foreach (var pawn in PlayersManager.Instance.players[(int)PlayersManager.Instance.playerTurn].pawns)
             {
-                if (pawn != null && pawn.GetComponent<Pawn>().mode == Pawn.Mode.Active)
+                if (pawn != null && pawn.GetComponent<Pawn>().mode == PlayersManager.PawnMode.ingame)
                 {
                     canMove = true;
                 }
@@ -926,7 +926,7 @@ public class Dice : MonoBehaviour
             {
                 if (FTUEDoubleRollDone > 0)
                 {
-                    if (PlayersManager.Instance.playerTurn == GamePlayManager.Instance.playerSelectedColor)
+                    if ((int)PlayersManager.Instance.playerTurn == (int)GamePlayManager.Instance.playerSelectedColor)
                     {
                         doubleRollButton.gameObject.SetActive(true);
                         doubleDiceCounterController.gameObject.SetActive(true);
@@ -939,7 +939,7 @@ public class Dice : MonoBehaviour
                     {
                         FTUEDoubleRoll.SetActive(true);
 
-                        if (PlayersManager.Instance.playerTurn == GamePlayManager.Instance.playerSelectedColor)
+                        if ((int)PlayersManager.Instance.playerTurn == (int)GamePlayManager.Instance.playerSelectedColor)
                         {
                             doubleRollButton.GetComponent<Animator>().SetInteger("DoubleRollButtonStatus", 2);
                             doubleDiceCounterController.ImageHighlight(true);
@@ -954,7 +954,7 @@ public class Dice : MonoBehaviour
                     {
                         if (doubleRollCoinValue == 0)
                         {
-                            if (PlayersManager.Instance.playerTurn == GamePlayManager.Instance.playerSelectedColor)
+                            if ((int)PlayersManager.Instance.playerTurn == (int)GamePlayManager.Instance.playerSelectedColor)
                             {
                                 doubleRollButton.GetComponent<Animator>().SetInteger("DoubleRollButtonStatus", 2);
                                 doubleDiceCounterController.ImageHighlight(true);
@@ -969,7 +969,7 @@ public class Dice : MonoBehaviour
                         }
                         else
                         {
-                            if (PlayersManager.Instance.playerTurn == GamePlayManager.Instance.playerSelectedColor)
+                            if ((int)PlayersManager.Instance.playerTurn == (int)GamePlayManager.Instance.playerSelectedColor)
                             {
                                 doubleRollButton.GetComponent<Animator>().SetInteger("DoubleRollButtonStatus", 1);
                                 doubleDiceCounterController.ImageHighlight(true);

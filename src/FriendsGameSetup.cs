@@ -136,7 +136,7 @@ public class FriendsGameSetup : MonoBehaviour {
         // The profile restore screen opens only when restoring is unfinished and still before the
         // image download step.
         if (!Singleton<UserProfileManager>.Instance.IsProcessCompleted() &&
-            Singleton<UserProfileManager>.Instance.currentState < UserProfileManager.PROCESS_STATE.DOWNLOAD_IMAGE)
+            Singleton<UserProfileManager>.Instance.currentState < UserProfileManager.StateEnum.RestoredProfile)
         {
             UiManager.Instance.userProfileRestoreScreen.SetActive(true);
         }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Core;
-using Utility;
+using static Utility;
 
 public class GamePlayScreen : MonoBehaviour
 {
@@ -955,7 +955,7 @@ public class GamePlayScreen : MonoBehaviour
                     {
                         startTimer = false;
                         confirmationScreen.SetActive(false);
-                        if (Multiplayer.Instance.NoOfPlayers == NoOfPlayersEnum.One)
+                        if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
                         {
                             PlayersManager.Instance.players[(int)GamePlayManager.Instance.playerSelectedColor].GameResult = GameResultEnum.Winner;
                             PlayersManager.Instance.players[GameConfig.opponentPosDict[(int)GamePlayManager.Instance.playerSelectedColor]].GameResult = GameResultEnum.Quitter;
@@ -1269,7 +1269,7 @@ public class GamePlayScreen : MonoBehaviour
                     }
                 }
 
-                if (Multiplayer.Instance.NoOfPlayers == NoOfPlayersEnum.One)
+                if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
                 {
                     // The skip is still broadcast so the single opponent's client removes the last
                     // life and declares itself the winner.

@@ -162,7 +162,7 @@ public class GlobalGameSetup : MonoBehaviour
         // The profile-restore screen is shown only if the profile process is not complete and is
         // still before the avatar-loading stage. Later stages are left to finish on their own.
         if (!UserProfileManager.Instance.IsProcessCompleted()
-            && UserProfileManager.Instance.currentState < UserProfileManager.ConnectionState.LOADING_AVATART) 
+            && UserProfileManager.Instance.currentState < UserProfileManager.StateEnum.RestoredProfile) 
         {
             UiManager.Instance.userProfileRestoreScreen.SetActive(true);
         }
@@ -359,7 +359,7 @@ public class GlobalGameSetup : MonoBehaviour
                                 // For NoPSC the client leaves Photon with the Timeout reason. That
                                 // reason is handled without any change to the screen in
                                 // OnSelfDisconnect, and then a local bot game starts.
-                                if (Singleton<GameStateManager>.Instance.OnlineRandomNumberOfPlayers == GameStateManager.OnlineNumberOfPlayers.NoPSC)
+                                if (Singleton<GameStateManager>.Instance.OnlineRandomNumberOfPlayers == GameStateManager.OnlineNumberOfPlayers.TwoPlayers)
                                 {
                                     Core.Multiplayer.Instance.QuitGame(Core.Multiplayer.DisconnectReasonEnum.Timeout);
                                     AddBotAndStart();
@@ -531,7 +531,7 @@ public class GlobalGameSetup : MonoBehaviour
         print("Other player quit to add bots so i quit");
         // In tournament games, another player quitting also disconnects this client. Other game
         // types ignore it here.
-        if (Core.Multiplayer.Instance.NoOfPlayers == Core.Multiplayer.NoOfPlayersGame.Tournament)
+        if (Core.Multiplayer.Instance.NoOfPlayers == Core.Multiplayer.NoOfPlayersGame.Four)
         {
             PhotonNetwork.Disconnect();
             return;

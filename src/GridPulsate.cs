@@ -280,7 +280,7 @@ public class GridPulsate : MonoBehaviour
         // local multiplayer game, where everyone shares the device, it always appears.
         if (Core.Singleton<GameStateManager>.Instance.CurrentGameMode != GameStateManager.GameMode.LocalMultiPlayer)
         {
-            if (Core.Singleton<PlayersManager>.Instance.playerTurn == Core.Singleton<GamePlayManager>.Instance.playerSelectedColor)
+            if ((int)Core.Singleton<PlayersManager>.Instance.playerTurn == (int)Core.Singleton<GamePlayManager>.Instance.playerSelectedColor)
             {
                 arrow.SetActive(true);
             }

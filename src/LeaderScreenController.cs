@@ -263,9 +263,9 @@ public class LeaderScreenController : MonoBehaviour
         FirebaseAnalytics.LogEvent("PlayStore_Achievements");
 
         // Subscribes before starting the check, so the result of this check reaches the handlers.
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionUnAvailable += Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionAvailable += Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
-        StartCoroutine(Singleton<InternetConnectionChecker>.Instance.Check());
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionUnAvailable += Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionAvailable += Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
+        StartCoroutine(Singleton<InternetConnectionNotifier>.Instance.Check());
 
         Singleton<NativeAchievementsManager>.Instance.ShowAchievement();
     }
@@ -274,9 +274,9 @@ public class LeaderScreenController : MonoBehaviour
     {
         FirebaseAnalytics.LogEvent("LeaderBoard_GC");
 
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionUnAvailable += Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionAvailable += Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
-        StartCoroutine(Singleton<InternetConnectionChecker>.Instance.Check());
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionUnAvailable += Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionAvailable += Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
+        StartCoroutine(Singleton<InternetConnectionNotifier>.Instance.Check());
 
         Singleton<NativeLeaderboard>.Instance.ShowLeaderboard();
     }
@@ -337,8 +337,8 @@ public class LeaderScreenController : MonoBehaviour
         loadingWheel.SetActive(true);
 
         // Only the failure handler is attached here. A success on opening leaves it subscribed.
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionUnAvailable += Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
-        StartCoroutine(Singleton<InternetConnectionChecker>.Instance.Check());
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionUnAvailable += Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
+        StartCoroutine(Singleton<InternetConnectionNotifier>.Instance.Check());
     }
 
     /// <summary>
@@ -349,7 +349,7 @@ public class LeaderScreenController : MonoBehaviour
         OnHomeButtonClicked();
         UiManager.Instance.alertScreen.gameObject.SetActive(true);
         UiManager.Instance.alertScreen.DisplayMessage("Please Check Internet Settings");
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionUnAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionUnAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
     }
 
     /// <summary>
@@ -358,8 +358,8 @@ public class LeaderScreenController : MonoBehaviour
     /// </summary>
     void Core_InternetConnectionChecker_Instance_OnConnectionAvailable()
     {
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionUnAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionUnAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
     }
 
     private void OnDisable()
@@ -368,8 +368,8 @@ public class LeaderScreenController : MonoBehaviour
         Singleton<FacebookManager>.Instance.OnLeaderboardUpdated -= HandleOnLeaderboardUpdated;
         Singleton<FacebookManager>.Instance.OnFBProfileDataFetched -= HandleOnLoginSucceeded;
         Singleton<FacebookManager>.Instance.OnFBProfileDataFetched -= PopulateLeaderboard;
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionUnAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionUnAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
         Singleton<DatabaseWeeklyLeaderboard>.Instance.OnTop50Fetched -= PopulateGlobalLeaderboard;
     }
 
@@ -656,9 +656,9 @@ public class LeaderScreenController : MonoBehaviour
             timeLeftAmountText.gameObject.SetActive(false);
         }
 
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionUnAvailable += Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
-        Singleton<InternetConnectionChecker>.Instance.OnConnectionAvailable += Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
-        StartCoroutine(Singleton<InternetConnectionChecker>.Instance.Check());
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionUnAvailable += Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
+        Singleton<InternetConnectionNotifier>.Instance.OnConnectionAvailable += Core_InternetConnectionChecker_Instance_OnConnectionAvailable;
+        StartCoroutine(Singleton<InternetConnectionNotifier>.Instance.Check());
 
     }
 

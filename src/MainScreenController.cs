@@ -78,7 +78,7 @@ public class MainScreenController : MonoBehaviour
         {
             UiManager.Instance.referralScreen.SetActive(true);
         }
-        else if (Singleton<UserProfileManager>.Instance.currentState < UserProfileManager.State.RestoreSuccessNewProfileSave)
+        else if (Singleton<UserProfileManager>.Instance.currentState < UserProfileManager.StateEnum.RestoredProfile)
         {
             UserProfileRestoreScreen.isCalledFromReferralScreen = true;
             UiManager.Instance.userProfileRestoreScreen.SetActive(true);

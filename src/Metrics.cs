@@ -976,7 +976,7 @@ public class Metrics : Singleton<Metrics>
                 if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz) BlitzOnlineRandomGames++;
                 TotalOnlineRandomGameSetupTime += DateTime.UtcNow.Subtract(OnlineRandomGameSetupStartTime);
                 if (!FacebookManager.Instance.IsLoggedIn()) TotalGamesWhenFBIsOffline++;
-                if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame._2Players) Total2PgamesPlayed++;
+                if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two) Total2PgamesPlayed++;
                 if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Four) Total4PgamesPlayed++;
                 break;
             // Offline modes have no setup time to measure, and only the game counters change.

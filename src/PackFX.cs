@@ -50,16 +50,16 @@ public class PackFX : MonoBehaviour
         // Any other turn value leaves the previous packed material in place.
         switch (PlayersManager.Instance.playerTurn)
         {
-            case PlayerTurn.YELLOW:
+            case PlayersManager.Turn.Player1:
                 packedColourMaterial = (PulsatingColorManager.Instance.GetYellowPackMaterial());
                 break;
-            case PlayerTurn.GREEN:
+            case PlayersManager.Turn.Player2:
                 packedColourMaterial = (PulsatingColorManager.Instance.GetGreenPackMaterial());
                 break;
-            case PlayerTurn.BLUE:
+            case PlayersManager.Turn.Player3:
                 packedColourMaterial = (PulsatingColorManager.Instance.GetBluePackMaterial());
                 break;
-            case PlayerTurn.RED:
+            case PlayersManager.Turn.Player4:
                 packedColourMaterial = (PulsatingColorManager.Instance.GetRedPackMaterial());
                 break;
         }

@@ -1028,7 +1028,7 @@ public class Pawn : MonoBehaviour
             {
                 // A player that has left or already has a result cannot take the bonus roll, so
                 // the turn moves on.
-                if ((player.mode == PlayerMode.@null) || (player.GameResult != PlayerGameResult.none))
+                if ((player.mode == PlayerMode.@null) || (player.GameResult != GameResultEnum.Null))
                 {
                     Core.Singleton<GamePlayManager>.Instance.gameMode = GamePlayManager.GameMode.dice;
                     Core.Singleton<GamePlayManager>.Instance.ChangePlayer();

@@ -69,9 +69,9 @@ public class PlayerHUDController : MonoBehaviour {
 
     private void BlitzTimer_Instance_Alert(string alert)
     {
-        // A seat whose player is still in base_ mode is empty, so it drops this handler instead of
+        // A seat whose player is Off is empty, so it drops this handler instead of
         // animating.
-        if (Core.Singleton<PlayersManager>.Instance.players[playerNumber].mode != PlayersManager.PawnMode.base_)
+        if (Core.Singleton<PlayersManager>.Instance.players[playerNumber].mode != PlayerMode.Off)
         {
             percentDoneText.GetComponent<Animator>().SetTrigger(alert);
             if (rotatedPercentDoneText != null)
@@ -90,7 +90,7 @@ public class PlayerHUDController : MonoBehaviour {
     /// </summary>
     void GamePlayManager_Instance_OnProgressionPercentage()
     {
-        if (Core.Singleton<PlayersManager>.Instance.players[playerNumber].mode != PlayersManager.PawnMode.base_)
+        if (Core.Singleton<PlayersManager>.Instance.players[playerNumber].mode != PlayerMode.Off)
         {
             percentDoneText.text = GetPercentDone().ToString() + "%";
             Core.Singleton<PlayersManager>.Instance.players[playerNumber].playerProgression = GetPercentDone();
@@ -164,7 +164,7 @@ public class PlayerHUDController : MonoBehaviour {
 		 	lifeContainer.gameObject.SetActive(false);
 		 }
 
-		if(Core.Singleton<PlayersManager>.Instance.players[playerNumber].mode!=PlayersManager.PawnMode.base_){
+		if(Core.Singleton<PlayersManager>.Instance.players[playerNumber].mode!=PlayerMode.Off){
 			playerName.text=Core.Singleton<PlayersManager>.Instance.players[playerNumber].name.ToUpper();
 			InGamePic.picNameToUse=Core.Singleton<PlayersManager>.Instance.players[playerNumber].profilePicName;
 			InGamePic.userID=Core.Singleton<PlayersManager>.Instance.players[playerNumber].PlayerID;
@@ -176,7 +176,7 @@ public class PlayerHUDController : MonoBehaviour {
 			InGamePic.gameObject.SetActive(false);
 		}
 		
-        if (Core.Singleton<PlayersManager>.Instance.players[playerNumber].mode != PlayersManager.PawnMode.base_)
+        if (Core.Singleton<PlayersManager>.Instance.players[playerNumber].mode != PlayerMode.Off)
         {
             percentDoneText.text = "0%";
         }

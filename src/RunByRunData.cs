@@ -97,7 +97,7 @@ public  class RunByRunData : FirebaseBase
         SetValue("PlayTime", Core.Singleton<Metrics>.Instance.OneTimePlayTime.ToString());
 
         SetValue("IsThisARematch",GamePlayManager.Instance.isThisARematch.ToString());
-        SetValue("GameType", GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Speed?"Blitz":"Classic");
+        SetValue("GameType", GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz?"Blitz":"Classic");
 
         StringBuilder winnerIDAppendString = new StringBuilder();
         StringBuilder loserIDAppendString = new StringBuilder();
@@ -131,7 +131,7 @@ public  class RunByRunData : FirebaseBase
                 }
             }
 
-            if(GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Speed && GameStateManager.Instance.CurrentGameMode == GameStateManager.GameMode.OnlineRandom)
+            if(GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && GameStateManager.Instance.CurrentGameMode == GameStateManager.GameMode.OnlineRandom)
             {
                 // Players are indexed by colour, and the opponent's index comes from the
                 // opposite-position table for that colour.

@@ -594,7 +594,7 @@ public class SettingsScreen : MonoBehaviour
         // This compares enum values by their declared order. Every state declared up to
         // RestoreOnlineProfile opens the restore screen, so reordering the enum changes this
         // branch.
-        if (UserProfileManager.Instance.currentState <= UserProfileManager.ProfileState.RestoreOnlineProfile) 
+        if (UserProfileManager.Instance.currentState <= UserProfileManager.StateEnum.FetchedDUID) 
         {
             UiManager.Instance.userProfileRestoreScreen.SetActive (true);
         } 

@@ -183,14 +183,14 @@ public class StoreScreen : MonoBehaviour
             {
                 // Once the lifetime ad removal is owned, every remaining RemoveAds item in this
                 // category is skipped.
-                if (PlayerPrefs.GetInt("StoreScreen.RemoveAllAdItems", 0) == 1 && subItem.category == GameConfig.StoreCategory.RemoveAds)
+                if (PlayerPrefs.GetInt("StoreScreen.RemoveAllAdItems", 0) == 1 && subItem.category == GameConfig.StoreCategory.Ads)
                 {
                     break;
                 }
 
                 // A timed ad removal already bought stays hidden until its stored end date passes,
                 // compared in UTC ticks.
-                if (subItem.category == GameConfig.StoreCategory.RemoveAds && PlayerPrefs.GetString("StoreScreen.AdBlockUsed", string.Empty) == subItem.id)
+                if (subItem.category == GameConfig.StoreCategory.Ads && PlayerPrefs.GetString("StoreScreen.AdBlockUsed", string.Empty) == subItem.id)
                 {
                     if (long.Parse(PlayerPrefs.GetString("AdManager.AdBlockEndDate", "0")) > System.DateTime.UtcNow.Ticks)
                     {
@@ -246,12 +246,12 @@ public class StoreScreen : MonoBehaviour
         if (products[pid].amountToAward > 0)
         {
             // The gem total is raised first, then the amount is recorded as bought gems.
-            Singleton<Core.Wallet>.Instance.GemCount += products[pid].amountToAward;
-            Singleton<Core.Wallet>.Instance.SetGemsEarned(GameConfig.GemsEarnedMode.Bought, products[pid].amountToAward);
+            Singleton<Wallet>.Instance.GemCount += products[pid].amountToAward;
+            Singleton<Wallet>.Instance.SetGemsEarned(GameConfig.GemsEarnedMode.Bought, products[pid].amountToAward);
 
             purchaseSuccessMsg = "You got " + products[pid].amountToAward + " Gems.";
 
-            Singleton<Core.Wallet>.Instance.IsBuyer = true;
+            Singleton<Wallet>.Instance.IsBuyer = true;
             UserInfo userInfo = new UserInfo();
             userInfo.Log();
 

@@ -43,7 +43,7 @@ public class VSGameAnimController : MonoBehaviour
         // colour: seats 0 and 2 active use containers 0 and 1 with banners 0 and 2.
         for (int i = 0; i < 4; i++)
         {
-            if (Singleton<PlayersManager>.Instance.players[i].mode != Core.PlayerMode.None)
+            if (Singleton<PlayersManager>.Instance.players[i].mode != PlayerMode.None)
             {
                 noOfPlayers++;
                 print(noOfPlayers);

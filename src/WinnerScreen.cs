@@ -181,7 +181,7 @@ public class WinnerScreen : MonoBehaviour
 
             if (PlayersManager.Instance.players[(int)GamePlayManager.Instance.playerSelectedColor].GameResult == GameResultEnum.Winner || PlayersManager.Instance.players[(int)GamePlayManager.Instance.playerSelectedColor].GameResult == GameResultEnum.Draw)
             {
-                if (canDisplayRevengeRematchButton || Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.LocalMultiPlayerMode)
+                if (canDisplayRevengeRematchButton || Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
                 {
                     // Note that a winner or draw shows rematchButton with revengeText, while a
                     // loser shows revengeButton with rematchText. Both buttons call the same
@@ -197,7 +197,7 @@ public class WinnerScreen : MonoBehaviour
             }
             else
             {
-                if (canDisplayRevengeRematchButton || Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.LocalMultiPlayerMode)
+                if (canDisplayRevengeRematchButton || Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
                 {
                     revengeButton.SetActive(true);
                     rematchText.SetActive(true);
@@ -248,7 +248,7 @@ public class WinnerScreen : MonoBehaviour
                 und.transform.localRotation = winnerBanner.transform.localRotation;
                 und.SetActive(true);
                 string progression = string.Empty;
-                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Progressive && canDisplayPercentage)
+                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
                     progression = PlayersManager.Instance.players[arrayOfPos[i]].playerProgression.ToString();
                 }
@@ -286,7 +286,7 @@ public class WinnerScreen : MonoBehaviour
 
                 string position = string.Empty;
 
-                if (Multiplayer.Instance.NoOfPlayers != Multiplayer.NoOfPlayersGame.LocalMultiPlayerMode)
+                if (Multiplayer.Instance.NoOfPlayers != Multiplayer.NoOfPlayersGame.Two)
                 {
                     position = " 1. ";
                 }
@@ -344,7 +344,7 @@ public class WinnerScreen : MonoBehaviour
                 und.transform.localRotation = firstRunnerUp.transform.localRotation;
                 und.SetActive(true);
                 string progression = string.Empty;
-                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Progressive && canDisplayPercentage)
+                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
                     progression = PlayersManager.Instance.players[arrayOfPos[i]].playerProgression.ToString();
                 }
@@ -354,7 +354,7 @@ public class WinnerScreen : MonoBehaviour
                 }
                 print("FirstRunnerUpLoop");
                 string position = string.Empty;
-                if (Multiplayer.Instance.NoOfPlayers != Multiplayer.NoOfPlayersGame.LocalMultiPlayerMode)
+                if (Multiplayer.Instance.NoOfPlayers != Multiplayer.NoOfPlayersGame.Two)
                 {
                     position = " 2. ";
                 }
@@ -381,7 +381,7 @@ public class WinnerScreen : MonoBehaviour
                 und.transform.localRotation = secondRunnerUp.transform.localRotation;
                 und.SetActive(true);
                 string progression = string.Empty;
-                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Progressive && canDisplayPercentage)
+                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
                     progression = PlayersManager.Instance.players[arrayOfPos[i]].playerProgression.ToString();
                 }
@@ -391,7 +391,7 @@ public class WinnerScreen : MonoBehaviour
                 }
                 print("secondRunnerUpLoop");
                 string position = string.Empty;
-                if (Multiplayer.Instance.NoOfPlayers != Multiplayer.NoOfPlayersGame.LocalMultiPlayerMode)
+                if (Multiplayer.Instance.NoOfPlayers != Multiplayer.NoOfPlayersGame.Two)
                 {
                     position = " 3. ";
                 }
@@ -419,7 +419,7 @@ public class WinnerScreen : MonoBehaviour
                 und.transform.localRotation = winnerBanner.transform.localRotation;
                 und.SetActive(true);
                 string progression = string.Empty;
-                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Progressive && canDisplayPercentage)
+                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
                     progression = PlayersManager.Instance.players[arrayOfPos[i]].playerProgression.ToString();
                 }
@@ -469,7 +469,7 @@ public class WinnerScreen : MonoBehaviour
                 und.transform.localRotation = looserBanner.transform.localRotation;
                 und.SetActive(true);
                 string progression = string.Empty;
-                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Progressive && canDisplayPercentage)
+                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
                     progression = PlayersManager.Instance.players[arrayOfPos[i]].playerProgression.ToString();
                 }
@@ -502,7 +502,7 @@ public class WinnerScreen : MonoBehaviour
                 // In LocalMultiPlayerMode an unresolved seat is shown as a colour winner and
                 // counted in numberOfWinners. Otherwise it shows "UNDETERMINED" and its score is
                 // "-".
-                if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.LocalMultiPlayerMode)
+                if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
                 {
                     und.GetComponent<BannerContainer>().SetName(PlayersManager.Instance.players[arrayOfPos[i]].name, progression, sentence);
                     numberOfWinners++;
@@ -536,7 +536,7 @@ public class WinnerScreen : MonoBehaviour
                 und.transform.localRotation = looserBanner.transform.localRotation;
                 und.SetActive(true);
                 string progression = string.Empty;
-                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Progressive && canDisplayPercentage)
+                if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
                     progression = PlayersManager.Instance.players[arrayOfPos[i]].playerProgression.ToString();
                 }
@@ -1056,7 +1056,7 @@ public class WinnerScreen : MonoBehaviour
         // split. A three-player Normal game leaves every score at 0.
         if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Normal)
         {
-            if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.LocalMultiPlayerMode)
+            if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
             {
                 winnerScore = 2;
             }
@@ -1068,9 +1068,9 @@ public class WinnerScreen : MonoBehaviour
             }
 
         }
-        else if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Progressive)
+        else if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz)
         {
-            if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.LocalMultiPlayerMode)
+            if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
             {
                 winnerScore = 1;
                 drawScore = 1;
@@ -1136,7 +1136,7 @@ public class WinnerScreen : MonoBehaviour
             Core.Singleton<Metrics>.Instance.TotalTrophiesFirebase = Core.Singleton<Metrics>.Instance.Trophies + Core.Singleton<Metrics>.Instance.OfflineTrophies;
         }
 
-        if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Progressive)
+        if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz)
         {
             Core.Singleton<Metrics>.Instance.TotalTrophyBlitz += score;
         }
@@ -1146,7 +1146,7 @@ public class WinnerScreen : MonoBehaviour
             Core.Singleton<Metrics>.Instance.TotalTrophyClassic += score;
         }
 
-        if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.LocalMultiPlayerMode)
+        if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
         {
             Core.Singleton<Metrics>.Instance.TotalTrophy2P += score;
         }

@@ -140,7 +140,7 @@ namespace Core
 				else if (Core.Multiplayer.Instance.NoOfPlayers == Core.Multiplayer.NoOfPlayersGame.Four)
 					generatedRoomNumber = generatedRoomNumber + "F";				//4 player room indications
 
-				if(GameStateManager.Instance.CurrentGameType == GameStateManager.QuickMatch.Blockers)
+				if(GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz)
 					generatedRoomNumber = "B" + generatedRoomNumber;					//Block game-type for blocks
 
 				return generatedRoomNumber;

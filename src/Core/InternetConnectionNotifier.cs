@@ -31,7 +31,7 @@ namespace Core
         /// <summary>
         /// Any request error counts as no connection; the result is read by the next Update.
         /// </summary>
-        private IEnumerator Check()
+        public IEnumerator Check()
         {
             var firebase = new WWW("https://game-backend.example");
 

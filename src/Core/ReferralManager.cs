@@ -184,9 +184,9 @@ namespace Core
 
         private void CheckInternetConnectionAsync()
         {
-            InternetConnectionChecker.Instance.OnConnectionAvailable += InternetConnectionChecker_Instance_OnConnectionAvailable;
-            InternetConnectionChecker.Instance.OnConnectionUnAvailable += InternetConnectionChecker_Instance_OnConnectionUnAvailable;
-            StartCoroutine(InternetConnectionChecker.Instance.Check());
+            InternetConnectionNotifier.Instance.OnConnectionAvailable += InternetConnectionChecker_Instance_OnConnectionAvailable;
+            InternetConnectionNotifier.Instance.OnConnectionUnAvailable += InternetConnectionChecker_Instance_OnConnectionUnAvailable;
+            StartCoroutine(InternetConnectionNotifier.Instance.Check());
         }
 
         private void InternetConnectionChecker_Instance_OnConnectionUnAvailable()
@@ -207,12 +207,12 @@ namespace Core
             if (OnConnectionUnAvailable != null)
                 OnConnectionUnAvailable(reason);
 
-            InternetConnectionChecker.Instance.Release();
+            InternetConnectionNotifier.Instance.Release();
         }
 
         private void InternetConnectionChecker_Instance_OnConnectionAvailable()
         {
-            InternetConnectionChecker.Instance.Release();
+            InternetConnectionNotifier.Instance.Release();
 
             switch (currentAction)
             {

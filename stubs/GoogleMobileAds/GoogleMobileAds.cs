@@ -1,0 +1,66 @@
+// Stand-in for the Google Mobile Ads (AdMob) Unity plugin: an interstitial loads at once (it reports
+// loaded in the next frame) and, shown, opens and is watched to the end (opening in the next frame,
+// closed in the frame after), so the game's own shown and close handling runs. Each ad shown logs one
+// line. The events come from coroutines on a hidden object, on the main loop, as the plugin delivers them.
+using System;
+using System.Collections;
+using UnityEngine;
+
+namespace GoogleMobileAds.Api
+{
+	public class AdRequest
+	{
+		AdRequest() { }
+
+		public class Builder
+		{
+			public AdRequest Build() { return new AdRequest(); }
+		}
+	}
+
+	public class AdFailedToLoadEventArgs : EventArgs
+	{
+		public string Message { get; set; }
+	}
+
+	public class InterstitialAd
+	{
+		readonly string adUnitId;
+		bool loaded, destroyed;
+
+		public event EventHandler<EventArgs> OnAdLoaded;
+		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
+		public event EventHandler<EventArgs> OnAdOpening;
+		public event EventHandler<EventArgs> OnAdClosed;
+		public event EventHandler<EventArgs> OnAdLeavingApplication;
+
+		public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+
+		public void LoadAd(AdRequest request)
+		{
+			Engine.NextFrame(() =>
+			{
+				if (destroyed) return;
+				loaded = true;
+				OnAdLoaded?.Invoke(this, EventArgs.Empty);
+			});
+		}
+
+		public bool IsLoaded() { return loaded && !destroyed; }
+
+		public void Show()
+		{
+			if (!IsLoaded()) return;
+			loaded = false;
+			Debug.Log("GoogleMobileAds: interstitial " + adUnitId + " shown and watched to the end");
+			Engine.NextFrame(() =>
+			{
+				OnAdOpening?.Invoke(this, EventArgs.Empty);
+				Engine.NextFrame(() => OnAdClosed?.Invoke(this, EventArgs.Empty));
+			});
+		}
+
+		public void Destroy() { destroyed = true; loaded = false; }
+	}
+
+}
