@@ -6,17 +6,31 @@ namespace Tests
 {
 	public class StartTests
 	{
+		const string Languages = "UiManager/languageSelectionScreen";
+
 		[Fact]
-		public void FirstStartOffersTheLanguagesAndPickingOneClosesTheScreen()
+		public void FirstStartWalksLanguageLoginAndNameThenTheSecondStartGoesStraightToTheMainScreen()
 		{
 			var game = new Session();
-			Assert.True(game.Shown("UiManager/mainScreen"));
-			Assert.True(game.Shown("UiManager/languageSelectionScreen"));
-			var choices = game.At("UiManager/languageSelectionScreen/contentContainer").GetComponentsInChildren<Text>().Select(t => t.text).ToList();
+			Assert.True(game.Shown(Languages));
+			var choices = game.At(Languages + "/contentContainer").GetComponentsInChildren<Text>().Select(t => t.text);
 			Assert.Equal(new[] { "English", "िहंदी", "Filipino", "Melayu" }, choices);
+			game.Do("tap " + Languages + "/contentContainer/languageChoicePrefab(Clone)[0]", "tap " + Languages + "/okButton");
+			Assert.False(game.Shown(Languages));
 
-			game.Do("tap UiManager/languageSelectionScreen/contentContainer/languageChoicePrefab(Clone)[0]", "tap UiManager/languageSelectionScreen/okButton");
-			Assert.False(game.Shown("UiManager/languageSelectionScreen"));
+			game.Do("tap UiManager/LoginScreen/guestButton");
+			Assert.True(game.Shown("UiManager/nameScreen"));
+			Assert.False(game.Shown("UiManager/nameScreen/doneButton"));
+			game.Do("type UiManager/nameScreen/nameField Asha", "tap UiManager/nameScreen/PP_KAPU_TYRION", "tap UiManager/nameScreen/doneButton");
+			Assert.False(game.Shown("UiManager/nameScreen"));
+			Assert.Equal("ASHA", game.At("UiManager/mainScreen/nameChangeButtonAndText").GetComponent<Text>().text);
+			Assert.Equal("20", game.At("UiManager/mainScreen/gemCountText").GetComponent<Text>().text);
+			game.player.Quit();
+
+			var again = new Session(game.folder);
+			Assert.False(again.Shown(Languages));
+			Assert.False(again.Shown("UiManager/LoginScreen"));
+			Assert.Equal("ASHA", again.At("UiManager/mainScreen/nameChangeButtonAndText").GetComponent<Text>().text);
 			Assert.Equal("English", UnityEngine.PlayerPrefs.GetString("LanguageSelected"));
 		}
 	}

@@ -28,7 +28,8 @@ namespace UnityEngine.UI
 		public enum Type { Simple, Sliced, Tiled, Filled }
 
 		float fill = 1f;
-		public Sprite sprite;
+		/// <summary>The art the scene gave it: a blank sprite.</summary>
+		public Sprite sprite = new Sprite();
 		public Type type = Type.Simple;
 
 		/// <summary>Clamped to 0..1, as in Unity.</summary>
