@@ -4,7 +4,7 @@
 //   wait SECONDS                        runs frames for that many simulated seconds
 //   call PATH COMPONENT.METHOD [ARG]    calls a public method of a component, as a button wired in the inspector does
 //   back                                presses the device's back key (Escape)
-//   show                                prints the active objects under the screens with their Texts and tappable objects
+//   show                                prints the active objects with their Texts, tappable objects and last animation
 //   quit                                ends
 using System;
 using System.Globalization;
@@ -131,6 +131,7 @@ namespace Host
 			foreach (var field in go.GetComponents<InputField>()) parts.Append(" [input \"" + field.text + "\"]");
 			foreach (var toggle in go.GetComponents<Toggle>()) parts.Append(toggle.isOn ? " [toggle on]" : " [toggle off]");
 			foreach (var button in go.GetComponents<Button>()) parts.Append(button.interactable ? " [button]" : " [button, not interactable]");
+			foreach (var animator in go.GetComponents<Animator>().Where(a => a.triggers.Count > 0)) parts.Append(" [animation " + animator.triggers.Last() + "]");
 			if (parts.Length > 0) text.AppendLine(path + parts);
 			var children = t.Cast<Transform>().ToList();
 			foreach (var child in children)

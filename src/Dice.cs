@@ -125,7 +125,8 @@ public class Dice : MonoBehaviour
         }
         else
         {
-            numbersToExitBase = GameConfig.numbersForExtraTurn;
+            numbersForExtraTurn = GameConfig.numbersForExtraTurn;
+            numbersToExitBase = GameConfig.numbersToExitBase;
         }
 
         //Reset all Values

@@ -72,17 +72,19 @@ public class QuickPlayGameSetup : MonoBehaviour
         for (int i = 0; i < 4; i++)
         {
             players[i].mode = PlayerMode.Off;
-            players[i].PlayerID = i.ToString();
         }
         players[userSeat].mode = PlayerMode.Human;
         players[userSeat].name = Core.Singleton<PlayersManager>.Instance.UserName;
+        players[userSeat].PlayerID = userSeat.ToString();
         players[computerSeat].mode = PlayerMode.Computer;
         players[computerSeat].name = "COMPUTER";
+        players[computerSeat].PlayerID = computerSeat.ToString();
 
         Core.Singleton<GamePlayManager>.Instance.playerSelectedColor = selectedColor;
         Core.Singleton<PlayersManager>.Instance.playerTurn = (PlayersManager.Turn)userSeat;
         Core.Singleton<GameStateManager>.Instance.CurrentGameMode = GameStateManager.GameMode.LocalSinglePlayer;
         Core.Singleton<CPU>.Instance.SelectUserSelectedBot(PlayerPrefs.GetInt("BotLvl", 1));
+        ApplyPawnSpeed();
 
         this.gameObject.SetActive(false);
         Core.Singleton<GamePlayManager>.Instance.isThisARematch = false;
@@ -90,6 +92,24 @@ public class QuickPlayGameSetup : MonoBehaviour
 
         AudioManager.Instance.Click();
         Firebase.Analytics.FirebaseAnalytics.LogEvent("LocalSinglePlayer_" + selectedColor + "Chosen_Play");
+    }
+
+    /// <summary>
+    /// The saved pawn speed slider value (0..1) mapped onto the current game type's speed range,
+    /// as LocalGameSetup.SaveRulesOptions does.
+    /// </summary>
+    void ApplyPawnSpeed()
+    {
+        GamePlayManager gamePlayManager = Core.Singleton<GamePlayManager>.Instance;
+        float pawnSpeed = PlayerPrefs.GetFloat("PawnSpeed", 0f);
+        if (Core.Singleton<GameStateManager>.Instance.CurrentGameType == GameStateManager.GameType.Normal)
+        {
+            gamePlayManager.pawnMoveSpeed_Classic = pawnSpeed * (gamePlayManager.maxPawnMoveSpeed_Classic - gamePlayManager.minPawnMoveSpeed_Classic) + gamePlayManager.minPawnMoveSpeed_Classic;
+        }
+        else
+        {
+            gamePlayManager.pawnMoveSpeed_Blitz = pawnSpeed * (gamePlayManager.maxPawnMoveSpeed_Blitz - gamePlayManager.minPawnMoveSpeed_Blitz) + gamePlayManager.minPawnMoveSpeed_Blitz;
+        }
     }
 
     void OnBackButtonClicked()

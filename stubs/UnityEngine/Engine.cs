@@ -209,7 +209,8 @@ namespace UnityEngine
 			go.components.Add(c);
 			Resources.ApplySavedFields(c);
 			if (building != null) { building.Add(c); sceneComponents.Add(c); return c; }
-			if (fill) FillPlaceholders(c, 0);
+			if (!fill) return c;
+			FillPlaceholders(c, 0);
 			if (go.activeInHierarchy) Wake(c);
 			return c;
 		}
