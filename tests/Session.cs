@@ -25,6 +25,16 @@ namespace Tests
 			player.Start(Scenes.First);
 		}
 
+		/// <summary>A new user past the first start: English, no login, named Asha.</summary>
+		public static Session Named()
+		{
+			var game = new Session();
+			game.Do("tap UiManager/languageSelectionScreen/contentContainer/languageChoicePrefab(Clone)[0]", "tap UiManager/languageSelectionScreen/okButton",
+				"tap UiManager/LoginScreen/guestButton", "type UiManager/nameScreen/nameField Asha", "tap UiManager/nameScreen/PP_KAPU_TYRION",
+				"tap UiManager/nameScreen/doneButton", "tap UiManager/interstitialPopUp/okButton");
+			return game;
+		}
+
 		/// <summary>Runs the commands; the object at a path, for reading what the screen shows.</summary>
 		public void Do(params string[] commands) { foreach (var c in commands) player.Execute(c); }
 		public GameObject At(string path) { return HostPlayer.Find(path); }
