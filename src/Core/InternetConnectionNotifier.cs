@@ -49,10 +49,10 @@ namespace Core
 
         private void Awake()
         {
-            // Both states start as NotAvailable, so the first successful check raises
-            // OnConnectionAvailable, while a first failure raises nothing.
-            PreviousState = ConnectionState.NotAvailable;
-            CurrentState = ConnectionState.NotAvailable;
+            // Both states start as Checking: nothing is polled until a caller starts Check(), and
+            // the first result raises its event, OnConnectionAvailable or OnConnectionUnAvailable.
+            PreviousState = ConnectionState.Checking;
+            CurrentState = ConnectionState.Checking;
         }
 
         private void Update()
@@ -64,7 +64,7 @@ namespace Core
                     break;
 
                 case ConnectionState.Available:
-                    if (PreviousState == ConnectionState.NotAvailable)
+                    if (PreviousState != ConnectionState.Available)
                     {
                         PreviousState = ConnectionState.Available;
 
@@ -80,7 +80,7 @@ namespace Core
                     break;
 
                 case ConnectionState.NotAvailable:
-                    if (PreviousState == ConnectionState.Available)
+                    if (PreviousState != ConnectionState.NotAvailable)
                     {
                         PreviousState = ConnectionState.NotAvailable;
                         if (OnConnectionUnAvailable != null)
