@@ -20,6 +20,8 @@ namespace Facebook.Unity
 
 	public static class FB
 	{
+		static FB() { Engine.Resetting += () => { IsInitialized = false; AccessToken.CurrentAccessToken = null; }; }
+
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 

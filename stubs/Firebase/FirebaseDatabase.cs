@@ -214,6 +214,8 @@ namespace Firebase.Database
         static string filePath;
         static object root;
 
+        static DatabaseTree() { Engine.Resetting += () => { loaded = false; root = null; }; }
+
         internal static string[] Split(string pathString)
         {
             return (pathString ?? string.Empty).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);

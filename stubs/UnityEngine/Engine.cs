@@ -125,9 +125,15 @@ namespace UnityEngine
 			PlayerPrefs.Save();
 		}
 
+		/// <summary>Stand-ins that keep state in statics forget it here, as a new player process would.</summary>
+		public static event Action Resetting;
+
 		/// <summary>Forgets every object, the time and the scene (a fresh start of the player, for tests).</summary>
 		public static void Reset()
 		{
+			Resetting?.Invoke();
+			// The old objects are gone, as in a new player process, so singletons that held them are made anew.
+			foreach (var go in AllObjects().ToList()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
 			roots.Clear();
 			pendingDestroy.Clear();
 			nextFrame.Clear();
