@@ -103,7 +103,8 @@ namespace Host
 		{
 			string[] parts = target.Split(new[] { ' ' }, 2);
 			string[] name = parts[0].Split('.');
-			var component = go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == name[0]);
+			// GameObject.SetActive is what a scene's button often calls; any other name is a component's.
+			object component = name[0] == "GameObject" ? go : go.GetComponents<Component>().FirstOrDefault(c => c.GetType().Name == name[0]);
 			if (component == null) throw new ArgumentException("no " + name[0] + " on " + go.name);
 			var method = component.GetType().GetMethods().First(m => m.Name == name[1] && m.GetParameters().Length == (parts.Length > 1 ? 1 : 0));
 			object[] args = null;
