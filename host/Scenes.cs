@@ -54,13 +54,27 @@ namespace Host
 			return go;
 		}
 
+		/// <summary>A button's caption as the scene held it: a Text child that LabelTranslatorController translates.</summary>
+		static void Label(GameObject screen, string button, string caption)
+		{
+			var text = Child(Child(screen, button), "Text");
+			text.AddComponent<UnityEngine.UI.Text>().text = caption;
+			text.AddComponent<LabelTranslatorController>();
+		}
+
 		static void BuildGame()
 		{
 			var camera = Root<Camera>("Main Camera");
 			camera.tag = "MainCamera";
 			Root<AudioManager>("AudioManager");
 			var ui = new GameObject("UiManager");
-			Screen<MainScreenController>(ui, "mainScreen", true);
+			var main = Screen<MainScreenController>(ui, "mainScreen", true);
+			Label(main, "QuickPlayButton", "PLAY WITH COMPUTER");
+			Label(main, "LocalPlayButton", "LOCAL MULTIPLAYER");
+			Label(main, "GlobalPlayButton", "PLAY ONLINE");
+			Label(main, "PlayFriendsButton", "PLAY WITH FRIENDS");
+			Label(main, "storeButton", "STORE");
+			Label(main, "leaderboardButton", "LEADERBOARD");
 			Screen<LoginScreenController>(ui, "LoginScreen", false);
 			Screen<LoginFBController>(ui, "LoginFBScreen", false);
 			Screen<NameScreenController>(ui, "nameScreen", false);
@@ -78,7 +92,10 @@ namespace Host
 			Screen<LossResultScreen>(ui, "resultScreen", false);
 			Screen<LocalMultiplayerWinnerScreen>(ui, "localMultiPlayerWinnerScreen", false);
 			Screen<StoreScreen>(ui, "storeScreen", false);
-			Screen<SettingsScreen>(ui, "settingsScreen", false);
+			var settings = Screen<SettingsScreen>(ui, "settingsScreen", false);
+			Label(settings, "languageChangeButton", "LANGUAGE");
+			Label(settings, "creditsButton", "CREDITS");
+			Label(settings, "rulesButton", "RULES");
 			Screen<StatsScreen>(ui, "statsScreen", false);
 			Screen<ProfileScreenController>(ui, "profileScreen", false);
 			Screen<LeaderScreenController>(ui, "leaderScreen", false);
