@@ -128,6 +128,8 @@ namespace UnityEngine
 		/// <summary>Forgets every object, the time and the scene (a fresh start of the player, for tests).</summary>
 		public static void Reset()
 		{
+			// The objects of the previous start are gone, as when the player process ends: they compare equal to null.
+			foreach (var go in AllObjects().ToList()) { foreach (var c in go.components) c.destroyed = true; go.destroyed = true; }
 			roots.Clear();
 			pendingDestroy.Clear();
 			nextFrame.Clear();
