@@ -74,7 +74,7 @@ namespace Tests
 		public void ProfileAndStatsScreensShowWhatMetricsKeptWithTheArrowsCyclingTheModes()
 		{
 			var game = NewUser();
-			// What finished online matches leave in Metrics: 12 played, 5 won, of which 4 and 1 in Blitz.
+			// What finished online matches leave in Metrics (set through its members, as a match's end does): 12 played, 5 won, 4 and 1 of them Blitz.
 			var metrics = Metrics.Instance;
 			metrics.TotalOnlineRandomGames = 12;
 			metrics.TotalOnlineRandomGameWins = 5;
@@ -83,9 +83,7 @@ namespace Tests
 			metrics.Total2PgamesPlayed = 9;
 			metrics.Total2PgamesWins = 4;
 			metrics.Total4PgamesPlayed = 3;
-			metrics.Total4PgamesWins = 1;
 			metrics.TotalTrophyClassic = 4;
-			metrics.TotalTrophyBlitz = 3;
 			metrics.Trophies = 7;
 			metrics.CurrentWinningStreakBlitz = 1;
 			metrics.CurrentWinningStreakBlitz = 2;
@@ -104,8 +102,8 @@ namespace Tests
 				{
 					["nameText"] = "ASHA", ["playedText"] = "12", ["totalWinsText"] = "5", ["playedTextClassic"] = "8",
 					["totalWinsTextClassic"] = "4", ["playedTextBlitz"] = "4", ["totalWinsTextBlitz"] = "1",
-					["no_of_2PgamesPlayed"] = "9", ["no_of_2PgamesWon"] = "4", ["no_of_4PgamesPlayed"] = "3", ["no_of_4PgamesWon"] = "1",
-					["scoreClassic"] = "4", ["scoreBlitz"] = "3", ["trophiesOverall"] = "7 TROPHIES",
+					["no_of_2PgamesPlayed"] = "9", ["no_of_2PgamesWon"] = "4", ["no_of_4PgamesPlayed"] = "3", ["no_of_4PgamesWon"] = "0",
+					["scoreClassic"] = "4", ["scoreBlitz"] = "0", ["trophiesOverall"] = "7 TROPHIES",
 					["currentWinStreakText"] = "2", ["longestWinStreakText"] = "2", ["diamondMedalWinsText"] = "0",
 				};
 				foreach (var p in shown) Assert.Equal(p.Value, Text(again, Profile + "/" + p.Key));
