@@ -15,7 +15,15 @@ namespace Tests
 		const string Play = "UiManager/mainScreen/QuickPlayButton/Text";
 		const string Rules = "UiManager/settingsScreen/rulesButton/Text";
 
-		static string Text(Session game, string path) { return game.At(path).GetComponent<Text>().text; }
+		/// <summary>A fresh start with that language's file loaded, as the language screen's OK does.</summary>
+		static LanguageManager Loaded(string language)
+		{
+			new Session();
+			var lm = LanguageManager.Instance;
+			lm.LanguageSelected = language;
+			lm.ChangeLanguage();
+			return lm;
+		}
 
 		/// <summary>From the settings, the language screen lists every language; picking one relabels the screens.</summary>
 		static void Pick(Session game, string language)
@@ -32,26 +40,26 @@ namespace Tests
 			var game = new Session();
 			game.Do("tap " + Languages + "/okButton", "tap UiManager/LoginScreen/guestButton", "type UiManager/nameScreen/nameField Asha",
 				"tap UiManager/nameScreen/PP_KAPU_TYRION", "tap UiManager/nameScreen/doneButton");
-			Assert.Equal("PLAY WITH COMPUTER", Text(game, Play));
+			Assert.Equal("PLAY WITH COMPUTER", game.Text(Play));
 
 			Pick(game, "French");
 			Assert.False(game.Shown(Languages));
-			Assert.Equal("JOUER CONTRE L'ORDINATEUR", Text(game, Play));
+			Assert.Equal("JOUER CONTRE L'ORDINATEUR", game.Text(Play));
 			game.Do("tap UiManager/mainScreen/SettingsButton");
-			Assert.Equal("RÈGLES", Text(game, Rules));
+			Assert.Equal("RÈGLES", game.Text(Rules));
 			game.Do("tap UiManager/settingsScreen/homeButton");
 			game.player.Quit();
 
 			var again = new Session(game.folder);
 			Assert.Equal("French", LanguageManager.Instance.LanguageSelected);
-			Assert.Equal("JOUER CONTRE L'ORDINATEUR", Text(again, Play));
+			Assert.Equal("JOUER CONTRE L'ORDINATEUR", again.Text(Play));
 
 			// Arabic is shaped and its left-aligned labels turn right-aligned; English brings back the scene's text.
 			Pick(again, "Arabic");
-			Assert.Equal(ArabicSupport.ArabicFixer.Fix("العب ضد الكمبيوتر"), Text(again, Play));
+			Assert.Equal(ArabicSupport.ArabicFixer.Fix("العب ضد الكمبيوتر"), again.Text(Play));
 			Assert.Equal(TextAnchor.UpperRight, again.At(Play).GetComponent<Text>().alignment);
 			Pick(again, "English");
-			Assert.Equal("PLAY WITH COMPUTER", Text(again, Play));
+			Assert.Equal("PLAY WITH COMPUTER", again.Text(Play));
 			Assert.Equal(TextAnchor.UpperLeft, again.At(Play).GetComponent<Text>().alignment);
 		}
 
@@ -71,15 +79,13 @@ namespace Tests
 		[InlineData("Malay")] [InlineData("Portuguese")] [InlineData("Spanish_ES")] [InlineData("Spanish_MX")]
 		public void EachLanguageFileTranslatesEveryPhraseTheCodeLocalises(string language)
 		{
-			new Session();
+			var lm = Loaded(language);
 			var phrases = Phrases().Distinct().ToList();
 			Assert.True(phrases.Count > 40);
-			LanguageManager.Instance.LanguageSelected = language;
-			LanguageManager.Instance.ChangeLanguage();
 			var failed = new List<string>();
 			Action<string> log = l => { if (l.Contains("FAILED TRANSLATING")) failed.Add(l); };
 			Debug.logged += log;
-			try { foreach (var p in phrases) LanguageManager.Instance.Localise(p); }
+			try { foreach (var p in phrases) lm.Localise(p); }
 			finally { Debug.logged -= log; }
 			Assert.Empty(failed);
 		}
@@ -87,10 +93,7 @@ namespace Tests
 		[Fact]
 		public void LocaliseMakesOneTagOfEachPhraseAndKeepsItsCasing()
 		{
-			new Session();
-			var lm = LanguageManager.Instance;
-			lm.LanguageSelected = "French";
-			lm.ChangeLanguage();
+			var lm = Loaded("French");
 			// A single word is title-cased for the tag; a phrase with no lower-case letter gets an upper-cased translation.
 			Assert.Equal(new[] { "SEMAINE", "Semaine", "Semaine" }, new[] { "WEEK", "week", "Week" }.Select(lm.Localise));
 			// Digits and hyphens leave the tag ("2 Players Supported" is spelt out first); spaces, punctuation and newlines too.
@@ -111,10 +114,7 @@ namespace Tests
 		[Fact]
 		public void HindiMovesTheShortIVowelSignInFrontOfTheLetterItFollows()
 		{
-			new Session();
-			var lm = LanguageManager.Instance;
-			lm.LanguageSelected = "Hindi";
-			lm.ChangeLanguage();
+			var lm = Loaded("Hindi");
 			Assert.Equal("िमनट का खेल", lm.Localise("Minutes Game"));
 			Assert.Equal("िडवाइस की यूिनक आईडी नहीं िमल सकी।", lm.Localise("Fetching device unique ID failed."));
 			Assert.Equal("रत्न", lm.Localise("Gems"));

@@ -25,8 +25,6 @@ namespace Tests
 			return game;
 		}
 
-		static string Text(Session game, string path) { return game.At(path).GetComponent<Text>().text; }
-
 		[Fact]
 		public void TheNameScreenFromTheMainScreenChangesNameAndAvatarAndTheMainScreenShowsThem()
 		{
@@ -37,7 +35,7 @@ namespace Tests
 			game.Do("type " + Name + "/nameField Ravi", "tap " + Name + "/PP_KAPU_AVATAR2", "tap " + Name + "/doneButton");
 
 			Assert.False(game.Shown(Name));
-			Assert.Equal("RAVI", Text(game, "UiManager/mainScreen/nameChangeButtonAndText"));
+			Assert.Equal("RAVI", game.Text("UiManager/mainScreen/nameChangeButtonAndText"));
 			Assert.Equal("PP_KAPU_AVATAR2", UiManager.Instance.mainScreen.GetComponent<MainScreenController>().profilePic.sprite.name);
 			Assert.Equal("PP_KAPU_AVATAR2", PlayersManager.Instance.PicName);
 			Assert.Equal("AVATAR2", PlayerPrefs.GetString("Avatar.CurrentAvatar"));
@@ -90,7 +88,7 @@ namespace Tests
 			game.player.Quit();
 
 			var again = new Session(game.folder);
-			Assert.Equal("7", Text(again, "UiManager/mainScreen/winsTextBox"));
+			Assert.Equal("7", again.Text("UiManager/mainScreen/winsTextBox"));
 			var logged = new List<string>();
 			Action<string> log = logged.Add;
 			Debug.logged += log;
@@ -106,7 +104,7 @@ namespace Tests
 					["scoreClassic"] = "4", ["scoreBlitz"] = "0", ["trophiesOverall"] = "7 TROPHIES",
 					["currentWinStreakText"] = "2", ["longestWinStreakText"] = "2", ["diamondMedalWinsText"] = "0",
 				};
-				foreach (var p in shown) Assert.Equal(p.Value, Text(again, Profile + "/" + p.Key));
+				foreach (var p in shown) Assert.Equal(p.Value, again.Text(Profile + "/" + p.Key));
 
 				logged.Clear();
 				again.Do("tap " + Profile + "/rightArrow", "tap " + Profile + "/rightArrow", "tap " + Profile + "/rightArrow", "tap " + Profile + "/leftArrow");
@@ -116,7 +114,7 @@ namespace Tests
 			finally { Debug.logged -= log; }
 
 			again.Do("tap " + Profile + "/backButton", "call UiManager/statsScreen GameObject.SetActive true");
-			Assert.Equal(new[] { "12", "5", "7" }, new[] { "gamesPlayed", "gamesWon", "gamesLost" }.Select(t => Text(again, "UiManager/statsScreen/" + t)));
+			Assert.Equal(new[] { "12", "5", "7" }, new[] { "gamesPlayed", "gamesWon", "gamesLost" }.Select(t => again.Text("UiManager/statsScreen/" + t)));
 			again.Do("tap UiManager/statsScreen/homeButton");
 			Assert.False(again.Shown("UiManager/statsScreen"));
 		}
@@ -172,12 +170,14 @@ namespace Tests
 			try
 			{
 				var game = NewUser();
-				game.Do("wait 10");
+				// The replies come in real time, while the frames run on simulated time.
+				var until = DateTime.UtcNow.AddSeconds(20);
+				while (!UserProfileManager.Instance.IsProcessCompleted() && DateTime.UtcNow < until) game.Do("wait 1");
 				Assert.True(UserProfileManager.Instance.IsProcessCompleted());
 				game.Do("tap UiManager/mainScreen/SettingsButton");
 				Assert.False(game.Shown(Settings + "/profileSync"));
 				Assert.True(game.Shown(Settings + "/userID"));
-				Assert.Equal("ID : " + UserProfileManager.Instance.UserID, Text(game, Settings + "/userID"));
+				Assert.Equal("ID : " + UserProfileManager.Instance.UserID, game.Text(Settings + "/userID"));
 				Assert.True(UserProfileManager.Instance.UserID.Length > 0, UserProfileManager.Instance.UserID);
 			}
 			finally

@@ -29,5 +29,6 @@ namespace Tests
 		public void Do(params string[] commands) { foreach (var c in commands) player.Execute(c); }
 		public GameObject At(string path) { return HostPlayer.Find(path); }
 		public bool Shown(string path) { var go = HostPlayer.Find(path); return go != null && go.activeInHierarchy; }
+		public string Text(string path) { return HostPlayer.Find(path).GetComponent<UnityEngine.UI.Text>().text; }
 	}
 }
