@@ -87,7 +87,9 @@ namespace Host
 			Screen<FriendsGameSetup>(ui, "FriendsPlayScreen", false);
 			Screen<Transform>(ui, "FPSChooseColorScreen", false);
 			Screen<Transform>(ui, "GPSChooseColorScreen", false);
-			Screen<GamePlayScreen>(ui, "gamePlayScreen", false);
+			var gameScreen = Screen<GamePlayScreen>(ui, "gamePlayScreen", false);
+			// The blitz countdown sits on the game screen's timer.
+			Child(gameScreen, "blitzTimer").AddComponent<BlitzTimer>();
 			Screen<WinnerScreen>(ui, "winnerScreen", false);
 			Screen<LossResultScreen>(ui, "resultScreen", false);
 			Screen<LocalMultiplayerWinnerScreen>(ui, "localMultiPlayerWinnerScreen", false);
