@@ -54,6 +54,11 @@ namespace Host
 			return go;
 		}
 
+		static void Children(GameObject parent, params string[] names)
+		{
+			foreach (string name in names) Child(parent, name);
+		}
+
 		static void BuildGame()
 		{
 			var camera = Root<Camera>("Main Camera");
@@ -70,7 +75,11 @@ namespace Host
 			Screen<QuickPlayGameSetup>(ui, "QuickPlayScreen", false);
 			Screen<LocalGameSetup>(ui, "LocalPlayScreen", false);
 			Screen<GlobalGameSetup>(ui, "GlobalPlayScreen", false);
-			Screen<FriendsGameSetup>(ui, "FriendsPlayScreen", false);
+			// The friends screen's host/join panel and waiting panel hold their own controls.
+			var friends = Screen<FriendsGameSetup>(ui, "FriendsPlayScreen", false);
+			Children(Child(friends, "JoinCreateScreen"), "host", "join", "enteredRoomNo", "backButtonJoinCreateScreen");
+			Children(Child(friends, "waitingScreen"), "roomName", "shareButton", "backButtonWaitingScreen", "userTile", "userTileNameText",
+				"myProfilePic", "opponentTile", "thirdOpponentTile", "fourthOpponentTile");
 			Screen<Transform>(ui, "FPSChooseColorScreen", false);
 			Screen<Transform>(ui, "GPSChooseColorScreen", false);
 			Screen<GamePlayScreen>(ui, "gamePlayScreen", false);

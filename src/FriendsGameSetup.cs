@@ -559,8 +559,8 @@ public class FriendsGameSetup : MonoBehaviour {
         switch (Multiplayer.Instance.DisconnectReason)
         {
             case Multiplayer.DisconnectReasonEnum.Quit:
-                UiManager.Instance.mainScreen.SetActive(true);
                 UiManager.Instance.FriendsPlayScreen.SetActive(false);
+                UiManager.Instance.mainScreen.SetActive(true);
                 break;
 
             case Multiplayer.DisconnectReasonEnum.RoomNotFound:

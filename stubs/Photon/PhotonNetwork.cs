@@ -16,6 +16,7 @@ public static class PhotonNetwork
 {
 	public delegate void EventCallback(byte eventCode, object content, int senderId);
 	public static EventCallback OnEventCall;
+	static PhotonNetwork() { Engine.Resetting += () => OnEventCall = null; }
 
 	public static bool automaticallySyncScene;
 	public static AuthenticationValues AuthValues;
