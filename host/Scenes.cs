@@ -60,7 +60,11 @@ namespace Host
 			camera.tag = "MainCamera";
 			Root<AudioManager>("AudioManager");
 			var ui = new GameObject("UiManager");
-			Screen<MainScreenController>(ui, "mainScreen", true);
+			// The video reward popup holds its text and close button and starts hidden.
+			var adRewardInfo = Child(Screen<MainScreenController>(ui, "mainScreen", true), "adRewardInfo");
+			adRewardInfo.SetActive(false);
+			Child(adRewardInfo, "videoAdRewardText");
+			Child(adRewardInfo, "adRewardInfoCloseButton");
 			Screen<LoginScreenController>(ui, "LoginScreen", false);
 			Screen<LoginFBController>(ui, "LoginFBScreen", false);
 			Screen<NameScreenController>(ui, "nameScreen", false);
@@ -73,11 +77,14 @@ namespace Host
 			Screen<FriendsGameSetup>(ui, "FriendsPlayScreen", false);
 			Screen<Transform>(ui, "FPSChooseColorScreen", false);
 			Screen<Transform>(ui, "GPSChooseColorScreen", false);
-			Screen<GamePlayScreen>(ui, "gamePlayScreen", false);
+			Screen<GamePlayScreen>(ui, "gamePlayScreen", false).AddComponent<InGameAdsController>();
 			Screen<WinnerScreen>(ui, "winnerScreen", false);
 			Screen<LossResultScreen>(ui, "resultScreen", false);
 			Screen<LocalMultiplayerWinnerScreen>(ui, "localMultiPlayerWinnerScreen", false);
-			Screen<StoreScreen>(ui, "storeScreen", false);
+			// The purchase popup holds its caption, text and OK button and starts hidden.
+			var storePopUp = Child(Screen<StoreScreen>(ui, "storeScreen", false), "acknowlegmentPopUp");
+			storePopUp.SetActive(false);
+			foreach (var name in new[] { "acknowlegmentPopUpCaption", "acknowlegmentPopUpText", "acknowlegmentPopUpButton" }) Child(storePopUp, name);
 			Screen<SettingsScreen>(ui, "settingsScreen", false);
 			Screen<StatsScreen>(ui, "statsScreen", false);
 			Screen<ProfileScreenController>(ui, "profileScreen", false);

@@ -126,6 +126,7 @@ namespace Core
         {
             string id = e.purchasedProduct.definition.id;
             Dictionary<string, CustomProduct> products = Config.IAPManager.GetProducts();
+            Singleton<Metrics>.Instance.UpdateCashPurchase(id);
             if (OnPurchaseSucceededEvent != null && products.ContainsKey(id))
             {
                 OnPurchaseSucceededEvent(products[id], DateTime.UtcNow);

@@ -128,6 +128,8 @@ namespace UnityEngine
 		/// <summary>Forgets every object, the time and the scene (a fresh start of the player, for tests).</summary>
 		public static void Reset()
 		{
+			// The last start's objects are gone, so a singleton made then is null (fake-null) and is made anew.
+			foreach (var go in AllObjects().ToList()) { foreach (var c in go.components) c.destroyed = true; go.destroyed = true; }
 			roots.Clear();
 			pendingDestroy.Clear();
 			nextFrame.Clear();
