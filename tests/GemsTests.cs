@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Threading;
+using Core;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Gems besides the store: video ads, interstitials, free gifts and the double roll.</summary>
+	public class GemsTests
+	{
+		const string VideoButton = "UiManager/mainScreen/videoAdButton";
+		const string RewardAds = "{\"AdPolicyManager_IsRewardAdEnabled\": true, \"AdPolicyManager_VideoAdsPerDay\": 3, \"AdPolicyManager_GemsForRewardAd\": 2, \"AdManager_EnableUnityAdSystem\": true, \"AdManager_EnableGoogleAdSystem\": true}";
+
+		static string Gems(Session game) { return game.At("UiManager/mainScreen/gemCountText").GetComponent<Text>().text; }
+
+		/// <summary>A start with these Remote Config values served (the stand-in reads them at the start's fetch).</summary>
+		static Session WithRemoteConfig(string json, string folder, Func<string, Session> start)
+		{
+			string file = Path.Combine(Path.GetTempPath(), "ludo-remote-config-" + Guid.NewGuid() + ".json");
+			File.WriteAllText(file, json);
+			Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", file);
+			try { return start(folder); }
+			finally { Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", null); }
+		}
+
+		/// <summary>Serves new Remote Config values to a running game and applies them once the fetch is in
+		/// (the reward's gem count, a value of its own in each call, tells when).</summary>
+		static void Serve(int marker, string values)
+		{
+			string file = Path.Combine(Path.GetTempPath(), "ludo-remote-config-" + Guid.NewGuid() + ".json");
+			File.WriteAllText(file, "{" + values + ", \"AdPolicyManager_GemsForRewardAd\": " + marker + "}");
+			Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", file);
+			try
+			{
+				Singleton<RemoteConfig>.Instance.FetchAsync();
+				Assert.True(SpinWait.SpinUntil(() => { Singleton<RemoteConfig>.Instance.ApplyUpdate(); return PlayerPrefs.GetInt("AdPolicyManager.GemsForRewardAd") == marker; }, 2000));
+			}
+			finally { Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", null); }
+		}
+
+		[Fact]
+		public void TheVideoAdButtonRewardsGemsUpToTheDailyCapAndNotWhileRemoteConfigLeavesItOff()
+		{
+			var game = StoreTests.NewPlayer();
+			Assert.False(game.Shown(VideoButton));
+			game.player.Quit();
+
+			game = WithRemoteConfig(RewardAds, game.folder, f => new Session(f));
+			Assert.True(game.Shown(VideoButton));
+			game.Do("tap " + VideoButton);
+			Assert.Equal("22", Gems(game));
+			Assert.True(game.Shown("UiManager/mainScreen/adRewardInfo"));
+			Assert.Equal("You got 2 gems", game.At("UiManager/mainScreen/adRewardInfo/videoAdRewardText").GetComponent<Text>().text);
+			game.Do("tap UiManager/mainScreen/adRewardInfo/adRewardInfoCloseButton", "tap " + VideoButton, "tap " + VideoButton);
+			Assert.Equal("26", Gems(game));
+			Assert.False(game.Shown(VideoButton));
+			Assert.Equal(6, Wallet.Instance.GetGemsEarned(GameConfig.GemsEarnedMode.Videos));
+			game.player.Quit();
+
+			// A day after the first video of the three, the count starts again.
+			PlayerPrefs.SetString("AdPolicyManager.LastAdFinishedAt", DateTime.UtcNow.AddHours(-25).Ticks.ToString());
+			PlayerPrefs.Save();
+			game = WithRemoteConfig(RewardAds, game.folder, f => new Session(f));
+			Assert.True(game.Shown(VideoButton));
+			game.Do("tap " + VideoButton);
+			Assert.Equal("28", Gems(game));
+			game.player.Quit();
+		}
+
+		[Fact]
+		public void AfterAGameAgainstTheComputerTheMainScreenShowsAnInterstitial()
+		{
+			var game = StoreTests.NewPlayer();
+			game.player.Quit();
+			// A player with ten games and an hour of play, as InGameAdsController asks.
+			PlayerPrefs.SetString("Metrics.TotalGames", "12");
+			PlayerPrefs.SetString("Metrics.TotalPlayTime", TimeSpan.FromHours(2).Ticks.ToString());
+			PlayerPrefs.Save();
+
+			game = WithRemoteConfig(RewardAds, game.folder, f => new Session(f));
+			int shown = 0;
+			AdManager.Instance.OnInterstitialAdShown += () => shown++;
+			game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton", "wait 2",
+				"tap UiManager/gamePlayScreen/exitButton", "tap UiManager/gamePlayScreen/yesButton", "wait 2");
+			Assert.Equal(0, shown);
+			game.Do("tap UiManager/winnerScreen/mainMenu");
+			Assert.Equal(1, shown);
+			game.player.Quit();
+			Assert.Equal(0, PlayerPrefs.GetInt("AdPolicyManager.GamesSinceLastInterstitialAd"));
+		}
+
+		[Fact]
+		public void InterstitialsFollowTheFrequencyThePercentagesAndTheBuyersAdBlock()
+		{
+			var game = new Session();
+			try
+			{
+				game.Do("wait 0.5");
+				int interstitials = 0;
+				AdManager.Instance.OnInterstitialAdShown += () => interstitials++;
+
+				Serve(1, "\"AdManager_EnableGoogleAdSystem\": true, \"AdPolicyManager_PaidInterstatialAdsAppearancePercentage\": 100");
+				game.Do("call Core AdPolicyManager.ShowInterstitialAd False");
+				Assert.Equal(0, interstitials);   // no game since the last one
+				game.Do("call Core AdPolicyManager.ShowInterstitialAd True");
+				Assert.Equal(1, interstitials);
+				game.Do("call Core AdPolicyManager.ShowScreenChangeInterstitialAd");
+				Assert.Equal(2, interstitials);
+
+				Serve(2, "\"AdPolicyManager_PaidInterstatialAdsAppearancePercentage\": 100");
+				game.Do("call Core AdPolicyManager.ShowInterstitialAd True");
+				Assert.Equal(2, interstitials);   // no network enabled to show it
+
+				Serve(3, "\"AdManager_EnableGoogleAdSystem\": true, \"AdPolicyManager_PaidInterstatialAdsAppearancePercentage\": 0");
+				game.Do("call Core AdPolicyManager.ShowInterstitialAd True");
+				Assert.Equal(2, interstitials);   // 0 % paid, 0 % cross-promotion
+
+				Serve(4, "\"AdManager_EnableGoogleAdSystem\": true, \"AdPolicyManager_PaidInterstatialAdsAppearancePercentage\": 100");
+				Wallet.Instance.IsBuyer = true;   // a player who bought anything sees none
+				game.Do("call Core AdPolicyManager.ShowInterstitialAd True", "call Core AdPolicyManager.ShowScreenChangeInterstitialAd");
+				Assert.Equal(2, interstitials);
+			}
+			finally { game.player.Quit(); }
+		}
+
+		[Fact]
+		public void FreeGiftsAddTheirGemsWhenDueAndNotBefore()
+		{
+			var game = StoreTests.NewPlayer();
+			var gifts = Singleton<FreeGiftManager>.Instance;
+			gifts.CollectFreeOrbs();
+			Assert.Equal(120, Wallet.Instance.GemCount);
+			gifts.CollectFreeOrbs();
+			Assert.Equal(120, Wallet.Instance.GemCount);   // the next, 70 gems, is due in 30 minutes
+			Assert.InRange(gifts.RemainingTime.TotalMinutes, 29.9, 30);
+			game.player.Quit();
+
+			// Each next gift waits 30 minutes, 1, 2 and 3 hours, then 84000 seconds again and again.
+			PlayerPrefs.SetString("FreeGiftManager.GiftStartTime", DateTime.UtcNow.AddMinutes(-29).Ticks.ToString());
+			PlayerPrefs.Save();
+			game = new Session(game.folder);
+			try
+			{
+				Assert.Equal(0, Singleton<FreeGiftManager>.Instance.OrbsAvailableToCollect());
+				long gems = Wallet.Instance.GemCount;
+				foreach (var (wait, amount) in new[] { (1800, 70), (3600, 50), (7200, 40), (10800, 20), (84000, 0), (84000, 0) })
+				{
+					PlayerPrefs.SetString("FreeGiftManager.GiftStartTime", DateTime.UtcNow.AddSeconds(60 - wait).Ticks.ToString());
+					Singleton<FreeGiftManager>.Instance.Release();
+					Singleton<FreeGiftManager>.Instance.CollectFreeOrbs();
+					Assert.Equal(gems, Wallet.Instance.GemCount);
+
+					PlayerPrefs.SetString("FreeGiftManager.GiftStartTime", DateTime.UtcNow.AddSeconds(-1 - wait).Ticks.ToString());
+					Singleton<FreeGiftManager>.Instance.Release();
+					int due = Singleton<FreeGiftManager>.Instance.OrbsAvailableToCollect();
+					if (amount > 0) Assert.Equal(amount, due);
+					else Assert.InRange(due, 16, 24);   // beyond the table, a random 16 to 24
+					Singleton<FreeGiftManager>.Instance.CollectFreeOrbs();
+					Assert.Equal(gems += due, Wallet.Instance.GemCount);
+				}
+			}
+			finally { game.player.Quit(); }
+		}
+
+		[Fact]
+		public void TheDoubleRollOffersAsManyRollsAsTheGemsPayForUpToThePerGameMaximum()
+		{
+			var game = StoreTests.NewPlayer();
+			try
+			{
+				const string count = "UiManager/gamePlayScreen/diceObject/doublRollCount";
+				// The rolls cost 0, 2, 4, 6, 8 ... gems: 20 gems pay for five, the Remote Config maximum.
+				game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton");
+				Assert.Equal("5", game.At(count).GetComponent<Text>().text);
+				game.Do("tap UiManager/gamePlayScreen/exitButton", "tap UiManager/gamePlayScreen/yesButton", "wait 2", "tap UiManager/winnerScreen/mainMenu");
+
+				Wallet.Instance.GemCount = 5;
+				game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton");
+				Assert.Equal("2", game.At(count).GetComponent<Text>().text);
+			}
+			finally { game.player.Quit(); }
+		}
+	}
+}
