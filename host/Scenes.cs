@@ -80,6 +80,11 @@ namespace Host
 			Label(main, "PlayFriendsButton", "PLAY WITH FRIENDS");
 			Label(main, "storeButton", "STORE");
 			Label(main, "leaderboardButton", "LEADERBOARD");
+			// The video reward popup holds its text and close button and starts hidden.
+			var adRewardInfo = Child(main, "adRewardInfo");
+			adRewardInfo.SetActive(false);
+			Child(adRewardInfo, "videoAdRewardText");
+			Child(adRewardInfo, "adRewardInfoCloseButton");
 			Screen<LoginScreenController>(ui, "LoginScreen", false);
 			Screen<LoginFBController>(ui, "LoginFBScreen", false);
 			Screen<NameScreenController>(ui, "nameScreen", false);
@@ -97,12 +102,16 @@ namespace Host
 			Screen<Transform>(ui, "FPSChooseColorScreen", false);
 			Screen<Transform>(ui, "GPSChooseColorScreen", false);
 			var gameScreen = Screen<GamePlayScreen>(ui, "gamePlayScreen", false);
+			gameScreen.AddComponent<InGameAdsController>();
 			// The blitz countdown sits on the game screen's timer.
 			Child(gameScreen, "blitzTimer").AddComponent<BlitzTimer>();
 			Screen<WinnerScreen>(ui, "winnerScreen", false);
 			Screen<LossResultScreen>(ui, "resultScreen", false);
 			Screen<LocalMultiplayerWinnerScreen>(ui, "localMultiPlayerWinnerScreen", false);
-			Screen<StoreScreen>(ui, "storeScreen", false);
+			// The purchase popup holds its caption, text and OK button and starts hidden.
+			var storePopUp = Child(Screen<StoreScreen>(ui, "storeScreen", false), "acknowlegmentPopUp");
+			storePopUp.SetActive(false);
+			foreach (var name in new[] { "acknowlegmentPopUpCaption", "acknowlegmentPopUpText", "acknowlegmentPopUpButton" }) Child(storePopUp, name);
 			var settings = Screen<SettingsScreen>(ui, "settingsScreen", false);
 			Label(settings, "languageChangeButton", "LANGUAGE");
 			Label(settings, "creditsButton", "CREDITS");
