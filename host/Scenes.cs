@@ -60,7 +60,9 @@ namespace Host
 			camera.tag = "MainCamera";
 			Root<AudioManager>("AudioManager");
 			var ui = new GameObject("UiManager");
-			Screen<MainScreenController>(ui, "mainScreen", true);
+			var mainScreen = Screen<MainScreenController>(ui, "mainScreen", true);
+			// The ad reward popup shows only after a rewarded ad has finished.
+			Child(mainScreen, "adRewardInfo").SetActive(false);
 			Screen<LoginScreenController>(ui, "LoginScreen", false);
 			Screen<LoginFBController>(ui, "LoginFBScreen", false);
 			Screen<NameScreenController>(ui, "nameScreen", false);

@@ -19,9 +19,9 @@ public class AvatarManager : Singleton<AvatarManager> {
 	{
 		// Built-in pictures carry these prefixes and are kept; any other picture falls back to the
 		// anonymous one.
-		if(!PlayersManager.Instance.PicName.Contains("BP_OBVATRO_") && !PlayersManager.Instance.PicName.Contains("PP_OBVATRO_"))
+		if(!PlayersManager.Instance.PicName.Contains("BP_KAPU_") && !PlayersManager.Instance.PicName.Contains("PP_KAPU_"))
 			{
-				PlayersManager.Instance.PicName = "BP_OBVATRO_ANON";
+				PlayersManager.Instance.PicName = "BP_KAPU_ANON";
 				UiManager.Instance.mainScreen.GetComponent<MainScreenController>().profilePic.sprite = AvatarManager.Instance.profilePicImages[PlayersManager.Instance.PicName];
 				UiManager.Instance.mainScreen.GetComponent<MainScreenController>().CheckFrame();
 			}
