@@ -25,7 +25,6 @@ namespace Host
 			Engine.SceneBuilder = Scenes.Build;
 			Engine.Run(() =>
 			{
-				if (scene != Scenes.First) Scenes.Build(Scenes.First);
 				Scenes.Build(scene);
 			});
 			Engine.Wait(2f);

@@ -23,7 +23,7 @@ namespace Host
 						BuildGame();
 						break;
 					case "TestCases":
-						Root<TestCases.UIManager>("UIManager");
+						BuildTestCases();
 						break;
 					default:
 						Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
@@ -52,6 +52,17 @@ namespace Host
 			var go = new GameObject(name);
 			go.transform.SetParent(parent.transform, false);
 			return go;
+		}
+
+		static void BuildTestCases()
+		{
+			var ui = Root<TestCases.UIManager>("UIManager");
+			ui.GetComponent<TestCases.UIManager>().screens = new[]
+			{
+				Screen<TestCases.MainScreen>(ui, "MainScreen", true),
+				Screen<TestCases.TurnBasedMultiplayer>(ui, "TurnBasedMultiplayer", false),
+				Screen<TestCases.PushNotification>(ui, "PushNotification", false),
+			};
 		}
 
 		static void BuildGame()
