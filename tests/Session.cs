@@ -15,14 +15,14 @@ namespace Tests
 		public readonly string folder;
 		public readonly HostPlayer player = new HostPlayer();
 
-		public Session(string folder = null)
+		public Session(string folder = null, string scene = Scenes.First)
 		{
 			this.folder = folder ?? Directory.CreateTempSubdirectory("ludo-test").FullName;
 			Environment.SetEnvironmentVariable("PLAYERPREFS_FILE", Path.Combine(this.folder, "prefs.json"));
 			Environment.SetEnvironmentVariable("FIREBASE_DATABASE_FILE", Path.Combine(this.folder, "database.json"));
 			Environment.SetEnvironmentVariable("GPGS_SAVED_GAMES_FILE", Path.Combine(this.folder, "saved-games.json"));
 			Engine.Reset();
-			player.Start(Scenes.First);
+			player.Start(scene);
 		}
 
 		/// <summary>Runs the commands; the object at a path, for reading what the screen shows.</summary>

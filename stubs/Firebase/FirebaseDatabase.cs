@@ -524,19 +524,18 @@ namespace Firebase.Database
             return 5;
         }
 
+        // Loaded again when the file setting changes (a test's next session in a folder of its own).
         static void Load()
         {
-            if (loaded)
+            string setting = Environment.GetEnvironmentVariable("FIREBASE_DATABASE_FILE");
+            string path = Path.GetFullPath(string.IsNullOrEmpty(setting) ? "firebase-database.json" : setting);
+            if (loaded && path == filePath)
             {
                 return;
             }
             loaded = true;
-            filePath = Environment.GetEnvironmentVariable("FIREBASE_DATABASE_FILE");
-            if (string.IsNullOrEmpty(filePath))
-            {
-                filePath = "firebase-database.json";
-            }
-            filePath = Path.GetFullPath(filePath);
+            root = null;
+            filePath = path;
             if (!File.Exists(filePath))
             {
                 return;

@@ -128,6 +128,8 @@ namespace UnityEngine
 		/// <summary>Forgets every object, the time and the scene (a fresh start of the player, for tests).</summary>
 		public static void Reset()
 		{
+			// What the last start held is gone, so that a singleton of the game made then counts as missing.
+			foreach (var go in AllObjects().ToList()) { foreach (var c in go.components) c.destroyed = true; go.destroyed = true; }
 			roots.Clear();
 			pendingDestroy.Clear();
 			nextFrame.Clear();
