@@ -23,7 +23,7 @@ namespace Host
 						BuildGame();
 						break;
 					case "TestCases":
-						Root<TestCases.UIManager>("UIManager");
+						BuildTestCases();
 						break;
 					default:
 						Debug.LogError("Scene '" + name + "' couldn't be loaded because it has not been added to the build settings.");
@@ -65,6 +65,17 @@ namespace Host
 		static void Children(GameObject parent, params string[] names)
 		{
 			foreach (string name in names) Child(parent, name);
+		}
+
+		static void BuildTestCases()
+		{
+			var ui = Root<TestCases.UIManager>("UIManager");
+			ui.GetComponent<TestCases.UIManager>().screens = new[]
+			{
+				Screen<TestCases.MainScreen>(ui, "MainScreen", true),
+				Screen<TestCases.TurnBasedMultiplayer>(ui, "TurnBasedMultiplayer", false),
+				Screen<TestCases.PushNotification>(ui, "PushNotification", false),
+			};
 		}
 
 		static void BuildGame()

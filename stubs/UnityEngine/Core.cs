@@ -259,6 +259,7 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
 		static int downFrame = -1;
+		static Input() { Engine.Resetting += () => { down.Clear(); downFrame = -1; }; }
 		/// <summary>Stand-in only: the key counts as pressed in the next frame.</summary>
 		public static void Press(KeyCode key) { down.Add(key); downFrame = Time.frameCount + 1; }
 		public static bool GetKeyDown(KeyCode key) { return Time.frameCount == downFrame && down.Contains(key); }
