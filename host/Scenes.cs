@@ -68,7 +68,11 @@ namespace Host
 			var languageScreen = Screen<LanguageSelectionScreenController>(ui, "languageSelectionScreen", false);
 			Child(Child(languageScreen, "backBar"), "backButton");
 			Screen<QuickPlayGameSetup>(ui, "QuickPlayScreen", false);
-			Screen<LocalGameSetup>(ui, "LocalPlayScreen", false);
+			// The custom rules panel holds its controls, so they take taps only while it is open.
+			var customizeScreen = Child(Screen<LocalGameSetup>(ui, "LocalPlayScreen", false), "customizeScreen");
+			foreach (var control in new[] { "startRollOne_toggle", "startRollSix_toggle", "extraRollOne_toggle", "extraRollSix_toggle", "botLvl1Button", "botLvl2Button",
+				"botLvl3Button", "botLvl4Button", "pawnSpeedSlider", "warningText", "customizeScreenBackButton" })
+				Child(customizeScreen, control);
 			Screen<GlobalGameSetup>(ui, "GlobalPlayScreen", false);
 			Screen<FriendsGameSetup>(ui, "FriendsPlayScreen", false);
 			Screen<Transform>(ui, "FPSChooseColorScreen", false);

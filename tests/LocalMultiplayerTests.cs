@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+	/// <summary>Pass and play: LocalGameSetup's seats and custom rules, the match, LocalMultiplayerWinnerScreen.</summary>
+	public class LocalMultiplayerTests : IDisposable
+	{
+		const string Setup = "UiManager/LocalPlayScreen/", Rules = Setup + "customizeScreen/";
+		static readonly string[] Colours = { "yellow", "green", "blue", "red" };
+		static PlayersManager Players { get { return Core.Singleton<PlayersManager>.Instance; } }
+		static GamePlayManager Board { get { return Core.Singleton<GamePlayManager>.Instance; } }
+		static LocalGameSetup Screen(Session game) { return game.At("UiManager/LocalPlayScreen").GetComponent<LocalGameSetup>(); }
+		static Pawn PawnOf(int seat, int i) { return Players.players[seat].pawns[i].GetComponent<Pawn>(); }
+
+		/// <summary>Remote Config turns the custom rules on, as the live game's config may.</summary>
+		public LocalMultiplayerTests()
+		{
+			string file = Path.Combine(Directory.CreateTempSubdirectory("ludo-config").FullName, "remote-config.json");
+			File.WriteAllText(file, "{\"CustomRules_Enable\": true}");
+			Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", file);
+		}
+
+		public void Dispose() { Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", null); }
+
+		[Fact]
+		public void TwoPeopleAndTheComputerPlayByTheirOwnRulesToEveryPlaceRankedAndTheRulesOutliveARestart()
+		{
+			var game = Session.Named();
+			UnityEngine.Random.InitState(6);
+			game.Do("tap UiManager/mainScreen/LocalPlayButton", "tap " + Setup + "player2Button", "tap " + Setup + "player2Button",
+				"type " + Setup + "inputPlayer1 asha", "type " + Setup + "inputPlayer3", "tap " + Setup + "playButton");
+			Assert.True(game.Shown("UiManager/LocalPlayScreen"));   // a Human seat without a name: refused
+			Assert.Equal(new[] { "EmptyField" }, Screen(game).inputAnim3.triggers);
+			Assert.Empty(Screen(game).inputAnim1.triggers);
+
+			game.Do("type " + Setup + "inputPlayer3 ravi", "tap " + Setup + "customizeButton", "tap " + Rules + "startRollOne_toggle", "tap " + Rules + "extraRollOne_toggle");
+			game.At(Rules + "pawnSpeedSlider").GetComponent<Slider>().value = 1f;   // dragged to fastest
+			game.Do("tap " + Rules + "customizeScreenBackButton", "tap " + Setup + "playButton", "wait 3");
+			Assert.Equal(Board.maxPawnMoveSpeed_Classic, Board.pawnMoveSpeed_Classic);
+			Assert.True(game.Shown("UiManager/gamePlayScreen"));
+			Assert.Equal(new[] { PlayerMode.Human, PlayerMode.Computer, PlayerMode.Human, PlayerMode.Off }, Players.players.Select(p => p.mode));
+			Assert.Equal(new[] { "ASHA", "COMPUTER", "RAVI" }, Players.players.Take(3).Select(p => p.name));
+
+			var watch = new GameObject("watch").AddComponent<Watch>();
+			for (float end = Time.time + 3000; Time.time < end && !game.Shown("UiManager/localMultiPlayerWinnerScreen");)
+			{
+				int seat = (int)Players.playerTurn;
+				int movable = Enumerable.Range(0, 4).FirstOrDefault(i => PawnOf(seat, i).CanMove(Board.diceNo, seat), -1);
+				if (Players.players[seat].mode != PlayerMode.Human || Board.winner != 0) game.Do("wait 0.5");
+				else if (Board.gameMode == GamePlayManager.GameMode.dice) game.Do("tap UiManager/gamePlayScreen/Dice/SingleDiceButton");
+				else if (Board.gameMode == GamePlayManager.GameMode.select && movable >= 0) game.Do("tap pawn_" + Colours[seat] + "(Clone)[" + movable + "]");
+				else game.Do("wait 0.5");
+			}
+
+			Assert.True(game.Shown("UiManager/localMultiPlayerWinnerScreen"));
+			var places = Players.players.Take(3).Select(p => p.GameResult).ToList();
+			Assert.Equal(new[] { GameResultEnum.Winner, GameResultEnum.FirstRunnerUp, GameResultEnum.Loser }, places.OrderBy(r => r));
+			Assert.Equal(GameResultEnum.Null, Players.players[3].GameResult);
+			string screen = "UiManager/localMultiPlayerWinnerScreen/";
+			Assert.Equal(Players.players[places.IndexOf(GameResultEnum.Winner)].name, game.At(screen + "winnerContainer/WinnerName").GetComponent<Text>().text);
+			Assert.Equal(Players.players[places.IndexOf(GameResultEnum.FirstRunnerUp)].name, game.At(screen + "firstRunnerUpContainer/FirstRunnerUpName").GetComponent<Text>().text);
+			Assert.Equal(Players.players[places.IndexOf(GameResultEnum.Loser)].name, game.At(screen + "looserContainer/LoserName").GetComponent<Text>().text);
+
+			// Only 6 brought a pawn out, for the people and for the computer, whose pawns nobody tapped.
+			Assert.Equal(new[] { 0, 1, 2 }, watch.leftBase.Keys.OrderBy(s => s));
+			Assert.All(watch.leftBase.Values.SelectMany(rolls => rolls), roll => Assert.Equal(6, roll));
+			Assert.NotEmpty(watch.exitRolls);
+			Assert.All(watch.exitRolls, roll => Assert.Equal(6, roll));
+			// The turn passed on seat to seat, past the empty seat and the seats already ranked.
+			Assert.DoesNotContain(3, watch.turns);
+			for (int i = 1; i < watch.turns.Count; i++)
+				for (int skipped = (watch.turns[i - 1] + 1) % 3; skipped != watch.turns[i]; skipped = (skipped + 1) % 3)
+					Assert.NotEqual(GameResultEnum.Null, Players.players[skipped].GameResult);
+
+			game.Do(string.Format("tap {0}mainMenu", screen));
+			Assert.True(game.Shown("UiManager/mainScreen"));
+			game.Do("tap UiManager/mainScreen/LocalPlayButton", "tap " + Setup + "playButton", "wait 3");
+			Assert.All(Players.players, p => Assert.Equal(GameResultEnum.Null, p.GameResult));
+			Assert.Equal(8, UnityEngine.Object.FindObjectsOfType<Pawn>().Length);
+			Assert.All(Enumerable.Range(0, 4), i => Assert.Equal(PlayersManager.PawnMode.base_, PawnOf(0, i).mode));
+
+			var again = new Session(game.folder);
+			again.Do("tap UiManager/mainScreen/LocalPlayButton");
+			Assert.Equal(new[] { false, true, false, true }, new[] { "startRollOne_toggle", "startRollSix_toggle", "extraRollOne_toggle", "extraRollSix_toggle" }
+				.Select(t => again.At(Rules + t).GetComponent<Toggle>().isOn));
+			Assert.Equal(new[] { 6 }, Screen(again).customNumbersToExitBase);
+			Assert.Equal(new[] { 6 }, Screen(again).customNumbersForExtraTurn);
+			Assert.Equal(1f, again.At(Rules + "pawnSpeedSlider").GetComponent<Slider>().value);
+		}
+
+		/// <summary>Per frame: the turns as they pass, the roll each pawn left its base on, and the rolls the dice took for exit rolls.</summary>
+		class Watch : MonoBehaviour
+		{
+			public readonly List<int> turns = new List<int>(), exitRolls = new List<int>();
+			public readonly Dictionary<int, List<int>> leftBase = new Dictionary<int, List<int>>();
+			readonly PlayersManager.PawnMode[] modes = new PlayersManager.PawnMode[16];
+			bool exitRolled;
+
+			void Awake() { GameStateManager.Instance.OnGettingSix += () => exitRolled = true; }
+
+			void LateUpdate()
+			{
+				if (turns.Count == 0 || turns[turns.Count - 1] != (int)Players.playerTurn) turns.Add((int)Players.playerTurn);
+				if (exitRolled) exitRolls.Add(Board.diceNo);
+				exitRolled = false;
+				for (int seat = 0; seat < 4; seat++)
+					for (int i = 0; i < 4 && Players.players[seat].pawns[i] != null; i++)
+					{
+						var mode = PawnOf(seat, i).mode;
+						if (modes[seat * 4 + i] == PlayersManager.PawnMode.base_ && mode == PlayersManager.PawnMode.ingame)
+						{
+							if (!leftBase.ContainsKey(seat)) leftBase[seat] = new List<int>();
+							leftBase[seat].Add(Board.diceNo);
+						}
+						modes[seat * 4 + i] = mode;
+					}
+			}
+		}
+	}
+}
