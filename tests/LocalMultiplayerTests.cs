@@ -51,10 +51,10 @@ namespace Tests
 			for (float end = Time.time + 3000; Time.time < end && !game.Shown("UiManager/localMultiPlayerWinnerScreen");)
 			{
 				int seat = (int)Players.playerTurn;
-				int movable = Enumerable.Range(0, 4).FirstOrDefault(i => PawnOf(seat, i).CanMove(Board.diceNo, seat), -1);
+				Func<int> movable = () => Enumerable.Range(0, 4).FirstOrDefault(i => PawnOf(seat, i).CanMove(Board.diceNo, seat), -1);
 				if (Players.players[seat].mode != PlayerMode.Human || Board.winner != 0) game.Do("wait 0.5");
 				else if (Board.gameMode == GamePlayManager.GameMode.dice) game.Do("tap UiManager/gamePlayScreen/Dice/SingleDiceButton");
-				else if (Board.gameMode == GamePlayManager.GameMode.select && movable >= 0) game.Do("tap pawn_" + Colours[seat] + "(Clone)[" + movable + "]");
+				else if (Board.gameMode == GamePlayManager.GameMode.select && movable() >= 0) game.Do("tap pawn_" + Colours[seat] + "(Clone)[" + movable() + "]");
 				else game.Do("wait 0.5");
 			}
 
@@ -94,7 +94,91 @@ namespace Tests
 			Assert.Equal(1f, again.At(Rules + "pawnSpeedSlider").GetComponent<Slider>().value);
 		}
 
-		/// <summary>Per frame: the turns as they pass, the roll each pawn left its base on, and the rolls the dice took for exit rolls.</summary>
+		[Fact]
+		public void EachSeatCyclesOffHumanComputerAndPlayShowsForTwoSeatsOrMore()
+		{
+			var game = Session.Named();
+			game.Do("tap UiManager/mainScreen/LocalPlayButton");
+			var seat2 = new[] { "player2Status", "inputPlayer2", "overlay2" };
+			var cycle = new[] { (PlayerMode.Off, "Tap to add\nplayer", false), (PlayerMode.Human, null, true), (PlayerMode.Computer, "COMPUTER", false),
+				(PlayerMode.Off, "Tap to add\nplayer ", false), (PlayerMode.Human, null, true) };
+			foreach (var (mode, status, named) in cycle)
+			{
+				Assert.Equal(mode, Players.players[1].mode);
+				Assert.Equal(status != null, game.Shown(Setup + "player2Status"));
+				if (status != null) Assert.Equal(status, game.At(Setup + "player2Status").GetComponent<Text>().text);
+				Assert.Equal(named, game.Shown(Setup + "inputPlayer2"));
+				Assert.Equal(mode == PlayerMode.Off, game.Shown(Setup + "overlay2"));
+				game.Do("tap " + Setup + "player2Button");
+			}
+
+			game.Do("tap " + Setup + "player1Button", "tap " + Setup + "player1Button", "tap " + Setup + "player3Button", "tap " + Setup + "player3Button");
+			Assert.Equal(new[] { PlayerMode.Off, PlayerMode.Computer, PlayerMode.Off, PlayerMode.Off }, Players.players.Select(p => p.mode));
+			Assert.False(game.Shown(Setup + "playButton"));   // one seat alone cannot play
+			game.Do("tap " + Setup + "player4Button");
+			Assert.True(game.Shown(Setup + "playButton"));
+		}
+
+		[Fact]
+		public void TheRuleListsHoldEachNumberOnceAndNeitherMayBeLeftEmpty()
+		{
+			var game = Session.Named();
+			var setup = Screen(game);
+			game.Do("tap UiManager/mainScreen/LocalPlayButton", "tap " + Setup + "backButton", "tap UiManager/mainScreen/LocalPlayButton", "tap " + Setup + "customizeButton");
+			Assert.Equal(new[] { 1, 6 }, setup.customNumbersToExitBase);   // loaded on each opening, each number once
+			Assert.Equal(new[] { 1, 6 }, setup.customNumbersForExtraTurn);
+			game.Do("tap " + Rules + "startRollOne_toggle", "tap " + Rules + "startRollOne_toggle", "tap " + Rules + "extraRollSix_toggle", "tap " + Rules + "extraRollSix_toggle");
+			Assert.Equal(new[] { 6, 1 }, setup.customNumbersToExitBase);
+			Assert.Equal(new[] { 1, 6 }, setup.customNumbersForExtraTurn);
+
+			game.Do("tap " + Rules + "startRollOne_toggle", "tap " + Rules + "startRollSix_toggle", "tap " + Rules + "customizeScreenBackButton");
+			Assert.True(game.Shown("UiManager/LocalPlayScreen/customizeScreen"));
+			Assert.Equal("Please select numbers to exit base", game.At(Rules + "warningText").GetComponent<Text>().text);
+			Assert.True(setup.warningStar_StartRoll.activeSelf);
+			game.Do("tap " + Rules + "startRollSix_toggle", "tap " + Rules + "extraRollOne_toggle", "tap " + Rules + "extraRollSix_toggle", "tap " + Rules + "customizeScreenBackButton");
+			Assert.Equal("Please select numbers for extra turn", game.At(Rules + "warningText").GetComponent<Text>().text);
+			Assert.True(setup.warningStar_ExtraRoll.activeSelf);
+			Assert.False(PlayerPrefs.HasKey("StartRollOne"));   // nothing saved while a list is empty
+
+			game.Do("tap " + Rules + "extraRollOne_toggle", "tap " + Rules + "customizeScreenBackButton");
+			Assert.False(game.Shown("UiManager/LocalPlayScreen/customizeScreen"));
+			Assert.Equal(new[] { "False", "True", "True", "False" }, new[] { "StartRollOne", "StartRollSix", "ExtraRollOne", "ExtraRollSix" }.Select(k => PlayerPrefs.GetString(k)));
+		}
+
+		/// <summary>The same saved rules (only 6 brings a pawn out or another roll) count only when Remote Config enables custom rules.</summary>
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void TheSavedRulesReachTheDiceThePawnsAndTheComputer(bool enabled)
+		{
+			if (!enabled) Dispose();
+			var game = Session.Named();
+			foreach (var key in new[] { "StartRollOne", "ExtraRollOne" }) PlayerPrefs.SetString(key, "False");
+			PlayerPrefs.SetInt("BotLvl", 0);   // the bot that always plays its best-scored pawn
+			game.Do("tap UiManager/mainScreen/LocalPlayButton", "tap " + Setup + "player2Button", "tap " + Setup + "player2Button", "tap " + Setup + "playButton", "wait 3");
+			var rules = enabled ? new[] { 6 } : GameConfig.numbersToExitBase;
+			var dice = game.At("UiManager/gamePlayScreen").GetComponent<GamePlayScreen>().diceObject;
+			foreach (var field in new[] { "numbersToExitBase", "numbersForExtraTurn" })
+				Assert.Equal(rules, (int[])typeof(Dice).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(dice));
+			Assert.All(Enumerable.Range(0, 12), i => Assert.Equal(rules, PawnOf(i / 4, i % 4).numbersToExitBase));
+			Assert.All(Enumerable.Range(0, 12), i => Assert.Equal(rules, PawnOf(i / 4, i % 4).numbersForExtraTurn));
+
+			MatchTests.Place(PawnOf(0, 0), 0, 40, 3);
+			MatchTests.Roll(1);
+			game.Do("tap pawn_yellow(Clone)[1]");
+			Assert.Equal(enabled ? PlayersManager.PawnMode.base_ : PlayersManager.PawnMode.ingame, PawnOf(0, 1).mode);
+			if (enabled) game.Do("tap pawn_yellow(Clone)[0]");
+			Assert.True(Engine.WaitUntil(() => !PawnOf(0, 0).moving && !PawnOf(0, 1).moving, 5));
+			Assert.Equal(enabled ? PlayersManager.Turn.Player2 : PlayersManager.Turn.Player1, Players.playerTurn);   // 1 brings another roll only by default
+
+			Players.playerTurn = PlayersManager.Turn.Player2;
+			MatchTests.Place(PawnOf(1, 0), 1, 60, 5);
+			MatchTests.Roll(1);
+			Assert.True(Engine.WaitUntil(() => PawnOf(1, 0).targetNumberOfMoves != 5 || Enumerable.Range(1, 3).Any(i => PawnOf(1, i).mode != PlayersManager.PawnMode.base_), 5));
+			Assert.Equal(enabled ? 6 : 5, PawnOf(1, 0).targetNumberOfMoves);   // by default the computer prefers bringing a pawn out
+		}
+
+		/// <summary>Per frame: the turns as they pass, the roll each seat's pawns left their base on, and the rolls the dice reported as exit rolls.</summary>
 		class Watch : MonoBehaviour
 		{
 			public readonly List<int> turns = new List<int>(), exitRolls = new List<int>();

@@ -112,7 +112,7 @@ namespace Tests
 		}
 
 		/// <summary>Puts a pawn on a field as a move would have left it.</summary>
-		static void Place(Pawn pawn, int seat, int field, int moves)
+		internal static void Place(Pawn pawn, int seat, int field, int moves)
 		{
 			pawn.mode = PlayersManager.PawnMode.ingame;
 			pawn.currentField = field;
@@ -123,7 +123,7 @@ namespace Tests
 		}
 
 		/// <summary>The dice shows this number and the player picks a pawn, as after a roll.</summary>
-		static void Roll(int number)
+		internal static void Roll(int number)
 		{
 			Board.diceNo = number;
 			Board.gameMode = GamePlayManager.GameMode.select;
