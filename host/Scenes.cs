@@ -54,13 +54,37 @@ namespace Host
 			return go;
 		}
 
+		/// <summary>A button's caption as the scene held it: a Text child that LabelTranslatorController translates.</summary>
+		static void Label(GameObject screen, string button, string caption)
+		{
+			var text = Child(Child(screen, button), "Text");
+			text.AddComponent<UnityEngine.UI.Text>().text = caption;
+			text.AddComponent<LabelTranslatorController>();
+		}
+
+		static void Children(GameObject parent, params string[] names)
+		{
+			foreach (string name in names) Child(parent, name);
+		}
+
 		static void BuildGame()
 		{
 			var camera = Root<Camera>("Main Camera");
 			camera.tag = "MainCamera";
 			Root<AudioManager>("AudioManager");
 			var ui = new GameObject("UiManager");
-			Screen<MainScreenController>(ui, "mainScreen", true);
+			var main = Screen<MainScreenController>(ui, "mainScreen", true);
+			Label(main, "QuickPlayButton", "PLAY WITH COMPUTER");
+			Label(main, "LocalPlayButton", "LOCAL MULTIPLAYER");
+			Label(main, "GlobalPlayButton", "PLAY ONLINE");
+			Label(main, "PlayFriendsButton", "PLAY WITH FRIENDS");
+			Label(main, "storeButton", "STORE");
+			Label(main, "leaderboardButton", "LEADERBOARD");
+			// The video reward popup holds its text and close button and starts hidden.
+			var adRewardInfo = Child(main, "adRewardInfo");
+			adRewardInfo.SetActive(false);
+			Child(adRewardInfo, "videoAdRewardText");
+			Child(adRewardInfo, "adRewardInfoCloseButton");
 			Screen<LoginScreenController>(ui, "LoginScreen", false);
 			Screen<LoginFBController>(ui, "LoginFBScreen", false);
 			Screen<NameScreenController>(ui, "nameScreen", false);
@@ -70,15 +94,28 @@ namespace Host
 			Screen<QuickPlayGameSetup>(ui, "QuickPlayScreen", false);
 			Screen<LocalGameSetup>(ui, "LocalPlayScreen", false);
 			Screen<GlobalGameSetup>(ui, "GlobalPlayScreen", false);
-			Screen<FriendsGameSetup>(ui, "FriendsPlayScreen", false);
+			// The friends screen's host/join panel and waiting panel hold their own controls.
+			var friends = Screen<FriendsGameSetup>(ui, "FriendsPlayScreen", false);
+			Children(Child(friends, "JoinCreateScreen"), "host", "join", "enteredRoomNo", "backButtonJoinCreateScreen");
+			Children(Child(friends, "waitingScreen"), "roomName", "shareButton", "backButtonWaitingScreen", "userTile", "userTileNameText",
+				"myProfilePic", "opponentTile", "thirdOpponentTile", "fourthOpponentTile");
 			Screen<Transform>(ui, "FPSChooseColorScreen", false);
 			Screen<Transform>(ui, "GPSChooseColorScreen", false);
-			Screen<GamePlayScreen>(ui, "gamePlayScreen", false);
+			var gameScreen = Screen<GamePlayScreen>(ui, "gamePlayScreen", false);
+			gameScreen.AddComponent<InGameAdsController>();
+			// The blitz countdown sits on the game screen's timer.
+			Child(gameScreen, "blitzTimer").AddComponent<BlitzTimer>();
 			Screen<WinnerScreen>(ui, "winnerScreen", false);
 			Screen<LossResultScreen>(ui, "resultScreen", false);
 			Screen<LocalMultiplayerWinnerScreen>(ui, "localMultiPlayerWinnerScreen", false);
-			Screen<StoreScreen>(ui, "storeScreen", false);
-			Screen<SettingsScreen>(ui, "settingsScreen", false);
+			// The purchase popup holds its caption, text and OK button and starts hidden.
+			var storePopUp = Child(Screen<StoreScreen>(ui, "storeScreen", false), "acknowlegmentPopUp");
+			storePopUp.SetActive(false);
+			foreach (var name in new[] { "acknowlegmentPopUpCaption", "acknowlegmentPopUpText", "acknowlegmentPopUpButton" }) Child(storePopUp, name);
+			var settings = Screen<SettingsScreen>(ui, "settingsScreen", false);
+			Label(settings, "languageChangeButton", "LANGUAGE");
+			Label(settings, "creditsButton", "CREDITS");
+			Label(settings, "rulesButton", "RULES");
 			Screen<StatsScreen>(ui, "statsScreen", false);
 			Screen<ProfileScreenController>(ui, "profileScreen", false);
 			Screen<LeaderScreenController>(ui, "leaderScreen", false);
