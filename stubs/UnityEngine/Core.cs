@@ -262,6 +262,8 @@ namespace UnityEngine
 		/// <summary>Stand-in only: the key counts as pressed in the next frame.</summary>
 		public static void Press(KeyCode key) { down.Add(key); downFrame = Time.frameCount + 1; }
 		public static bool GetKeyDown(KeyCode key) { return Time.frameCount == downFrame && down.Contains(key); }
+		/// <summary>A fresh start counts frames from 0 again: a key pressed before it is not pressed then.</summary>
+		internal static void Reset() { down.Clear(); downFrame = -1; }
 		public static Touch[] touches { get { return new Touch[0]; } }
 		public static int touchCount { get { return 0; } }
 	}

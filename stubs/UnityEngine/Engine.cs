@@ -145,6 +145,7 @@ namespace UnityEngine
 			Time.time = Time.unscaledTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
+			Input.Reset();
 		}
 
 		// ---- hierarchy ----
