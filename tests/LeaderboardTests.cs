@@ -33,7 +33,7 @@ namespace Tests
 		}
 
 		/// <summary>Runs frames while web requests on this machine come back in real time.</summary>
-		static bool Until(Func<bool> condition)
+		internal static bool Until(Func<bool> condition)
 		{
 			for (int i = 0; i < 200 && !condition(); i++) { Engine.Wait(0.1f); Thread.Sleep(5); }
 			return condition();
