@@ -18,7 +18,7 @@ namespace Tests
 		public void Dispose() { Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", null); Environment.SetEnvironmentVariable("PHOTON_REFUSE_CONNECTION", null); }
 
 		/// <summary>Opens the online screen once its connection check has come back from the server (in real time).</summary>
-		static void Open(Session game)
+		internal static void Open(Session game)
 		{
 			int asked = LoopbackServer.Requests;
 			game.Do("tap UiManager/mainScreen/GlobalPlayButton");
