@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Core;
 using UnityEngine;
@@ -182,6 +183,42 @@ namespace Tests
 				Assert.Equal("2", game.At(count).GetComponent<Text>().text);
 			}
 			finally { game.player.Quit(); }
+		}
+
+		[Fact]
+		public void TheDoubleRollSpendsRisingGemsForTwoDiceToPickFromAndShowsUnaffordableWhenGemsAreShort()
+		{
+			var game = Session.Named();
+			PlayerPrefs.SetInt("FTUE_DoubleRoll", 3);  // the double roll's tutorial done in an earlier game
+			game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton", "wait 5");
+			const string dice = "UiManager/gamePlayScreen/Dice/";
+			var board = Singleton<GamePlayManager>.Instance;
+			var button = game.At(dice + "doubleRollButton").GetComponent<Animator>();
+			Func<bool> myRoll = () => Singleton<PlayersManager>.Instance.playerTurn == PlayersManager.Turn.Player1 && board.gameMode == GamePlayManager.GameMode.dice;
+
+			// The screen's first turn opens with the button hidden; it shows from the next turn on.
+			game.Do("tap " + dice + "SingleDiceButton", "wait 2", "tap pawn_yellow(Clone)[0]");
+			Assert.True(Engine.WaitUntil(() => !myRoll(), 10) && Engine.WaitUntil(myRoll, 30));
+			Assert.True(game.Shown(dice + "doubleRollButton"));
+			Assert.Equal(2, button.integers["DoubleRollButtonStatus"]);  // the first double roll is free
+			game.Do("tap " + dice + "doubleRollButton");
+			Assert.Equal(20, Wallet.Instance.GemCount);
+			var first = game.At(dice + "doubleDice1/Parent/Dice").GetComponent<Animator>().triggers.Last();
+			var second = game.At(dice + "doubleDice2/Parent/Dice").GetComponent<Animator>().triggers.Last();
+			Assert.NotEqual(first, second);
+			Assert.Equal("4", game.Text(dice + "doublRollCount"));
+			game.Do("tap " + dice + "doubleDice2", "tap pawn_yellow(Clone)[0]");
+			Assert.Equal(Array.IndexOf(new[] { "one", "two", "three", "four", "five", "six" }, second) + 1, board.diceNo);
+
+			Assert.True(Engine.WaitUntil(() => !myRoll(), 10) && Engine.WaitUntil(myRoll, 30));
+			Assert.Equal(1, button.integers["DoubleRollButtonStatus"]);  // now it costs 2
+			game.Do("tap " + dice + "doubleRollButton");
+			Assert.Equal(18, Wallet.Instance.GemCount);
+			game.Do("tap " + dice + "doubleDice1", "tap pawn_yellow(Clone)[0]");
+
+			Wallet.Instance.GemCount = 3;
+			Assert.True(Engine.WaitUntil(() => !myRoll(), 10) && Engine.WaitUntil(myRoll, 30));
+			Assert.Equal(0, button.integers["DoubleRollButtonStatus"]);  // 4 gems needed, 3 held
 		}
 	}
 }
