@@ -195,10 +195,15 @@ namespace Tests
 			var board = Singleton<GamePlayManager>.Instance;
 			var button = game.At(dice + "doubleRollButton").GetComponent<Animator>();
 			Func<bool> myRoll = () => Singleton<PlayersManager>.Instance.playerTurn == PlayersManager.Turn.Player1 && board.gameMode == GamePlayManager.GameMode.dice;
+			// Plays out the user's turn with plain rolls, then waits for the computer to hand it back.
+			Action nextTurn = () =>
+			{
+				for (int i = 0; i < 10 && Engine.WaitUntil(myRoll, 3); i++)
+					game.Do("tap " + dice + "SingleDiceButton", "wait 2", "tap pawn_yellow(Clone)[0]", "tap pawn_yellow(Clone)[1]", "wait 2");
+				Assert.True(Engine.WaitUntil(myRoll, 60));
+			};
 
-			// The screen's first turn opens with the button hidden; it shows from the next turn on.
-			game.Do("tap " + dice + "SingleDiceButton", "wait 2", "tap pawn_yellow(Clone)[0]");
-			Assert.True(Engine.WaitUntil(() => !myRoll(), 10) && Engine.WaitUntil(myRoll, 30));
+			nextTurn();  // the screen's first turn opens with the button hidden; it shows from the next turn on
 			Assert.True(game.Shown(dice + "doubleRollButton"));
 			Assert.Equal(2, button.integers["DoubleRollButtonStatus"]);  // the first double roll is free
 			game.Do("tap " + dice + "doubleRollButton");
@@ -207,17 +212,18 @@ namespace Tests
 			var second = game.At(dice + "doubleDice2/Parent/Dice").GetComponent<Animator>().triggers.Last();
 			Assert.NotEqual(first, second);
 			Assert.Equal("4", game.Text(dice + "doublRollCount"));
-			game.Do("tap " + dice + "doubleDice2", "tap pawn_yellow(Clone)[0]");
+			game.Do("tap " + dice + "doubleDice2");
 			Assert.Equal(Array.IndexOf(new[] { "one", "two", "three", "four", "five", "six" }, second) + 1, board.diceNo);
+			game.Do("tap pawn_yellow(Clone)[0]", "tap pawn_yellow(Clone)[1]");
 
-			Assert.True(Engine.WaitUntil(() => !myRoll(), 10) && Engine.WaitUntil(myRoll, 30));
+			nextTurn();
 			Assert.Equal(1, button.integers["DoubleRollButtonStatus"]);  // now it costs 2
 			game.Do("tap " + dice + "doubleRollButton");
 			Assert.Equal(18, Wallet.Instance.GemCount);
-			game.Do("tap " + dice + "doubleDice1", "tap pawn_yellow(Clone)[0]");
+			game.Do("tap " + dice + "doubleDice1", "tap pawn_yellow(Clone)[0]", "tap pawn_yellow(Clone)[1]");
 
 			Wallet.Instance.GemCount = 3;
-			Assert.True(Engine.WaitUntil(() => !myRoll(), 10) && Engine.WaitUntil(myRoll, 30));
+			nextTurn();
 			Assert.Equal(0, button.integers["DoubleRollButtonStatus"]);  // 4 gems needed, 3 held
 		}
 	}
