@@ -45,7 +45,7 @@ namespace Tests
 		[Fact]
 		public void TheVideoAdButtonRewardsGemsUpToTheDailyCapAndNotWhileRemoteConfigLeavesItOff()
 		{
-			var game = StoreTests.NewPlayer();
+			var game = Session.Named();
 			Assert.False(game.Shown(VideoButton));
 			game.player.Quit();
 
@@ -74,7 +74,7 @@ namespace Tests
 		[Fact]
 		public void AfterAGameAgainstTheComputerTheMainScreenShowsAnInterstitial()
 		{
-			var game = StoreTests.NewPlayer();
+			var game = Session.Named();
 			game.player.Quit();
 			// A player with ten games and an hour of play, as InGameAdsController asks.
 			PlayerPrefs.SetString("Metrics.TotalGames", "12");
@@ -130,7 +130,7 @@ namespace Tests
 		[Fact]
 		public void FreeGiftsAddTheirGemsWhenDueAndNotBefore()
 		{
-			var game = StoreTests.NewPlayer();
+			var game = Session.Named();
 			var gifts = Singleton<FreeGiftManager>.Instance;
 			gifts.CollectFreeOrbs();
 			Assert.Equal(120, Wallet.Instance.GemCount);
@@ -169,7 +169,7 @@ namespace Tests
 		[Fact]
 		public void TheDoubleRollOffersAsManyRollsAsTheGemsPayForUpToThePerGameMaximum()
 		{
-			var game = StoreTests.NewPlayer();
+			var game = Session.Named();
 			try
 			{
 				const string count = "UiManager/gamePlayScreen/Dice/doublRollCount";

@@ -15,15 +15,6 @@ namespace Tests
 		const string PopUp = Store + "/acknowlegmentPopUp";
 		const string Item = Store + "/itemsContainer/itemPrefab(Clone)";
 
-		/// <summary>A new user's first start to the main screen, as host/first-start.txt plays it.</summary>
-		internal static Session NewPlayer(string folder = null)
-		{
-			var game = new Session(folder);
-			game.Do("tap UiManager/languageSelectionScreen/contentContainer/languageChoicePrefab(Clone)[0]", "tap UiManager/languageSelectionScreen/okButton",
-				"tap UiManager/LoginScreen/guestButton", "type UiManager/nameScreen/nameField Asha", "tap UiManager/nameScreen/PP_KAPU_TYRION", "tap UiManager/nameScreen/doneButton");
-			return game;
-		}
-
 		static string TextAt(Session game, string path) { return game.At(path).GetComponent<Text>().text; }
 
 		static string[] Titles(Session game)
@@ -34,7 +25,7 @@ namespace Tests
 		[Fact]
 		public void BuyingGemsFailsUnpaidAndAPaidPurchaseAwardsTheGemsAndIsRecorded()
 		{
-			var game = NewPlayer();
+			var game = Session.Named();
 			game.Do("tap UiManager/mainScreen/storeButton");
 			Assert.Equal(new[] { "Handful of gems", "Wallet of gems", "Stack of gems", "Pile of gems", "Heap of gems", "Treasury of gems" }, Titles(game));
 			Assert.Equal("160", TextAt(game, Item + "[1]/costText"));
@@ -59,7 +50,7 @@ namespace Tests
 		[Fact]
 		public void BoughtAdRemovalHidesItsItemAndTheLifetimePackHidesEveryAdsItem()
 		{
-			var game = NewPlayer();
+			var game = Session.Named();
 			PlayerPrefs.SetString("IAP.StoreItemString", "No ads 3 months,100,Rs,3,0,pile1,com.evtetor.ludo.noads3,NonConsumable,Ads;"
 				+ "No ads 6 months,180,Rs,6,0,pile1,com.evtetor.ludo.noads6,NonConsumable,Ads;"
 				+ "Heap of gems+No ads,900,Rs,600,0,pile5,com.evtetor.ludo.600gemsnoads,NonConsumable,GemsAndAds");
