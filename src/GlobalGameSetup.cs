@@ -356,7 +356,7 @@ public class GlobalGameSetup : MonoBehaviour
                             if (gotFeedBackRoomClosed)
                             {
 
-                                // For NoPSC the client leaves Photon with the Timeout reason. That
+                                // For two players the client leaves Photon with the Timeout reason. That
                                 // reason is handled without any change to the screen in
                                 // OnSelfDisconnect, and then a local bot game starts.
                                 if (Singleton<GameStateManager>.Instance.OnlineRandomNumberOfPlayers == GameStateManager.OnlineNumberOfPlayers.TwoPlayers)

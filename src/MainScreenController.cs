@@ -69,7 +69,7 @@ public class MainScreenController : MonoBehaviour
 
     /// <summary>
     /// Opens referrals when the profile process is complete, or when the state is past the restore
-    /// stage. Before RestoreSuccessNewProfileSave, the restore screen opens first and is flagged as
+    /// stage. Before RestoredProfile, the restore screen opens first and is flagged as
     /// called from referrals.
     /// </summary>
     private void OnEarnGemsButtonClicked()

@@ -592,7 +592,7 @@ public class SettingsScreen : MonoBehaviour
 	public void OnProfileSyncClicked()
 	{
         // This compares enum values by their declared order. Every state declared up to
-        // RestoreOnlineProfile opens the restore screen, so reordering the enum changes this
+        // FetchedDUID opens the restore screen, so reordering the enum changes this
         // branch.
         if (UserProfileManager.Instance.currentState <= UserProfileManager.StateEnum.FetchedDUID) 
         {

@@ -181,7 +181,7 @@ public class StoreScreen : MonoBehaviour
         {
             foreach (var subItem in item.Value)
             {
-                // Once the lifetime ad removal is owned, every remaining RemoveAds item in this
+                // Once the lifetime ad removal is owned, every remaining Ads item in this
                 // category is skipped.
                 if (PlayerPrefs.GetInt("StoreScreen.RemoveAllAdItems", 0) == 1 && subItem.category == GameConfig.StoreCategory.Ads)
                 {

@@ -173,7 +173,7 @@ public class WinnerScreen : MonoBehaviour
         }
 
         // Rematch and revenge controls exist only in online modes, and only when
-        // canDisplayRevengeRematchButton is set or the game is in LocalMultiPlayerMode. Otherwise
+        // canDisplayRevengeRematchButton is set or the game is a two-player one. Otherwise
         // disableRematchButton is set.
         if (GameStateManager.Instance.CurrentGameMode == GameStateManager.GameMode.OnlineRandom || GameStateManager.Instance.CurrentGameMode == GameStateManager.GameMode.OnlineSpecific || GameStateManager.Instance.CurrentGameMode == GameStateManager.GameMode.OnlineRandomBot)
         {
@@ -412,7 +412,7 @@ public class WinnerScreen : MonoBehaviour
         {
             if (PlayersManager.Instance.players[arrayOfPos[i]].GameResult == GameResultEnum.Draw)
             {
-                // A draw adds to numberOfWinners. This count picks the Progressive score split, so
+                // A draw adds to numberOfWinners. This count picks the Blitz score split, so
                 // a two-way draw scores like two winners.
                 numberOfWinners++;
                 GameObject und = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
@@ -499,7 +499,7 @@ public class WinnerScreen : MonoBehaviour
                         break;
                 }
 
-                // In LocalMultiPlayerMode an unresolved seat is shown as a colour winner and
+                // In a two-player game an unresolved seat is shown as a colour winner and
                 // counted in numberOfWinners. Otherwise it shows "UNDETERMINED" and its score is
                 // "-".
                 if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
@@ -596,7 +596,7 @@ public class WinnerScreen : MonoBehaviour
 
         if (GameStateManager.Instance.CurrentGameMode == GameStateManager.GameMode.OnlineRandom || GameStateManager.Instance.CurrentGameMode == GameStateManager.GameMode.OnlineRandomBot)
         {
-            // This must run after all banner loops, because the Progressive split depends on
+            // This must run after all banner loops, because the Blitz split depends on
             // numberOfWinners counted there. Only random online games award trophies.
             ScoreIncrementor(PlayersManager.Instance.players[(int)GamePlayManager.Instance.playerSelectedColor].GameResult);
         }
@@ -1077,7 +1077,7 @@ public class WinnerScreen : MonoBehaviour
             }
             else
             {
-                // The Progressive split shrinks as the number of winners grows. Example: one
+                // The Blitz split shrinks as the number of winners grows. Example: one
                 // winner gives 3/2/1, two give 2/1, three or four give 2 each.
                 switch (numberOfWinners)
                 {
