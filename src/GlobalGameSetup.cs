@@ -621,7 +621,6 @@ public class GlobalGameSetup : MonoBehaviour
 
         Singleton<PlayersManager>.Instance.players[oppPosNum].name = botNameNew.ToUpper();
 
-        Singleton<PlayersManager>.Instance.players[oppPosNum].name = GameConfig.botNames[UnityEngine.Random.Range(0, GameConfig.botNames.Length)].ToUpper();
         // The bot's ID is its display name, so it never contains the "MultiplayerBot" marker.
         Singleton<PlayersManager>.Instance.players[oppPosNum].PlayerID = Singleton<PlayersManager>.Instance.players[oppPosNum].name;
 

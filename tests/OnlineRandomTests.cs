@@ -118,6 +118,7 @@ namespace Tests
 			for (int turn = 0; turn < 200 && !game.Shown("UiManager/winnerScreen"); turn++)
 				game.Do("tap UiManager/gamePlayScreen/Dice/SingleDiceButton", "wait 1.5", "tap pawn_green(Clone)[3]", "wait 2");
 			Assert.True(game.Shown("UiManager/winnerScreen"));
+			game.Do("wait 2");
 
 			var results = Players.players.Select(p => p.GameResult).ToArray();
 			Assert.Equal(new[] { GameResultEnum.Winner, GameResultEnum.FirstRunnerUp, GameResultEnum.SecondRunnerUp, GameResultEnum.Loser }, results.OrderBy(r => r));
@@ -163,6 +164,7 @@ namespace Tests
 			Assert.Equal(1, PlayerPrefs.GetInt("UsedBotNameListCount"));
 			Assert.Equal(GameConfig.botNames[0], PlayerPrefs.GetString("UsedBotName1"));
 			Assert.Equal(recent[1], PlayerPrefs.GetString("UsedBotName2"));
+			Assert.Equal(GameConfig.botNames[0].ToUpper(), Players.players[GameConfig.opponentPosDict[2]].name);
 		}
 	}
 }
