@@ -77,7 +77,6 @@ namespace Tests
 			return s;
 		}
 
-		public static string Text(Session s, string path) { return s.At(path).GetComponent<Text>().text; }
 	}
 
 	public class AccountsTests
@@ -90,7 +89,7 @@ namespace Tests
 			using var online = new Online(false);
 			var game = Online.FacebookUser();
 			Assert.False(game.Shown("UiManager/LoginScreen"));
-			Assert.Equal("PLAYER", Online.Text(game, "UiManager/mainScreen/nameChangeButtonAndText"));
+			Assert.Equal("PLAYER", game.Text("UiManager/mainScreen/nameChangeButtonAndText"));
 			Assert.Equal(Fb, PlayerPrefs.GetString("PicName"));
 			Assert.Equal("false", PlayerPrefs.GetString("MainScreen_NewUser"));
 		}
@@ -161,7 +160,7 @@ namespace Tests
 			var saved = JsonNode.Parse(File.ReadAllText(Path.Combine(game.folder, "saved-games.json")));
 			Assert.Equal("stand-in-device-0001", System.Text.Encoding.ASCII.GetString(Convert.FromBase64String((string)saved["Ludo"])));
 			game.Do("tap UiManager/mainScreen/SettingsButton");
-			Assert.Equal("ID : " + userId, Online.Text(game, "UiManager/settingsScreen/userID"));
+			Assert.Equal("ID : " + userId, game.Text("UiManager/settingsScreen/userID"));
 		}
 
 		[Theory]
@@ -181,8 +180,8 @@ namespace Tests
 			var game = new Session(first.folder);
 			const string Choice = "UiManager/userProfileRestoreSelectionScreen";
 			Online.Until(game, () => game.Shown(Choice));
-			Assert.Equal("30", Online.Text(game, Choice + "/oldGems"));
-			Assert.Equal("20", Online.Text(game, Choice + "/newGems"));
+			Assert.Equal("30", game.Text(Choice + "/oldGems"));
+			Assert.Equal("20", game.Text(Choice + "/newGems"));
 			game.Do("call " + Choice + " UserProfileRestoreSelectionScreen." + (useOld ? "OnClickUseOldProfile" : "OnClickUseNewProfile"));
 			Online.Until(game, () => Singleton<UserProfileManager>.Instance.IsProcessCompleted());
 			Assert.False(game.Shown(Choice));
@@ -228,13 +227,13 @@ namespace Tests
 				friend.Do("wait 1", "tap UiManager/mainScreen/earnGemsButton");
 				Assert.True(friend.Shown("UiManager/referralScreen/okay"));
 				friend.Do("type UiManager/referralScreen/referralIDOfThePersonWhoReferredMe " + (entered ?? Singleton<ReferralManager>.Instance.MyReferralID), "tap UiManager/referralScreen/okay");
-				Online.Until(friend, () => Online.Text(friend, Status) == message);
+				Online.Until(friend, () => friend.Text(Status) == message);
 				friend.Do("tap UiManager/referralScreen/referralStatusInvalidOkay");
 				Assert.False(friend.Shown("UiManager/referralScreen"));
 			}
 			friend.Do("tap UiManager/mainScreen/earnGemsButton", "type UiManager/referralScreen/referralIDOfThePersonWhoReferredMe " + code,
 				"tap UiManager/referralScreen/okay");
-			Online.Until(friend, () => Online.Text(friend, "UiManager/referralScreen/referralSuccessScreenMessage") == "You got 5 Gems");
+			Online.Until(friend, () => friend.Text("UiManager/referralScreen/referralSuccessScreenMessage") == "You got 5 Gems");
 			Assert.Equal(25, Singleton<Wallet>.Instance.GemCount);
 			Assert.Equal(5, (int)Online.Db(friend)["Referral"][code]["g0000000002"]);
 			friend.player.Quit();
@@ -247,7 +246,7 @@ namespace Tests
 			again.Do("tap UiManager/mainScreen/SettingsButton", "tap UiManager/settingsScreen/homeButton");
 			const string Bonus = "UiManager/referralEarnedPendingNotificationScreen";
 			Assert.True(again.Shown(Bonus));
-			Assert.Equal("Your friend(s) used your code. You received 5 gems", Online.Text(again, Bonus + "/message"));
+			Assert.Equal("Your friend(s) used your code. You received 5 gems", again.Text(Bonus + "/message"));
 			again.Do("tap " + Bonus + "/closeButton");
 			Assert.Equal(25, Singleton<Wallet>.Instance.GemCount);
 			Assert.Equal(5, Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGems);

@@ -11,14 +11,13 @@ namespace Tests
 		const string DeepLink = "RoomNumberFromDeepLink";
 
 		static FriendsGameSetup Setup(Session game) { return game.At(Friends).GetComponent<FriendsGameSetup>(); }
-		static string TextAt(Session game, string path) { return game.At(path).GetComponent<Text>().text; }
 		static bool DirectJoin(Session game) { return game.At("UiManager/mainScreen").GetComponent<MainScreenController>().directJoin; }
 
 		static void AssertJoinFailed(Session game)
 		{
 			Assert.True(game.Shown("UiManager/mainScreen"));
 			Assert.False(game.Shown(Friends));
-			Assert.Equal("Join Failed. Please Check Room Number", TextAt(game, "UiManager/alertScreen/messageText"));
+			Assert.Equal("Join Failed. Please Check Room Number", game.Text("UiManager/alertScreen/messageText"));
 			Assert.False(PhotonNetwork.connected);
 			game.Do("tap UiManager/alertScreen/okButton");
 		}
@@ -29,14 +28,14 @@ namespace Tests
 			var game = Session.Named();
 			game.Do("tap UiManager/mainScreen/PlayFriendsButton", "tap " + Friends + "/yellowButton", "tap " + Friends + "/JoinCreateScreen/host", "wait 2");
 
-			string code = TextAt(game, Friends + "/waitingScreen/roomName");
+			string code = game.Text(Friends + "/waitingScreen/roomName");
 			Assert.Matches("^[0-9]{6}$", code);
 			Assert.True(PhotonNetwork.inRoom);
 			Assert.Equal(code, PhotonNetwork.room.Name);
 			Assert.False(PhotonNetwork.room.IsVisible);
 			Assert.Equal(GameStateManager.GameMode.OnlineSpecific, GameStateManager.Instance.CurrentGameMode);
 			Assert.False(game.Shown(Friends + "/JoinCreateScreen"));
-			Assert.Equal("ASHA", TextAt(game, Friends + "/waitingScreen/userTileNameText"));
+			Assert.Equal("ASHA", game.Text(Friends + "/waitingScreen/userTileNameText"));
 			Assert.Same(Setup(game).userTile, Setup(game).Player1);
 			Assert.Equal(PlayerMode.Human, PlayersManager.Instance.players[0].mode);
 			Assert.Equal(PlayerMode.Off, PlayersManager.Instance.players[2].mode);
@@ -102,7 +101,7 @@ namespace Tests
 			Assert.False(game.Shown("UiManager/mainScreen"));
 			Assert.True(DirectJoin(game));
 			game.Do("tap " + Friends + "/greenButton");
-			Assert.Equal("654321T", TextAt(game, Friends + "/waitingScreen/roomName"));
+			Assert.Equal("654321T", game.Text(Friends + "/waitingScreen/roomName"));
 			Assert.Equal(Multiplayer.NoOfPlayersGame.Three, Multiplayer.Instance.NoOfPlayers);
 			Assert.Equal("", PlayerPrefs.GetString(DeepLink));
 			game.Do("wait 2");

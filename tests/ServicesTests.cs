@@ -42,16 +42,16 @@ namespace Tests
 			Assert.Equal(140, PlayerPrefs.GetInt("ForceUpdate.Build"));
 			Assert.True(game.Shown("UiManager/forceUpdateScreen"));
 			Assert.True(game.Shown("UiManager/softUpdateScreen"));
-			Assert.Equal("Version 3", Online.Text(game, "UiManager/softUpdateScreen/titleTextBox"));
-			Assert.Equal("New:\n• boards", Online.Text(game, "UiManager/softUpdateScreen/textBox"));
+			Assert.Equal("Version 3", game.Text("UiManager/softUpdateScreen/titleTextBox"));
+			Assert.Equal("New:\n• boards", game.Text("UiManager/softUpdateScreen/textBox"));
 			Assert.Contains("Application.OpenURL: https://store-link.example/update", Logged(game, "call UiManager/forceUpdateScreen ForceUpdateScreen.NavigateToStore"));
 			game.Do("tap UiManager/softUpdateScreen/laterButton");
 			Assert.False(game.Shown("UiManager/softUpdateScreen"));
 
 			Assert.True(game.Shown("UiManager/mainScreen/comingSoonNotification"));
 			game.Do("tap UiManager/mainScreen/comingSoonButton");
-			Assert.Equal("Soon", Online.Text(game, "UiManager/comingSoonScreen/title"));
-			Assert.Equal("Clubs\n\n• Cups", Online.Text(game, "UiManager/comingSoonScreen/content"));
+			Assert.Equal("Soon", game.Text("UiManager/comingSoonScreen/title"));
+			Assert.Equal("Clubs\n\n• Cups", game.Text("UiManager/comingSoonScreen/content"));
 			Assert.Equal(2, PlayerPrefs.GetInt("ComingSoon.StoredVersion"));
 
 			// The soft update shows at most once a day; without the remote flags nothing is forced.

@@ -15,7 +15,6 @@ namespace Tests
 		const string PopUp = Store + "/acknowlegmentPopUp";
 		const string Item = Store + "/itemsContainer/itemPrefab(Clone)";
 
-		static string TextAt(Session game, string path) { return game.At(path).GetComponent<Text>().text; }
 
 		static string[] Titles(Session game)
 		{
@@ -28,19 +27,19 @@ namespace Tests
 			var game = Session.Named();
 			game.Do("tap UiManager/mainScreen/storeButton");
 			Assert.Equal(new[] { "Handful of gems", "Wallet of gems", "Stack of gems", "Pile of gems", "Heap of gems", "Treasury of gems" }, Titles(game));
-			Assert.Equal("160", TextAt(game, Item + "[1]/costText"));
-			Assert.Equal("75", TextAt(game, Item + "[1]/gemsAmountText"));
+			Assert.Equal("160", game.Text(Item + "[1]/costText"));
+			Assert.Equal("75", game.Text(Item + "[1]/gemsAmountText"));
 
 			game.Do("tap " + Item + "[1]");
-			Assert.Equal("Purchase failed. FailureReason : PaymentDeclined", TextAt(game, PopUp + "/acknowlegmentPopUpText"));
-			Assert.Equal("20", TextAt(game, Store + "/gemCountText"));
+			Assert.Equal("Purchase failed. FailureReason : PaymentDeclined", game.Text(PopUp + "/acknowlegmentPopUpText"));
+			Assert.Equal("20", game.Text(Store + "/gemCountText"));
 			game.Do("tap " + PopUp + "/acknowlegmentPopUpButton");
 			Assert.False(game.Shown(PopUp));
 
 			StandInStore.ApproveNextPurchaseForTest();
 			game.Do("tap " + Item + "[1]");
-			Assert.Equal("You got 75 Gems.", TextAt(game, PopUp + "/acknowlegmentPopUpText"));
-			Assert.Equal("95", TextAt(game, Store + "/gemCountText"));
+			Assert.Equal("You got 75 Gems.", game.Text(PopUp + "/acknowlegmentPopUpText"));
+			Assert.Equal("95", game.Text(Store + "/gemCountText"));
 			Assert.Equal(75, Wallet.Instance.GetGemsEarned(GameConfig.GemsEarnedMode.Bought));
 			Assert.True(Wallet.Instance.IsBuyer);
 			game.player.Quit();
@@ -61,8 +60,8 @@ namespace Tests
 			Assert.Equal(new[] { "No ads 3 months", "No ads 6 months", "Heap of gems+No ads" }, Titles(game));
 			StandInStore.ApproveNextPurchaseForTest();
 			game.Do("tap " + Item + "[0]");
-			Assert.StartsWith("Ads removed till ", TextAt(game, PopUp + "/acknowlegmentPopUpText"));
-			Assert.Equal("20", TextAt(game, Store + "/gemCountText"));
+			Assert.StartsWith("Ads removed till ", game.Text(PopUp + "/acknowlegmentPopUpText"));
+			Assert.Equal("20", game.Text(Store + "/gemCountText"));
 			Assert.True(long.Parse(PlayerPrefs.GetString("AdManager.AdBlockEndDate")) > DateTime.UtcNow.AddMonths(3).AddDays(-1).Ticks);
 			game.player.Quit();
 
@@ -71,8 +70,8 @@ namespace Tests
 			Assert.Equal(new[] { "No ads 6 months", "Heap of gems+No ads" }, Titles(game));
 			StandInStore.ApproveNextPurchaseForTest();
 			game.Do("tap " + Item + "[1]");
-			Assert.Equal("Ads Removed.", TextAt(game, PopUp + "/acknowlegmentPopUpText"));
-			Assert.Equal("620", TextAt(game, Store + "/gemCountText"));
+			Assert.Equal("Ads Removed.", game.Text(PopUp + "/acknowlegmentPopUpText"));
+			Assert.Equal("620", game.Text(Store + "/gemCountText"));
 			game.player.Quit();
 
 			game = new Session(game.folder);
