@@ -69,6 +69,11 @@ namespace Tests
 
 			game.Do("tap UiManager/gamePlayScreen/playerHUD1/chatController/chatButton", "tap UiManager/gamePlayScreen/playerHUD1/chatController/angryEmoji");
 			Assert.Equal("Angry", game.At("UiManager/gamePlayScreen/playerHUD1/chatController/chatEmojiDisplayArea").GetComponent<Animator>().triggers.Last());
+			// The bot answers half the emojis it gets, after a second or two, on its own HUD.
+			var botChat = game.At("UiManager/gamePlayScreen/playerHUD3/chatController/chatEmojiDisplayArea").GetComponent<Animator>();
+			for (int i = 0; i < 12 && botChat.triggers.Count == 0; i++)
+				game.Do("tap UiManager/gamePlayScreen/playerHUD1/chatController/chatButton", "tap UiManager/gamePlayScreen/playerHUD1/chatController/sadEmoji", "wait 3");
+			Assert.NotEmpty(botChat.triggers);
 
 			LastPawnsOneStepFromHome();
 			for (int turn = 0; turn < 200 && !game.Shown("UiManager/winnerScreen"); turn++)
@@ -116,9 +121,11 @@ namespace Tests
 			LastPawnsOneStepFromHome();
 			long trophies = Stats.OfflineTrophies, fourPlayer = Stats.TotalTrophy4P;
 			for (int turn = 0; turn < 200 && !game.Shown("UiManager/winnerScreen"); turn++)
-				game.Do("tap UiManager/gamePlayScreen/Dice/SingleDiceButton", "wait 1.5", "tap pawn_green(Clone)[3]", "wait 2");
+			{
+				game.Do("tap UiManager/gamePlayScreen/Dice/SingleDiceButton", "wait 1.5", "tap pawn_green(Clone)[3]");
+				Engine.WaitUntil(() => game.Shown("UiManager/winnerScreen"), 2);  // read the ranking as it is shown, before any rematch
+			}
 			Assert.True(game.Shown("UiManager/winnerScreen"));
-			game.Do("wait 2");
 
 			var results = Players.players.Select(p => p.GameResult).ToArray();
 			Assert.Equal(new[] { GameResultEnum.Winner, GameResultEnum.FirstRunnerUp, GameResultEnum.SecondRunnerUp, GameResultEnum.Loser }, results.OrderBy(r => r));

@@ -139,7 +139,8 @@ namespace UnityEngine
 			}
 			if (doc == null) return;
 			string objectName = c.gameObject.name.Replace("(Clone)", "").Trim();
-			foreach (var key in new[] { "*", objectName })
+			string parentName = c.transform.parent == null ? "" : c.transform.parent.gameObject.name + "/";
+			foreach (var key in new[] { "*", objectName, parentName + objectName })
 				if (doc.Value.TryGetProperty(key, out var values))
 					foreach (var p in values.EnumerateObject())
 					{
