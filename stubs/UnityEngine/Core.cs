@@ -28,12 +28,10 @@ namespace UnityEngine
 		static void Write(string line) { Console.WriteLine(line); logged?.Invoke(line); }
 		public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
 		public static void Log(object message, Object context) { Log(message); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void LogWarning(object message) { Write("Warning: " + message); }
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
-		public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write("Exception: " + exception); }
 	}
 
@@ -74,7 +72,6 @@ namespace UnityEngine
 		public static string GetString(string key, string defaultValue) { return Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
-		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()
 		{
@@ -184,13 +181,11 @@ namespace UnityEngine
 	}
 
 	public enum SystemLanguage { Arabic, English, French, Indonesian, Portuguese, Spanish, Unknown }
-	public enum RuntimePlatform { Android, IPhonePlayer, WindowsEditor, OSXEditor, LinuxPlayer }
 
 	public static class Application
 	{
 		/// <summary>The device's language: SYSTEM_LANGUAGE (a SystemLanguage name), else Unknown, as the stand-in device can't tell.</summary>
 		public static SystemLanguage systemLanguage = Enum.TryParse(Environment.GetEnvironmentVariable("SYSTEM_LANGUAGE"), out SystemLanguage language) ? language : SystemLanguage.Unknown;
-		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static string persistentDataPath
 		{
 			get
@@ -203,8 +198,6 @@ namespace UnityEngine
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
 		public static void CaptureScreenshot(string filename) { Debug.Log("Application.CaptureScreenshot: " + filename + " (nothing is drawn)"); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.LoadScene(name); }
-		public static void LoadLevel(string name) { Engine.LoadScene(name); }
-		public static void Quit() { Debug.Log("Application.Quit"); }
 	}
 
 	public struct Resolution
@@ -223,7 +216,6 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public enum OperatingSystemFamily { Other, MacOSX, Windows, Linux }
@@ -247,7 +239,7 @@ namespace UnityEngine
 	}
 
 	public enum KeyCode { None, Escape }
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended }
 
 	public struct Touch
 	{
@@ -266,29 +258,18 @@ namespace UnityEngine
 		/// <summary>A fresh start counts frames from 0 again: a key pressed before it is not pressed then.</summary>
 		internal static void Reset() { down.Clear(); downFrame = -1; }
 		public static Touch[] touches { get { return new Touch[0]; } }
-		public static int touchCount { get { return 0; } }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
 
 	public class YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction
 	{
 		internal readonly float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
-	}
-	public sealed class WaitForSecondsRealtime : YieldInstruction
-	{
-		internal readonly float seconds;
-		public WaitForSecondsRealtime(float time) { seconds = time; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public abstract class CustomYieldInstruction : IEnumerator
@@ -303,12 +284,6 @@ namespace UnityEngine
 		readonly Func<bool> predicate;
 		public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
 		public override bool keepWaiting { get { return !predicate(); } }
-	}
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> predicate;
-		public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-		public override bool keepWaiting { get { return predicate(); } }
 	}
 	public class AsyncOperation : YieldInstruction
 	{

@@ -289,10 +289,6 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
 		}
 
-		public static void Broadcast(string message, params object[] args)
-		{
-			Run(() => { foreach (var mb in AllMonoBehaviours()) if (mb.awoken) Send(mb, message, args); });
-		}
 
 		// ---- destroying ----
 
@@ -577,7 +573,6 @@ namespace UnityEngine
 				waiting = y;
 				yieldFrame = Time.frameCount;
 				if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
-				if (y is WaitForSecondsRealtime wr) resumeAt = Time.unscaledTime + wr.seconds;
 				return;
 			}
 		}
@@ -590,7 +585,6 @@ namespace UnityEngine
 			switch (waiting)
 			{
 				case WaitForSeconds _: ready = Time.time >= resumeAt; break;
-				case WaitForSecondsRealtime _: ready = Time.unscaledTime >= resumeAt; break;
 				case CustomYieldInstruction c: ready = !c.keepWaiting; break;
 				case Coroutine other: ready = other.done; break;
 				case AsyncOperation op: ready = op.isDone; break;
