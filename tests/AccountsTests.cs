@@ -15,28 +15,17 @@ namespace Tests
 	/// (STANDIN_HTTP_SERVER), and the settings a test changes, put back when it ends.</summary>
 	sealed class Online : IDisposable
 	{
-		readonly HttpListener listener = new HttpListener();
 		readonly string[] names = { "STANDIN_HTTP_SERVER", "DEVICE_ID", "GPGS_USER_ID", "GPGS_USER_NAME", "FB_LOGIN_CANCEL", "FIREBASE_REMOTE_CONFIG_FILE" };
 
 		public Online(bool serve = true)
 		{
-			if (!serve) return;
-			int port = 20000 + Environment.ProcessId % 20000;
-			listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
-			listener.Start();
-			new Thread(() =>
-			{
-				try { while (true) { var c = listener.GetContext(); c.Response.StatusCode = 200; c.Response.Close(); } }
-				catch (Exception) { }
-			}) { IsBackground = true }.Start();
-			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", "http://127.0.0.1:" + port);
+			if (serve) Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", LoopbackServer.Url);
 		}
 
 		public void Dispose()
 		{
 			if (Singleton<FacebookManager>.Instance.IsLoggedIn()) Singleton<FacebookManager>.Instance.Logout();
 			foreach (var name in names) Environment.SetEnvironmentVariable(name, null);
-			if (listener.IsListening) listener.Close();
 		}
 
 		/// <summary>The database stand-in's file, as the game left it.</summary>

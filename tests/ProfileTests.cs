@@ -158,15 +158,7 @@ namespace Tests
 		[Fact]
 		public void SettingsShowTheUserIdOnceTheProfileProcessCompletes()
 		{
-			var port = new TcpListener(IPAddress.Loopback, 0);
-			port.Start();
-			string server = "http://127.0.0.1:" + ((IPEndPoint)port.LocalEndpoint).Port + "/";
-			port.Stop();
-			var listener = new HttpListener();
-			listener.Prefixes.Add(server);
-			listener.Start();
-			Task.Run(async () => { while (listener.IsListening) { var c = await listener.GetContextAsync(); c.Response.StatusCode = 200; c.Response.Close(); } });
-			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", server);
+			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", LoopbackServer.Url);
 			try
 			{
 				var game = NewUser();
@@ -183,7 +175,6 @@ namespace Tests
 			finally
 			{
 				Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", null);
-				listener.Stop();
 			}
 		}
 	}
