@@ -45,10 +45,7 @@ namespace Tests
 		/// <summary>A new user's first start: English, guest, a name and the first avatar; closes the referral offer.</summary>
 		public static Session NewUser(string folder = null, string name = "Asha")
 		{
-			var s = new Session(folder);
-			s.Do("tap UiManager/languageSelectionScreen/contentContainer/languageChoicePrefab(Clone)[0]", "tap UiManager/languageSelectionScreen/okButton",
-				"tap UiManager/LoginScreen/guestButton", "type UiManager/nameScreen/nameField " + name, "tap UiManager/nameScreen/PP_KAPU_TYRION",
-				"tap UiManager/nameScreen/doneButton");
+			var s = Session.Named(folder, name);
 			if (Environment.GetEnvironmentVariable("STANDIN_HTTP_SERVER") != null)
 			{
 				Until(s, () => Singleton<UserProfileManager>.Instance.IsProcessCompleted());

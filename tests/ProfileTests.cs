@@ -17,13 +17,7 @@ namespace Tests
 		const string Settings = "UiManager/settingsScreen";
 
 		/// <summary>A new user's first start: English, no login, a name and the first avatar.</summary>
-		static Session NewUser(string name = "Asha")
-		{
-			var game = new Session();
-			game.Do("tap UiManager/languageSelectionScreen/contentContainer/languageChoicePrefab(Clone)[0]", "tap UiManager/languageSelectionScreen/okButton",
-				"tap UiManager/LoginScreen/guestButton", "type " + Name + "/nameField " + name, "tap " + Name + "/PP_KAPU_TYRION", "tap " + Name + "/doneButton");
-			return game;
-		}
+		static Session NewUser(string name = "Asha") { return Session.Named(null, name); }
 
 		[Fact]
 		public void TheNameScreenFromTheMainScreenChangesNameAndAvatarAndTheMainScreenShowsThem()

@@ -25,12 +25,12 @@ namespace Tests
 			player.Start(scene);
 		}
 
-		/// <summary>A new user past the first start: English, no login, named Asha.</summary>
-		public static Session Named()
+		/// <summary>A new user past the first start: English, no login, a name and the first avatar.</summary>
+		public static Session Named(string folder = null, string name = "Asha")
 		{
-			var game = new Session();
+			var game = new Session(folder);
 			game.Do("tap UiManager/languageSelectionScreen/contentContainer/languageChoicePrefab(Clone)[0]", "tap UiManager/languageSelectionScreen/okButton",
-				"tap UiManager/LoginScreen/guestButton", "type UiManager/nameScreen/nameField Asha", "tap UiManager/nameScreen/PP_KAPU_TYRION",
+				"tap UiManager/LoginScreen/guestButton", "type UiManager/nameScreen/nameField " + name, "tap UiManager/nameScreen/PP_KAPU_TYRION",
 				"tap UiManager/nameScreen/doneButton", "tap UiManager/interstitialPopUp/okButton");
 			return game;
 		}
