@@ -63,13 +63,14 @@ namespace Tests
 		}
 
 		[Fact]
-		public void PushStartsWithTheGameAndTheTestCasesSceneSends()
+		public void PushStartsWithTheGameAndTheTestCasesSceneSendsAndHosts()
 		{
 			using var online = new Online(false);
 			var game = new Session();
 			Assert.Equal("onesignal-stand-in-device-0001", Singleton<Core.PushNotification>.Instance.PlayerID);
 			game.player.Quit();
 
+			UiManager.Instance = null;   // the TestCases scene starts alone, as in a new process
 			var scene = new Session(game.folder, "TestCases");
 			Assert.True(scene.Shown("UIManager/MainScreen"));
 			scene.Do("call UIManager/MainScreen MainScreen.OnPushNotificationClicked");
@@ -81,6 +82,11 @@ namespace Tests
 			Assert.True(scene.Shown("UIManager/MainScreen"));
 			scene.Do("call UIManager/MainScreen MainScreen.OnTurnBasedMultiplayerClicked");
 			Assert.True(scene.Shown("UIManager/TurnBasedMultiplayer"));
+			// Without the Game scene's UiManager: hosting names the room, a wrong code fails to join.
+			scene.Do("call UIManager/TurnBasedMultiplayer TurnBasedMultiplayer.OnHostClicked");
+			Assert.StartsWith("Room Name: ", scene.Text("UIManager/TurnBasedMultiplayer/status"));
+			scene.Do("call UIManager/TurnBasedMultiplayer TurnBasedMultiplayer.OnQuitClicked");
+			Assert.Contains("Multiplayer:OnPhotonJoinRoomFailed", Logged(scene, "call UIManager/TurnBasedMultiplayer TurnBasedMultiplayer.OnJoinClicked 999999X"));
 		}
 
 		[Fact]

@@ -352,7 +352,9 @@ namespace Core
             canQuitDueToInsufficientPlayers = true;
             totalUnConfiguredUserIDs = null;
             totalConfiguredUserIDs.Clear();
-            UiManager.Instance.winnerScreen.GetComponent<WinnerScreen>().canDisplayRevengeRematchButton = true;
+            // UiManager lives only in the Game scene; the TestCases scene hosts and joins without it.
+            if (UiManager.Instance != null)
+                UiManager.Instance.winnerScreen.GetComponent<WinnerScreen>().canDisplayRevengeRematchButton = true;
             leftRoom = false;
             blitzGameStartTimeDifference = 0;
         }
