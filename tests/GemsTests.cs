@@ -85,7 +85,7 @@ namespace Tests
 			int shown = 0;
 			AdManager.Instance.OnInterstitialAdShown += () => shown++;
 			game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton", "wait 2",
-				"tap UiManager/gamePlayScreen/exitButton", "tap UiManager/gamePlayScreen/yesButton", "wait 2");
+				"tap UiManager/gamePlayScreen/exitButton", "tap UiManager/gamePlayScreen/confirmationScreen/yesButton", "wait 2");
 			Assert.Equal(0, shown);
 			game.Do("tap UiManager/winnerScreen/mainMenu");
 			Assert.Equal(1, shown);
@@ -176,7 +176,7 @@ namespace Tests
 				// The rolls cost 0, 2, 4, 6, 8 ... gems: 20 gems pay for five, the Remote Config maximum.
 				game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton");
 				Assert.Equal("5", game.At(count).GetComponent<Text>().text);
-				game.Do("tap UiManager/gamePlayScreen/exitButton", "tap UiManager/gamePlayScreen/yesButton", "wait 2", "tap UiManager/winnerScreen/mainMenu");
+				game.Do("tap UiManager/gamePlayScreen/exitButton", "tap UiManager/gamePlayScreen/confirmationScreen/yesButton", "wait 2", "tap UiManager/winnerScreen/mainMenu");
 
 				Wallet.Instance.GemCount = 5;
 				game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton");

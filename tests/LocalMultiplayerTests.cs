@@ -32,6 +32,13 @@ namespace Tests
 		public void TwoPeopleAndTheComputerPlayByTheirOwnRulesToEveryPlaceRankedAndTheRulesOutliveARestart()
 		{
 			var game = Session.Named();
+			// The settings' rules controls sit in its rules panel: tappable only once it opens.
+			game.Do("tap UiManager/mainScreen/SettingsButton");
+			var settings = game.At("UiManager/settingsScreen").GetComponent<SettingsScreen>();
+			Assert.False(settings.startRollOne_toggle.IsInteractable() || settings.botLvl1Button.IsInteractable());
+			game.Do("tap UiManager/settingsScreen/customizeButton");
+			Assert.True(settings.startRollOne_toggle.IsInteractable() && settings.botLvl1Button.IsInteractable());
+			game.Do("tap UiManager/settingsScreen/homeButton");
 			UnityEngine.Random.InitState(6);
 			game.Do("tap UiManager/mainScreen/LocalPlayButton", "tap " + Setup + "player2Button", "tap " + Setup + "player2Button",
 				"type " + Setup + "inputPlayer1 asha", "type " + Setup + "inputPlayer3", "tap " + Setup + "playButton");
@@ -44,6 +51,10 @@ namespace Tests
 			game.Do("tap " + Rules + "customizeScreenBackButton", "tap " + Setup + "playButton", "wait 3");
 			Assert.Equal(Board.maxPawnMoveSpeed_Classic, Board.pawnMoveSpeed_Classic);
 			Assert.True(game.Shown("UiManager/gamePlayScreen"));
+			// No chat in pass and play, and the quit's yes and no wait for its confirmation.
+			var chat = game.At("UiManager/gamePlayScreen/playerHUD1/chatController").GetComponent<ChatController>();
+			var quit = game.At("UiManager/gamePlayScreen").GetComponent<GamePlayScreen>();
+			Assert.DoesNotContain(true, new[] { chat.angryEmoji, chat.closePlaneButton, quit.yesButton, quit.noButton }.Select(b => b.IsInteractable()));
 			Assert.Equal(new[] { PlayerMode.Human, PlayerMode.Computer, PlayerMode.Human, PlayerMode.Off }, Players.players.Select(p => p.mode));
 			Assert.Equal(new[] { "ASHA", "COMPUTER", "RAVI" }, Players.players.Take(3).Select(p => p.name));
 

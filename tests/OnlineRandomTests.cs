@@ -67,12 +67,12 @@ namespace Tests
 			Assert.Equal(games + 1, Stats.TotalOnlineRandomGames);
 			Assert.Equal(twoPlayer + 1, Stats.Total2PgamesPlayed);
 
-			game.Do("tap UiManager/gamePlayScreen/playerHUD1/chatController/chatButton", "tap UiManager/gamePlayScreen/playerHUD1/chatController/angryEmoji");
+			game.Do("tap UiManager/gamePlayScreen/playerHUD1/chatController/chatButton", "tap UiManager/gamePlayScreen/playerHUD1/chatController/chatEmojiContainer/angryEmoji");
 			Assert.Equal("Angry", game.At("UiManager/gamePlayScreen/playerHUD1/chatController/chatEmojiDisplayArea").GetComponent<Animator>().triggers.Last());
 			// The bot answers half the emojis it gets, after a second or two, on its own HUD.
 			var botChat = game.At("UiManager/gamePlayScreen/playerHUD3/chatController/chatEmojiDisplayArea").GetComponent<Animator>();
 			for (int i = 0; i < 12 && botChat.triggers.Count == 0; i++)
-				game.Do("tap UiManager/gamePlayScreen/playerHUD1/chatController/chatButton", "tap UiManager/gamePlayScreen/playerHUD1/chatController/sadEmoji", "wait 3");
+				game.Do("tap UiManager/gamePlayScreen/playerHUD1/chatController/chatButton", "tap UiManager/gamePlayScreen/playerHUD1/chatController/chatEmojiContainer/sadEmoji", "wait 3");
 			Assert.NotEmpty(botChat.triggers);
 
 			LastPawnsOneStepFromHome();
