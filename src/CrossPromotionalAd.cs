@@ -18,6 +18,8 @@ public class CrossPromotionalAd
         {
             crossPromotionalAdScreen = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CrossPromoScreen"));
             crossPromotionalAdScreen.SetActive(false);
+            // Built while the loading scene is current: kept past its unload for the Game scene.
+            UnityEngine.Object.DontDestroyOnLoad(crossPromotionalAdScreen);
         }
         catch(Exception exception)
         {

@@ -119,7 +119,12 @@ namespace Tests
 				game.Do("call Core AdPolicyManager.ShowInterstitialAd True");
 				Assert.Equal(2, interstitials);   // 0 % paid, 0 % cross-promotion
 
-				Serve(4, "\"AdManager_EnableGoogleAdSystem\": true, \"AdPolicyManager_PaidInterstatialAdsAppearancePercentage\": 100");
+				// The cross-promotion screen, built during the loading scene, lives on into the Game scene.
+				Serve(4, "\"AdPolicyManager_PaidInterstatialAdsAppearancePercentage\": 0, \"AdPolicyManager_CrossPromotionalInterstatialAdsAppearancePercentage\": 100");
+				game.Do("call Core AdPolicyManager.ShowScreenChangeInterstitialAd");
+				Assert.True(game.Shown("CrossPromoScreen(Clone)"));
+
+				Serve(5, "\"AdManager_EnableGoogleAdSystem\": true, \"AdPolicyManager_PaidInterstatialAdsAppearancePercentage\": 100");
 				Wallet.Instance.IsBuyer = true;   // a player who bought anything sees none
 				game.Do("call Core AdPolicyManager.ShowInterstitialAd True", "call Core AdPolicyManager.ShowScreenChangeInterstitialAd");
 				Assert.Equal(2, interstitials);
