@@ -133,7 +133,8 @@ namespace Host
 			Label(settings, "rulesButton", "RULES");
 			Screen<StatsScreen>(ui, "statsScreen", false);
 			Screen<ProfileScreenController>(ui, "profileScreen", false);
-			Screen<LeaderScreenController>(ui, "leaderScreen", false);
+			// The board's Facebook login popup carries its own controller; the board raises it on each open.
+			Screen<LeaderboardPopupController>(Screen<LeaderScreenController>(ui, "leaderScreen", false), "fbLoginPopUp", false);
 			Screen<AlertScreenController>(ui, "alertScreen", false);
 			Screen<ExitScreenController>(ui, "exitScreen", false);
 			Screen<DoubleDiceInfoController>(ui, "doubleDiceInfoScreen", false);

@@ -157,6 +157,28 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheBoardsFacebookPopupGivesItsRewardOnceAndThenTheInviteSendsTheAppInvite()
+		{
+			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", LoopbackServer.Url);
+			var game = Session.Named();
+			long gems = Wallet.Instance.GemCount;
+			const string Popup = Board + "/fbLoginPopUp";
+			game.Do("tap UiManager/mainScreen/leaderboardButton", "tap " + Popup + "/fbConnectButton", "tap " + Popup + "/fbGivePermissionButton");
+			Assert.Equal(gems + 10, Wallet.Instance.GemCount);
+			Assert.True(game.Shown(Popup));   // its confirmation, for three seconds
+			game.Do("wait 3");
+			Assert.False(game.Shown(Popup));
+			var logged = new List<string>();
+			Action<string> log = logged.Add;
+			Debug.logged += log;
+			try { game.Do("tap " + Board + "/inviteButton", "tap " + Board + "/homeButton", "tap UiManager/mainScreen/leaderboardButton"); }
+			finally { Debug.logged -= log; }
+			Assert.Contains(logged, l => l.StartsWith("Facebook: app invite sent"));
+			Assert.False(game.Shown(Popup));
+			Assert.Equal(gems + 10, Wallet.Instance.GemCount);
+		}
+
+		[Fact]
 		public void AchievementsAndTheNativeLeaderboardScoreArePostedToGooglePlayGamesAndItsScreensAsked()
 		{
 			var game = NewFacebookUser(online: true);

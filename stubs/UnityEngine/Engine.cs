@@ -244,6 +244,8 @@ namespace UnityEngine
 
 		internal static void ActivationChanged(GameObject go, bool nowActive)
 		{
+			// A child that a component's message activates has had its own messages from SetActive.
+			var children = go.transform.children.Where(t => t.gameObject.activeSelf).ToList();
 			foreach (var c in go.components.ToList())
 			{
 				if (nowActive != go.activeInHierarchy) return;
@@ -259,7 +261,7 @@ namespace UnityEngine
 					if (b is MonoBehaviour mb) foreach (var co in mb.coroutines.ToList()) co.Stop();
 				}
 			}
-			foreach (var child in go.transform.children.ToList())
+			foreach (var child in children)
 				if (child.gameObject.activeSelf && !child.gameObject.destroyed) ActivationChanged(child.gameObject, nowActive);
 		}
 
