@@ -95,6 +95,8 @@ namespace Host
 		{
 			var toggle = go.GetComponents<Toggle>().FirstOrDefault();
 			if (toggle != null) { toggle.Press(); return; }
+			// A pawn takes its click through its collider: none while the game has disabled it, as in Unity.
+			if (go.GetComponents<BoxCollider>().Any(collider => !collider.enabled)) return;
 			go.GetComponent<Button>().Press();
 		}
 

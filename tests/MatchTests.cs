@@ -122,11 +122,12 @@ namespace Tests
 			Board.fieldDictionary[field].Add(pawn.gameObject);
 		}
 
-		/// <summary>The dice shows this number and the player picks a pawn, as after a roll.</summary>
+		/// <summary>The dice shows this number, its pawns that can move take taps, and the player picks one, as after a roll.</summary>
 		internal static void Roll(int number)
 		{
 			Board.diceNo = number;
 			Board.gameMode = GamePlayManager.GameMode.select;
+			UiManager.Instance.gamePlayScreen.GetComponent<GamePlayScreen>().diceObject.CheckForMove(number);
 		}
 	}
 }
