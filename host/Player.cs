@@ -63,8 +63,8 @@ namespace Host
 			return true;
 		}
 
-		/// <summary>The object at a path from a scene root, active or not; null if there is none.</summary>
-		/// <summary>A part NAME[i] picks the i-th of the siblings that share that name, as `show` numbers them.</summary>
+		/// <summary>The object at a path from a scene root, active or not; null if there is none. A part NAME[i]
+		/// picks the i-th of the siblings that share that name, as `show` numbers them.</summary>
 		public static GameObject Find(string path)
 		{
 			GameObject found = null;

@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The alert pop-up: shows a message until its OK button, or Escape (Android's back key), closes
-/// it.
+/// The alert pop-up: shows a message until its OK button closes it.
 /// </summary>
 public class AlertScreenController : MonoBehaviour
 {
@@ -15,17 +14,8 @@ public class AlertScreenController : MonoBehaviour
         okButton.onClick.AddListener(OnOkButtonClicked);
     }
 
-    private void Update()
-    {
-        if (Input.GetKeyDown(KeyCode.Escape))
-        {
-            OnOkButtonClicked();
-        }
-    }
-
     public void DisplayMessage(string message)
     {
-        gameObject.SetActive(true);
         messageText.text = message;
     }
 

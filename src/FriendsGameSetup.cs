@@ -134,7 +134,7 @@ public class FriendsGameSetup : MonoBehaviour {
         UserProfileRestoreScreen.OnProcessCancelled += UserProfileRestoreScreen_OnProcessCancelled;
 
         // The profile restore screen opens only when restoring is unfinished and still before the
-        // image download step.
+        // restored-profile step.
         if (!Singleton<UserProfileManager>.Instance.IsProcessCompleted() &&
             Singleton<UserProfileManager>.Instance.currentState < UserProfileManager.StateEnum.RestoredProfile)
         {

@@ -160,7 +160,7 @@ public class GlobalGameSetup : MonoBehaviour
         gotFeedBackRoomClosed = false;
 
         // The profile-restore screen is shown only if the profile process is not complete and is
-        // still before the avatar-loading stage. Later stages are left to finish on their own.
+        // still before the restored-profile stage. Later stages are left to finish on their own.
         if (!UserProfileManager.Instance.IsProcessCompleted()
             && UserProfileManager.Instance.currentState < UserProfileManager.StateEnum.RestoredProfile) 
         {
@@ -529,7 +529,7 @@ public class GlobalGameSetup : MonoBehaviour
     void Core_Multiplayer_Instance_OnOtherPlayerQuit(string playerName)
     {
         print("Other player quit to add bots so i quit");
-        // In tournament games, another player quitting also disconnects this client. Other game
+        // In four-player games, another player quitting also disconnects this client. Other game
         // types ignore it here.
         if (Core.Multiplayer.Instance.NoOfPlayers == Core.Multiplayer.NoOfPlayersGame.Four)
         {

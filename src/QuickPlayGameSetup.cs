@@ -91,7 +91,6 @@ public class QuickPlayGameSetup : MonoBehaviour
         UiManager.Instance.gamePlayScreen.SetActive(true);
 
         AudioManager.Instance.Click();
-        Firebase.Analytics.FirebaseAnalytics.LogEvent("LocalSinglePlayer_" + selectedColor + "Chosen_Play");
     }
 
     /// <summary>
@@ -117,6 +116,5 @@ public class QuickPlayGameSetup : MonoBehaviour
         UiManager.Instance.mainScreen.SetActive(true);
         this.gameObject.SetActive(false);
         AudioManager.Instance.Click();
-        Firebase.Analytics.FirebaseAnalytics.LogEvent("LocalSinglePlayer_Back");
     }
 }

@@ -9,11 +9,8 @@ using UnityEngine.UI;
 public class WaitingForOppProfile : MonoBehaviour
 {
     public Text nameText;
-
-    // Empty until set, as a serialized string starts, which the picture reads as "not yet known".
-    public string playerID { get; private set; } = string.Empty;
-
-    public string profilePicName { get; private set; } = string.Empty;
+    public string playerID;
+    public string profilePicName;
 
     public void SetName(string playerName)
     {
@@ -25,21 +22,8 @@ public class WaitingForOppProfile : MonoBehaviour
         playerID = id;
     }
 
-    /// <summary>
-    /// A picture that is already showing reads the name only when it is enabled, so it is enabled
-    /// again to pick up the new one.
-    /// </summary>
     public void SetProfilePic(string picName)
     {
         profilePicName = picName;
-
-        foreach (WaitingScreenPicController_new picture in GetComponentsInChildren<WaitingScreenPicController_new>())
-        {
-            if (picture.enabled)
-            {
-                picture.enabled = false;
-                picture.enabled = true;
-            }
-        }
     }
 }

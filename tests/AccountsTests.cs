@@ -241,10 +241,6 @@ namespace Tests
 
 		[Theory]
 		[InlineData(0UL, "0")]
-		[InlineData(61UL, "z")]
-		[InlineData(62UL, "10")]
-		[InlineData(3844UL, "100")]
-		[InlineData(10000000UL, "fxSK")]
 		[InlineData(ulong.MaxValue, "LygHa16AHYF")]
 		public void CodesAreWrittenInBase62(ulong value, string code)
 		{

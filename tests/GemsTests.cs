@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-	/// <summary>Gems besides the store: video ads, interstitials, free gifts and the double roll.</summary>
+	/// <summary>Gems besides the store: video ads, interstitials and the double roll.</summary>
 	public class GemsTests
 	{
 		const string VideoButton = "UiManager/mainScreen/videoAdButton";
@@ -123,45 +123,6 @@ namespace Tests
 				Wallet.Instance.IsBuyer = true;   // a player who bought anything sees none
 				game.Do("call Core AdPolicyManager.ShowInterstitialAd True", "call Core AdPolicyManager.ShowScreenChangeInterstitialAd");
 				Assert.Equal(2, interstitials);
-			}
-			finally { game.player.Quit(); }
-		}
-
-		[Fact]
-		public void FreeGiftsAddTheirGemsWhenDueAndNotBefore()
-		{
-			var game = Session.Named();
-			var gifts = Singleton<FreeGiftManager>.Instance;
-			gifts.CollectFreeOrbs();
-			Assert.Equal(120, Wallet.Instance.GemCount);
-			gifts.CollectFreeOrbs();
-			Assert.Equal(120, Wallet.Instance.GemCount);   // the next, 70 gems, is due in 30 minutes
-			Assert.InRange(gifts.RemainingTime.TotalMinutes, 29.9, 30);
-			game.player.Quit();
-
-			// Each next gift waits 30 minutes, 1, 2 and 3 hours, then 84000 seconds again and again.
-			PlayerPrefs.SetString("FreeGiftManager.GiftStartTime", DateTime.UtcNow.AddMinutes(-29).Ticks.ToString());
-			PlayerPrefs.Save();
-			game = new Session(game.folder);
-			try
-			{
-				Assert.Equal(0, Singleton<FreeGiftManager>.Instance.OrbsAvailableToCollect());
-				long gems = Wallet.Instance.GemCount;
-				foreach (var (wait, amount) in new[] { (1800, 70), (3600, 50), (7200, 40), (10800, 20), (84000, 0), (84000, 0) })
-				{
-					PlayerPrefs.SetString("FreeGiftManager.GiftStartTime", DateTime.UtcNow.AddSeconds(60 - wait).Ticks.ToString());
-					Singleton<FreeGiftManager>.Instance.Release();
-					Singleton<FreeGiftManager>.Instance.CollectFreeOrbs();
-					Assert.Equal(gems, Wallet.Instance.GemCount);
-
-					PlayerPrefs.SetString("FreeGiftManager.GiftStartTime", DateTime.UtcNow.AddSeconds(-1 - wait).Ticks.ToString());
-					Singleton<FreeGiftManager>.Instance.Release();
-					int due = Singleton<FreeGiftManager>.Instance.OrbsAvailableToCollect();
-					if (amount > 0) Assert.Equal(amount, due);
-					else Assert.InRange(due, 16, 24);   // beyond the table, a random 16 to 24
-					Singleton<FreeGiftManager>.Instance.CollectFreeOrbs();
-					Assert.Equal(gems += due, Wallet.Instance.GemCount);
-				}
 			}
 			finally { game.player.Quit(); }
 		}

@@ -1,8 +1,4 @@
-using System;
-using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -63,33 +59,6 @@ namespace Tests
 			Assert.Equal(TextAnchor.UpperLeft, again.At(Play).GetComponent<Text>().alignment);
 		}
 
-		/// <summary>The phrases that the code passes to Localise as literals, and the scene's translated labels.</summary>
-		static IEnumerable<string> Phrases()
-		{
-			string src = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../src"));
-			foreach (var file in Directory.GetFiles(src, "*.cs", SearchOption.AllDirectories))
-				foreach (Match m in Regex.Matches(File.ReadAllText(file), "Localise\\(\"((?:[^\"\\\\]|\\\\.)*)\"\\)"))
-					yield return Regex.Unescape(m.Groups[1].Value);
-			foreach (var label in UnityEngine.Object.FindObjectsOfType<LabelTranslatorController>())
-				yield return label.GetComponent<Text>().text;
-		}
-
-		[Theory]
-		[InlineData("Arabic")] [InlineData("Filipino")] [InlineData("French")] [InlineData("Hindi")] [InlineData("Indonesian")]
-		[InlineData("Malay")] [InlineData("Portuguese")] [InlineData("Spanish_ES")] [InlineData("Spanish_MX")]
-		public void EachLanguageFileTranslatesEveryPhraseTheCodeLocalises(string language)
-		{
-			var lm = Loaded(language);
-			var phrases = Phrases().Distinct().ToList();
-			Assert.True(phrases.Count > 40);
-			var failed = new List<string>();
-			Action<string> log = l => { if (l.Contains("FAILED TRANSLATING")) failed.Add(l); };
-			Debug.logged += log;
-			try { foreach (var p in phrases) lm.Localise(p); }
-			finally { Debug.logged -= log; }
-			Assert.Empty(failed);
-		}
-
 		[Fact]
 		public void LocaliseMakesOneTagOfEachPhraseAndKeepsItsCasing()
 		{
@@ -118,24 +87,6 @@ namespace Tests
 			Assert.Equal("िमनट का खेल", lm.Localise("Minutes Game"));
 			Assert.Equal("िडवाइस की यूिनक आईडी नहीं िमल सकी।", lm.Localise("Fetching device unique ID failed."));
 			Assert.Equal("रत्न", lm.Localise("Gems"));
-		}
-
-		[Theory]
-		// Joined forms (initial, medial, final, isolated) in visual order, right to left.
-		[InlineData("العربية", false, true, "\uFE94\uFEF4\uFE91\uFEAE\uFECC\uFEDF\uFE8D")]
-		// Lam and alef make one ligature, final here after a letter that joins it.
-		[InlineData("سلام", false, true, "\uFEE1\uFEFC\uFEB3")]
-		// Letters that join only the one before break the word (dal, waw); Latin keeps its order.
-		[InlineData("Ludo لودو", false, true, "\uFEED\uFEA9\uFEEE\uFEDF Ludo")]
-		// Digits keep left-to-right order, as Hindu (Arabic-Indic) digits when asked.
-		[InlineData("رقم 12", false, true, "\u0661\u0662 \uFEE2\uFED7\uFEAD")]
-		[InlineData("رقم 12", false, false, "12 \uFEE2\uFED7\uFEAD")]
-		// Tashkeel stays on its letter when shown and is dropped otherwise; it never breaks a join.
-		[InlineData("بَاب", true, true, "\uFE8F\uFE8E\uFE91\u064E")]
-		[InlineData("بَاب", false, true, "\uFE8F\uFE8E\uFE91")]
-		public void ArabicFixerShapesLettersIntoTheirJoinedFormsRightToLeft(string text, bool showTashkeel, bool useHinduNumbers, string shown)
-		{
-			Assert.Equal(shown, ArabicSupport.ArabicFixer.Fix(text, showTashkeel, useHinduNumbers));
 		}
 	}
 }

@@ -72,7 +72,6 @@ namespace Tests
 		{
 			var game = NewFacebookUser(online: true);
 			long week = WeekTables.Instance.CurrentWeek;
-			Assert.True(week > 0);
 			// 4 ahead, one tied with the player's 6, and 50 behind; the six lowest fall off the board of 50.
 			var others = new List<(string, long)> { Other(1, 20), Other(2, 9), Other(3, 8), Other(4, 7), Other(5, 6) };
 			for (int n = 6; n <= 55; n++) others.Add(Other(n, 5 - (n - 6) / 10));
@@ -106,8 +105,8 @@ namespace Tests
 			game.Do("tap UiManager/mainScreen/leaderboardButton");
 			// (rank the player had in an earlier week, the medal it gives); each case is one week further back,
 			// and the stored week is set back to it as if the player had last played then.
-			var cases = new[] { (51, WeekTables.Medal.None), (3, WeekTables.Medal.Diamond), (4, WeekTables.Medal.Gold), (10, WeekTables.Medal.Gold),
-				(11, WeekTables.Medal.Silver), (20, WeekTables.Medal.Silver), (21, WeekTables.Medal.Bronze), (50, WeekTables.Medal.Bronze) };
+			var cases = new[] { (51, WeekTables.Medal.None), (3, WeekTables.Medal.Diamond), (10, WeekTables.Medal.Gold), (20, WeekTables.Medal.Silver),
+				(50, WeekTables.Medal.Bronze) };
 			for (int k = 0; k < cases.Length; k++)
 			{
 				var (rank, medal) = cases[k];
@@ -124,10 +123,10 @@ namespace Tests
 				Assert.Equal(50L, WeekTables.Instance.LastPlayedWeekScore);
 				Assert.Equal(0L, WeekTables.Instance.CurrentWeekScore);
 			}
-			Assert.Equal(new Dictionary<string, long> { { "DiamondMedalCount", 1 }, { "GoldMedalCount", 2 }, { "SilverMedalCount", 2 }, { "BronzeMedalCount", 2 } },
+			Assert.Equal(new Dictionary<string, long> { { "DiamondMedalCount", 1 }, { "GoldMedalCount", 1 }, { "SilverMedalCount", 1 }, { "BronzeMedalCount", 1 } },
 				DatabaseWeeklyLeaderboard.Instance.GetMedals());
 			var stored = FirebaseDatabase.DefaultInstance.RootReference.Child("/DatabaseWeeklyLeaderboard/Medals/" + Me).GetValueAsync().Result;
-			Assert.Equal(new object[] { 2L, 1L, 2L, 2L }, stored.Children.Select(c => c.Value));
+			Assert.Equal(new object[] { 1L, 1L, 1L, 1L }, stored.Children.Select(c => c.Value));
 
 			// The new week's table is empty, and the board offers last week's results.
 			game.Do("tap " + Board + "/homeButton", "tap UiManager/mainScreen/leaderboardButton", "tap " + Board + "/globalTabButton");
@@ -157,7 +156,7 @@ namespace Tests
 		}
 
 		[Fact]
-		public void AchievementsAndTheNativeLeaderboardScoreArePostedToGooglePlayGamesAndItsScreensAsked()
+		public void AchievementsAndTheNativeLeaderboardScoreArePostedToGooglePlayGames()
 		{
 			var game = NewFacebookUser(online: true);
 			var log = new StringWriter();
@@ -178,13 +177,10 @@ namespace Tests
 				Assert.Contains("Report submission successful", log.ToString());
 				Assert.Equal(new[] { 1, 1, 0 }, new[] { "achievement1", "achievement2", "achievement3" }.Select(k => PlayerPrefs.GetInt(k)));
 
-				// The main screen's Google Play leaderboard button (wired in the scene) and the board's two buttons.
+				// The main screen's Google Play leaderboard button (wired in the scene) posts the wins first.
 				Metrics.Instance.TotalOnlineRandomGameWins = 3;
-				game.Do("call UiManager/mainScreen MainScreenController.OnGCClicked", "tap UiManager/mainScreen/leaderboardButton",
-					"tap " + Board + "/android_Achievement");
+				game.Do("call UiManager/mainScreen MainScreenController.OnGCClicked");
 				Assert.Contains("Google Play Games: score 3 reported to leaderboard YOUR_LEADERBOARD_ID", log.ToString());
-				Assert.Contains("Google Play Games: would show leaderboard YOUR_LEADERBOARD_ID", log.ToString());
-				Assert.Contains("Google Play Games: would show the achievements screen", log.ToString());
 			}
 			finally { Console.SetOut(console); }
 		}

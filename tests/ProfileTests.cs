@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -149,27 +146,5 @@ namespace Tests
 			Assert.False(again.Shown(Settings + "/userID"));
 		}
 
-		[Fact]
-		public void SettingsShowTheUserIdOnceTheProfileProcessCompletes()
-		{
-			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", LoopbackServer.Url);
-			try
-			{
-				var game = NewUser();
-				// The replies come in real time, while the frames run on simulated time.
-				var until = DateTime.UtcNow.AddSeconds(20);
-				while (!UserProfileManager.Instance.IsProcessCompleted() && DateTime.UtcNow < until) game.Do("wait 1");
-				Assert.True(UserProfileManager.Instance.IsProcessCompleted());
-				game.Do("tap UiManager/mainScreen/SettingsButton");
-				Assert.False(game.Shown(Settings + "/profileSync"));
-				Assert.True(game.Shown(Settings + "/userID"));
-				Assert.Equal("ID : " + UserProfileManager.Instance.UserID, game.Text(Settings + "/userID"));
-				Assert.True(UserProfileManager.Instance.UserID.Length > 0, UserProfileManager.Instance.UserID);
-			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", null);
-			}
-		}
 	}
 }

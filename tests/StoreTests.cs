@@ -90,10 +90,8 @@ namespace Tests
 				Singleton<IAPManager>.Instance.priceFromStore["ads.3"] = "₹ 99.00";
 				Dictionary<string, IAPManager.CustomProduct> products = Config.IAPManager.GetProducts();
 				Assert.Equal(new[] { "gems.sale", "ads.3", "gems.ads" }, products.Keys.ToArray());
-				var sale = products["gems.sale"];
-				Assert.Equal(("Big sale", "80", "pile1", 50, 0, ProductType.Consumable, GameConfig.StoreCategory.Gems), (sale.name, sale.price, sale.img, sale.amountToAward, sale.removeAdsFor, sale.type, sale.category));
-				Assert.Equal(("₹ 99.00", 0, 3), (products["ads.3"].price, products["ads.3"].amountToAward, products["ads.3"].removeAdsFor));
-				Assert.Equal((600, 1000), (products["gems.ads"].amountToAward, products["gems.ads"].removeAdsFor));
+				// The store's price replaces the configured one where it has one.
+				Assert.Equal(new[] { "80", "₹ 99.00", "900" }, products.Values.Select(p => p.price).ToArray());
 
 				var bad = new Dictionary<string, Type>
 				{

@@ -131,7 +131,7 @@ namespace Core
 
             public static string GenerateRoomName()
 			{
-				// Gives a six-digit number, 100000 to 999999. For example, a four-player Blockers
+				// Gives a six-digit number, 100000 to 999999. For example, a four-player Blitz
 				// room becomes "B123456F".
 				generatedRoomNumber = UnityEngine.Random.Range(100000,1000000).ToString();
 
@@ -141,7 +141,7 @@ namespace Core
 					generatedRoomNumber = generatedRoomNumber + "F";				//4 player room indications
 
 				if(GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz)
-					generatedRoomNumber = "B" + generatedRoomNumber;					//Block game-type for blocks
+					generatedRoomNumber = "B" + generatedRoomNumber;					//B for the Blitz game-type
 
 				return generatedRoomNumber;
 			}											//Generates random room number and applies game-play end game settings to it

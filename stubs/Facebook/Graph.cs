@@ -1,15 +1,12 @@
 // Stand-in for the Facebook Graph API behind FB.API: it answers for the one stand-in user, from what the query
-// asks. "/me?fields=..." gives id, first_name, name and picture (whose url is a blank PNG of the asked size in the
-// temporary folder, a file:// URL); "/ID/picture" gives a blank Texture2D; "/me/friends" and
+// asks. "/me?fields=..." gives id, first_name, name and picture (whose url is an empty file in the temporary folder, a
+// file:// URL: WWW.texture is a blank texture whatever the bytes); "/ID/picture" gives a blank Texture2D; "/me/friends" and
 // "/me/invitable_friends" are empty (the user has no friends); "/me/scores" POST stores the user's score for this
 // run (publish_actions needed) and DELETE removes it; "/app/scores" GET lists the stored scores, highest first.
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
 
@@ -88,7 +85,7 @@ namespace Facebook.Unity
 						{
 							["height"] = (long)height,
 							["is_silhouette"] = true,
-							["url"] = PictureUrl(width, height),
+							["url"] = PictureUrl(),
 							["width"] = (long)width
 						}
 					};
@@ -115,48 +112,12 @@ namespace Facebook.Unity
 			return new Result(new Dictionary<string, object> { ["error"] = error }) { Error = message };
 		}
 
-		/// <summary>A blank grey PNG of this size, written once to the temporary folder.</summary>
-		static string PictureUrl(int width, int height)
+		/// <summary>The picture's file, written once to the temporary folder.</summary>
+		static string PictureUrl()
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "facebook-stand-in");
-			string file = Path.Combine(folder, "picture-" + width + "x" + height + ".png");
-			if (!File.Exists(file))
-			{
-				Directory.CreateDirectory(folder);
-				var pixels = new byte[(width + 1) * height];
-				for (int y = 0; y < height; y++)
-					for (int x = 1; x <= width; x++) pixels[y * (width + 1) + x] = 0xC8;
-				var compressed = new MemoryStream();
-				using (var zlib = new ZLibStream(compressed, CompressionLevel.Optimal, true)) zlib.Write(pixels, 0, pixels.Length);
-				var header = new byte[13];
-				BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(0), width);
-				BinaryPrimitives.WriteInt32BigEndian(header.AsSpan(4), height);
-				header[8] = 8;
-				var png = new MemoryStream();
-				png.Write(new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A });
-				Chunk(png, "IHDR", header);
-				Chunk(png, "IDAT", compressed.ToArray());
-				Chunk(png, "IEND", new byte[0]);
-				File.WriteAllBytes(file, png.ToArray());
-			}
+			string file = Path.Combine(Path.GetTempPath(), "facebook-stand-in-picture.png");
+			if (!File.Exists(file)) File.WriteAllBytes(file, new byte[0]);
 			return new Uri(file).AbsoluteUri;
-		}
-
-		static void Chunk(Stream png, string type, byte[] data)
-		{
-			byte[] body = Encoding.ASCII.GetBytes(type).Concat(data).ToArray();
-			var number = new byte[4];
-			BinaryPrimitives.WriteInt32BigEndian(number, data.Length);
-			png.Write(number);
-			png.Write(body);
-			uint crc = 0xFFFFFFFF;
-			foreach (byte b in body)
-			{
-				crc ^= b;
-				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? 0xEDB88320 ^ (crc >> 1) : crc >> 1;
-			}
-			BinaryPrimitives.WriteUInt32BigEndian(number, ~crc);
-			png.Write(number);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Firebase core SDK (Firebase.FirebaseApp) and its editor helper
-// (Firebase.Unity.Editor): dependencies are always available and the editor database URL is
-// only recorded, since every URL leads to the one local database (see FirebaseDatabase.cs).
+// (Firebase.Unity.Editor): dependencies are always available; the log level and the editor database URL
+// change nothing, since every URL leads to the one local database (see FirebaseDatabase.cs).
 using System.Threading.Tasks;
 
 namespace Firebase
@@ -19,10 +19,6 @@ namespace Firebase
     public sealed class FirebaseApp
     {
         static FirebaseApp defaultInstance;
-        static LogLevel logLevel;
-
-        // Last URL handed to SetEditorDatabaseUrl; recorded only.
-        internal string EditorDatabaseUrl;
 
         FirebaseApp()
         {
@@ -52,7 +48,6 @@ namespace Firebase
 
         public static void SetLogLevel(LogLevel level)
         {
-            logLevel = level;
         }
     }
 }
@@ -63,7 +58,6 @@ namespace Firebase.Unity.Editor
     {
         public static void SetEditorDatabaseUrl(this FirebaseApp app, string url)
         {
-            app.EditorDatabaseUrl = url;
         }
     }
 }

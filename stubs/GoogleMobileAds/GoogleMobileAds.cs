@@ -1,9 +1,8 @@
 // Stand-in for the Google Mobile Ads (AdMob) Unity plugin: an interstitial loads at once (it reports
 // loaded in the next frame) and, shown, opens and is watched to the end (opening in the next frame,
 // closed in the frame after), so the game's own shown and close handling runs. Each ad shown logs one
-// line. The events come from coroutines on a hidden object, on the main loop, as the plugin delivers them.
+// line. Each event is raised on the main loop (Engine.NextFrame), as the plugin delivers them.
 using System;
-using System.Collections;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api

@@ -1,6 +1,6 @@
 // Stand-in for the OneSignal push notification SDK for Unity: initialising is logged, the device's player id
 // ("onesignal-" + the device id) is handed over at once, and a notification posted is logged and counts as sent.
-// No notification ever arrives, so the opened handler is kept but never called.
+// No notification ever arrives, so the opened handler is never called.
 using System.Collections.Generic;
 using System.Text.Json;
 using UnityEngine;
@@ -15,10 +15,9 @@ public static class OneSignal
 	public sealed class UnityBuilder
 	{
 		internal string appID;
-		internal NotificationOpened notificationOpened;
 		internal OSInFocusDisplayOption displayOption = OSInFocusDisplayOption.InAppAlert;
 
-		public UnityBuilder HandleNotificationOpened(NotificationOpened handler) { notificationOpened = handler; return this; }
+		public UnityBuilder HandleNotificationOpened(NotificationOpened handler) { return this; }
 		public UnityBuilder InFocusDisplaying(OSInFocusDisplayOption display) { displayOption = display; return this; }
 		public void EndInit()
 		{

@@ -14,24 +14,18 @@ namespace UnityEngine
 {
 	public static class Time
 	{
-		public static float time, deltaTime, unscaledTime, unscaledDeltaTime, timeScale = 1f;
+		public static float time, deltaTime, unscaledTime, timeScale = 1f;
 		public static int frameCount;
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time; } }
-		public static float fixedDeltaTime { get { return Engine.frameTime; } }
 	}
 
 	public static class Debug
 	{
-		public static bool isDebugBuild = true;
 		public static event Action<string> logged;
 		static void Write(string line) { Console.WriteLine(line); logged?.Invoke(line); }
 		public static void Log(object message) { Write(message?.ToString() ?? "Null"); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Write("Warning: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Write("Error: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception) { Write("Exception: " + exception); }
 	}
 
@@ -245,7 +239,7 @@ namespace UnityEngine
 	{
 		public TouchPhase phase;
 		public Vector2 position, deltaPosition;
-		public int fingerId, tapCount;
+		public int tapCount;
 	}
 
 	public static class Input
@@ -289,7 +283,6 @@ namespace UnityEngine
 	{
 		public bool isDone { get; private set; }
 		public float progress { get; private set; }
-		public bool allowSceneActivation = true;
 		internal void Finish() { isDone = true; progress = 1f; }
 	}
 }

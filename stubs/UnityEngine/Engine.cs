@@ -18,7 +18,6 @@ namespace UnityEngine
 	{
 		/// <summary>Builds the root objects of a scene by its name; the start (host/) sets it.</summary>
 		public static Action<string> SceneBuilder;
-		public static string activeScene = "";
 		public static float frameTime = 1f / 30f;
 
 		internal static readonly List<GameObject> roots = new List<GameObject>();
@@ -37,8 +36,7 @@ namespace UnityEngine
 		{
 			public readonly string method;
 			public float time;
-			public readonly float repeat;
-			public Invocation(string method, float time, float repeat) { this.method = method; this.time = time; this.repeat = repeat; }
+			public Invocation(string method, float time) { this.method = method; this.time = time; }
 		}
 
 		// ---- running ----
@@ -73,7 +71,6 @@ namespace UnityEngine
 		{
 			Time.frameCount++;
 			Time.deltaTime = frameTime * Time.timeScale;
-			Time.unscaledDeltaTime = frameTime;
 			Time.time += Time.deltaTime;
 			Time.unscaledTime += frameTime;
 			scheduler.Drain();
@@ -112,7 +109,7 @@ namespace UnityEngine
 			foreach (var inv in mb.invocations.ToList())
 			{
 				if (inv.time > Time.time || mb.destroyed) continue;
-				if (inv.repeat > 0) inv.time += inv.repeat; else mb.invocations.Remove(inv);
+				mb.invocations.Remove(inv);
 				var method = FindMethod(mb.GetType(), inv.method, 0);
 				if (method == null) { Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + inv.method + " couldn't be called."); continue; }
 				Call(mb, method, null);
@@ -141,7 +138,6 @@ namespace UnityEngine
 			sceneComponents.Clear();
 			Resources.Reset();
 			pendingScene = null;
-			activeScene = "";
 			Time.time = Time.unscaledTime = 0f;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
@@ -344,7 +340,6 @@ namespace UnityEngine
 			pendingScene = null;
 			foreach (var go in roots.Where(g => !g.dontDestroyOnLoad).ToList()) DestroyNow(go);
 			sceneComponents.RemoveWhere(c => c.destroyed);
-			activeScene = name;
 			Debug.Log("Scene loaded: " + name);
 			SceneBuilder?.Invoke(name);
 			pendingLoad.Finish();
@@ -449,7 +444,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
 		{
-			var go = new GameObject(source.name) { tag = source.tag, layer = source.layer, isPlaceholder = source.isPlaceholder };
+			var go = new GameObject(source.name) { tag = source.tag, isPlaceholder = source.isPlaceholder };
 			go.activeSelfValue = source.activeSelfValue;
 			map[source] = go;
 			map[source.transform] = go.transform;

@@ -1,9 +1,8 @@
 // Stand-in for Unity Ads (UnityEngine.Advertisements): the platform is supported, initializing makes
-// every placement ready at once, and a shown ad logs one line and reports, in the next frame, that it
-// was watched to the end (ShowResult.Finished), so the game's own reward handling runs. The result comes
-// from a coroutine on a hidden object, on the main loop.
+// every placement ready at once, and a shown ad logs one line and reports that it was watched to the end
+// (ShowResult.Finished) one frame later on the main loop (Engine.NextFrame), so the game's own reward
+// handling runs.
 using System;
-using System.Collections;
 
 namespace UnityEngine.Advertisements
 {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Animator: there is no state machine and nothing animates; the parameters the code sets
-// are recorded so that a test can read them (every trigger in order, the last value of each bool and integer).
+// are recorded so that a test can read them (every trigger in order, the last value of each integer).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,11 +7,10 @@ namespace UnityEngine
 	public class Animator : Behaviour
 	{
 		public readonly List<string> triggers = new List<string>();
-		public readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
 		public readonly Dictionary<string, int> integers = new Dictionary<string, int>();
 
 		public void SetTrigger(string name) { triggers.Add(name); }
-		public void SetBool(string name, bool value) { bools[name] = value; }
+		public void SetBool(string name, bool value) { }
 		public void SetInteger(string name, int value) { integers[name] = value; }
 	}
 }

@@ -1,11 +1,9 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the billing: Initialize lists the products the code
 // added (no price from the store: an empty price string and "USD", so the code's own catalogue prices
-// stay) and calls OnInitialized in a later frame. Every purchase fails as unpaid
-// (PurchaseFailureReason.PaymentDeclined) in a later frame; only a test's own call to
-// StandInStore.ApproveNextPurchaseForTest makes the next one succeed through ProcessPurchase.
-// The callbacks come from coroutines on a hidden object, on the main loop.
-using System;
-using System.Collections;
+// stay) and calls OnInitialized. Every purchase fails as unpaid (PurchaseFailureReason.PaymentDeclined);
+// only a test's own call to StandInStore.ApproveNextPurchaseForTest makes the next one succeed through
+// ProcessPurchase, and a fresh start (Engine.Reset) forgets an approval not yet used. Each callback comes one
+// frame later on the main loop (Engine.NextFrame).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -73,12 +71,10 @@ namespace UnityEngine.Purchasing
 	public class ProductMetadata
 	{
 		public string localizedPriceString { get; }
-		public decimal localizedPrice { get; }
 		public string isoCurrencyCode { get; }
-		internal ProductMetadata(string localizedPriceString, decimal localizedPrice, string isoCurrencyCode)
+		internal ProductMetadata(string localizedPriceString, string isoCurrencyCode)
 		{
 			this.localizedPriceString = localizedPriceString;
-			this.localizedPrice = localizedPrice;
 			this.isoCurrencyCode = isoCurrencyCode;
 		}
 	}
@@ -87,8 +83,6 @@ namespace UnityEngine.Purchasing
 	{
 		public ProductDefinition definition { get; }
 		public ProductMetadata metadata { get; }
-		public bool availableToPurchase { get { return true; } }
-		public bool hasReceipt { get; internal set; }
 		internal Product(ProductDefinition definition, ProductMetadata metadata) { this.definition = definition; this.metadata = metadata; }
 	}
 
@@ -109,7 +103,7 @@ namespace UnityEngine.Purchasing
 	{
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
-			var products = builder.definitions.Select(d => new Product(d, new ProductMetadata("", 0m, "USD"))).ToArray();
+			var products = builder.definitions.Select(d => new Product(d, new ProductMetadata("", "USD"))).ToArray();
 			Engine.NextFrame(() =>
 			{
 				if (products.Length == 0) listener.OnInitializeFailed(InitializationFailureReason.NoProductsAvailable);
@@ -126,6 +120,7 @@ namespace UnityEngine.Purchasing
 	public static class StandInStore
 	{
 		static bool approveNext;
+		static StandInStore() { Engine.Resetting += () => approveNext = false; }
 
 		/// <summary>For tests only: the next InitiatePurchase succeeds (ProcessPurchase) instead of failing as unpaid.</summary>
 		public static void ApproveNextPurchaseForTest() { approveNext = true; }
@@ -151,11 +146,7 @@ namespace UnityEngine.Purchasing
 				if (approved)
 				{
 					Debug.Log("Unity IAP: purchase of " + product.definition.id + " approved by the test");
-					Engine.NextFrame(() =>
-					{
-						product.hasReceipt = true;
-						listener.ProcessPurchase(new PurchaseEventArgs(product));
-					});
+					Engine.NextFrame(() => listener.ProcessPurchase(new PurchaseEventArgs(product)));
 				}
 				else
 				{

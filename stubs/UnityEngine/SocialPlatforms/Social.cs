@@ -37,14 +37,10 @@ namespace UnityEngine.SocialPlatforms
 		ILeaderboard CreateLeaderboard();
 	}
 
-	public interface IUserProfile
+	public interface ILocalUser
 	{
 		string userName { get; }
 		string id { get; }
-	}
-
-	public interface ILocalUser : IUserProfile
-	{
 		void Authenticate(Action<bool> callback);
 		bool authenticated { get; }
 	}

@@ -64,44 +64,21 @@ namespace UnityEngine.UI
 
 	public class InputField : Selectable
 	{
-		public class SubmitEvent : UnityEvent<string> { }
-
 		string value = "";
-		public SubmitEvent onEndEdit = new SubmitEvent();
 
 		/// <summary>Null is held as an empty string, as Unity's InputField does.</summary>
 		public string text { get { return value; } set { this.value = value ?? ""; } }
 
-		/// <summary>The user types this text and ends the edit: onEndEdit fires with it. Says whether the field took it.</summary>
-		public bool Submit(string typed)
-		{
-			return Act(() =>
-			{
-				text = typed;
-				onEndEdit.Invoke(text);
-			});
-		}
+		/// <summary>The user types this text and ends the edit. Says whether the field took it.</summary>
+		public bool Submit(string typed) { return Act(() => text = typed); }
 	}
 
 	public class Slider : Selectable
 	{
-		public class SliderEvent : UnityEvent<float> { }
-
 		float current;
 		public float minValue = 0f, maxValue = 1f;
-		public SliderEvent onValueChanged = new SliderEvent();
 
-		/// <summary>Clamped to minValue..maxValue; a change fires onValueChanged.</summary>
-		public float value
-		{
-			get { return current; }
-			set
-			{
-				float clamped = Mathf.Clamp(value, minValue, maxValue);
-				if (clamped == current) return;
-				current = clamped;
-				onValueChanged.Invoke(clamped);
-			}
-		}
+		/// <summary>Clamped to minValue..maxValue.</summary>
+		public float value { get { return current; } set { current = Mathf.Clamp(value, minValue, maxValue); } }
 	}
 }
