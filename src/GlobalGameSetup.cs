@@ -568,6 +568,7 @@ public class GlobalGameSetup : MonoBehaviour
         // In the single-bot game the bot takes the seat across from the user (see
         // opponentPosDict).
         Singleton<PlayersManager>.Instance.players[oppPosNum].mode = PlayerMode.Computer;
+        Singleton<PlayersManager>.Instance.players[oppPosNum].PlayerColour = ((Utility.ColorChoices)oppPosNum).ToString();
 
         Multiplayer.Instance.PopulatePlayerDict((PlayersManager.Turn)userPosNum);
         startTimer = false;

@@ -56,10 +56,10 @@ namespace Tests
 			game.Do("tap UiManager/gamePlayScreen/Dice/SingleDiceButton", "wait 2", "tap pawn_red_Blitz(Clone)[0]", "wait 3");
 
 			var alerts = game.At("UiManager/gamePlayScreen/blitzTimer/blitzTimer").GetComponent<Animator>();
-			Progress((3, 20), (1, 5));
+			Progress((3, 5), (1, 20));
 			Remaining(game, 59);
 			Remaining(game, 29.5);
-			Assert.Equal((int)Utility.ColorChoices.Red, alerts.GetComponent<TeamLeads>().currentColour);
+			Assert.Equal((int)Utility.ColorChoices.Green, alerts.GetComponent<TeamLeads>().currentColour);
 			Remaining(game, 10);
 			Assert.Equal(new[] { "Sixty", "Thirty", "Leads", "Ten" }, alerts.triggers.Where(t => t != "Idle"));
 
@@ -67,10 +67,10 @@ namespace Tests
 			game.Do("wait 3");
 			Assert.True(game.Shown("UiManager/winnerScreen"));
 			Assert.True(Singleton<GamePlayManager>.Instance.GameTimedOut);
-			Assert.Equal(GameResultEnum.Winner, Players.players[3].GameResult);
-			Assert.Equal(GameResultEnum.FirstRunnerUp, Players.players[1].GameResult);
+			Assert.Equal(GameResultEnum.Winner, Players.players[1].GameResult);
+			Assert.Equal(GameResultEnum.FirstRunnerUp, Players.players[3].GameResult);
 			var shown = game.At("UiManager/winnerScreen").GetComponentsInChildren<Text>().Select(t => t.text).ToList();
-			Assert.Contains(Players.players[3].playerProgression.ToString(), shown);
+			Assert.Contains(Players.players[1].playerProgression.ToString(), shown);
 		}
 
 		[Fact]
