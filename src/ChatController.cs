@@ -13,7 +13,7 @@ public class ChatController : MonoBehaviour
 	public Button closePlaneButton;
 	public GameObject chatEmojiContainer;
 	private bool isMuted;
-	private bool enableBotChat = true;
+	private bool enableBotChat;
 
 	public Button angryEmoji;
 	public Button sadEmoji;
@@ -82,6 +82,7 @@ public class ChatController : MonoBehaviour
 			chatButton.gameObject.SetActive(false);
 		}
 
+		// enableBotChat is never set in this class, so it stays false unless set another way.
 		if (enableBotChat && Core.Singleton<GameStateManager>.Instance.CurrentGameMode == GameStateManager.GameMode.OnlineRandomBot && playerState == PlayerState.PlayerOther)
 		{
 			gameObject.GetComponent<BotChatController>().enabled = true;

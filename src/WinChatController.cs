@@ -46,7 +46,7 @@ public class WinChatController : UnityEngine.MonoBehaviour
 
 	private bool isMuted;
 
-	private bool enableBotChat = true;
+	private bool enableBotChat;
 
 	public bool isRematchMode;
 

@@ -69,11 +69,10 @@ namespace Tests
 
 			game.Do("tap UiManager/gamePlayScreen/playerHUD1/chatController/chatButton", "tap UiManager/gamePlayScreen/playerHUD1/chatController/angryEmoji");
 			Assert.Equal("Angry", game.At("UiManager/gamePlayScreen/playerHUD1/chatController/chatEmojiDisplayArea").GetComponent<Animator>().triggers.Last());
-			// The bot answers half the emojis it gets, after a second or two, on its own HUD.
-			var botChat = game.At("UiManager/gamePlayScreen/playerHUD3/chatController/chatEmojiDisplayArea").GetComponent<Animator>();
-			for (int i = 0; i < 12 && botChat.triggers.Count == 0; i++)
+			// Bot chat is off (enableBotChat): no other seat answers the user's emojis.
+			for (int i = 0; i < 6; i++)
 				game.Do("tap UiManager/gamePlayScreen/playerHUD1/chatController/chatButton", "tap UiManager/gamePlayScreen/playerHUD1/chatController/sadEmoji", "wait 3");
-			Assert.NotEmpty(botChat.triggers);
+			Assert.All(new[] { 2, 3, 4 }, n => Assert.Empty(game.At("UiManager/gamePlayScreen/playerHUD" + n + "/chatController/chatEmojiDisplayArea").GetComponent<Animator>().triggers));
 
 			LastPawnsOneStepFromHome();
 			for (int turn = 0; turn < 200 && !game.Shown("UiManager/winnerScreen"); turn++)
