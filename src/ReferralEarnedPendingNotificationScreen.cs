@@ -40,12 +40,14 @@ public class ReferralEarnedPendingNotificationScreen : MonoBehaviour
 
   private void OnEnable()
   {
-    // Gems are added every time the screen is enabled. The pending amount is only cleared on
-    // close, so enabling it twice before closing adds the same bonus twice.
+    // The pending amount is credited and cleared here, so each bonus is added once however often
+    // the screen is enabled.
     Singleton<Wallet>.Instance.GemCount += Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGemsPendingNotification;
+    Singleton<Wallet>.Instance.SetGemsEarned(GameConfig.GemsEarnedMode.Referrals, Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGemsPendingNotification);
     new UserInfo().Log();
     title.text = "Referral Bonus Received";
     message.text = "Your friend(s) used your code. You received " + Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGemsPendingNotification + " gems";
+    Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGemsPendingNotification = 0;
     // A listener is added on every enable and never removed, so repeated opens stack handlers on
     // the close button.
     closeButton.onClick.AddListener(OnCloseButtonClicked);
@@ -53,8 +55,6 @@ public class ReferralEarnedPendingNotificationScreen : MonoBehaviour
 
   private void OnCloseButtonClicked()
   {
-    // Clearing to 0 after the credit in OnEnable means a later reopen adds nothing for this batch.
-    Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGemsPendingNotification = 0;
     gameObject.SetActive(false);
   }
 }

@@ -221,6 +221,7 @@ namespace Tests
 				"tap UiManager/referralScreen/okay");
 			Online.Until(friend, () => friend.Text("UiManager/referralScreen/referralSuccessScreenMessage") == "You got 5 Gems");
 			Assert.Equal(25, Singleton<Wallet>.Instance.GemCount);
+			Assert.True(Singleton<Wallet>.Instance.DoesGemsCountTally());
 			Assert.Equal(5, (int)Online.Db(friend)["Referral"][code]["g0000000002"]);
 			friend.player.Quit();
 
@@ -233,8 +234,12 @@ namespace Tests
 			const string Bonus = "UiManager/referralEarnedPendingNotificationScreen";
 			Assert.True(again.Shown(Bonus));
 			Assert.Equal("Your friend(s) used your code. You received 5 gems", again.Text(Bonus + "/message"));
-			again.Do("tap " + Bonus + "/closeButton");
+			// Credited once: the next start, with the screen never closed, adds nothing.
+			again.player.Quit();
+			again = new Session(referrer.folder);
+			Assert.False(again.Shown(Bonus));
 			Assert.Equal(25, Singleton<Wallet>.Instance.GemCount);
+			Assert.True(Singleton<Wallet>.Instance.DoesGemsCountTally());
 			Assert.Equal(5, Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGems);
 			Assert.Equal(0, Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGemsPendingNotification);
 		}

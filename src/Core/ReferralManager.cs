@@ -348,6 +348,7 @@ namespace Core
         private void OnRefereeIDValid()
         {
             Wallet.Instance.GemCount += ReferralBonusInGemsForEachReferral;
+            Wallet.Instance.SetGemsEarned(GameConfig.GemsEarnedMode.Referrals, ReferralBonusInGemsForEachReferral);
 
             Firebase.FirebaseApp.DefaultInstance.SetEditorDatabaseUrl("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
             var firebaseRef = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
