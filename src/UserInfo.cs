@@ -254,10 +254,10 @@ public class UserInfo : FirebaseBase
         SetValue("IAPLastItemBought", PlayerPrefs.GetString("IAPMetrics.LastItemBought", string.Empty));
 
         string currentAvatar = PlayerPrefs.GetString("Avatar.CurrentAvatar", PlayersManager.Instance.PicName);
-        // Only avatar names carrying one of the two prefixes are reported by their remaining
-        // suffix, so "PP_KAPU_7" is sent as "7". Any other name, including the PlayersManager
-        // fallback when nothing is stored, is reported as "FBImage".
-        if (!currentAvatar.Contains("PP_KAPU_") && !currentAvatar.Contains("BP_KAPU_"))
+        // A stored avatar is already reported as NameScreenController saved it: a built-in one by
+        // its name without the prefix, a Facebook picture as "FBImage". The PlayersManager fallback,
+        // when nothing is stored, is reported the same way: "PP_KAPU_7" as "7", any other as "FBImage".
+        if (!PlayerPrefs.HasKey("Avatar.CurrentAvatar") && !currentAvatar.Contains("PP_KAPU_") && !currentAvatar.Contains("BP_KAPU_"))
         {
             currentAvatar = "FBImage";
         }

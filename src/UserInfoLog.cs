@@ -206,9 +206,9 @@ public class UserInfoLog : FirebaseBase {
 
     //Upload only FB Avatars and Register avatars
     string currentAvatar = PlayerPrefs.GetString("Avatar.CurrentAvatar", PlayersManager.Instance.PicName);
-    // Only names with one of the two prefixes are reported, with the prefix removed; any other
-    // name is reported as the fixed value "FBImage".
-    if(!currentAvatar.Contains("PP_KAPU_") && !currentAvatar.Contains("BP_KAPU_"))
+    // A stored avatar is already reported as NameScreenController saved it; the fallback is
+    // reported with its prefix removed, or as "FBImage" for any other name.
+    if(!PlayerPrefs.HasKey("Avatar.CurrentAvatar") && !currentAvatar.Contains("PP_KAPU_") && !currentAvatar.Contains("BP_KAPU_"))
       currentAvatar = "FBImage";
     else {
       currentAvatar = currentAvatar.Replace("PP_KAPU_", string.Empty);

@@ -98,6 +98,9 @@ namespace Tests
 			var user = db["UserInfo"]["stand-in-device-0001"];
 			Assert.Equal("stand-in-device-0001", (string)user["DUID"]);
 			Assert.Equal(20, (int)user["GemWallet"]);
+			// The built-in avatar by its name without the prefix (a Facebook picture would be "FBImage").
+			Assert.Equal("TYRION", (string)user["CurrentAvatar"]);
+			Assert.Equal("TYRION", (string)db["UserInfoLog"].AsObject().Single().Value["CurrentAvatar"]);
 			Assert.Null(db["BlackList"]);
 
 			// Gems that no earning accounts for put the device on the black list.
