@@ -342,7 +342,8 @@ public class LeaderScreenController : MonoBehaviour
     }
 
     /// <summary>
-    /// Leaves the screen, shows the alert, then removes itself so one failed check shows one alert.
+    /// Leaves the screen, shows the alert, then removes itself so one failed check shows one alert,
+    /// and releases the notifier so that the next check's first result raises its event again.
     /// </summary>
     void Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable()
     {
@@ -350,6 +351,7 @@ public class LeaderScreenController : MonoBehaviour
         UiManager.Instance.alertScreen.gameObject.SetActive(true);
         UiManager.Instance.alertScreen.DisplayMessage("Please Check Internet Settings");
         Singleton<InternetConnectionNotifier>.Instance.OnConnectionUnAvailable -= Core_InternetConnectionChecker_Instance_OnConnectionUnAvailable;
+        Singleton<InternetConnectionNotifier>.Instance.Release();
     }
 
     /// <summary>

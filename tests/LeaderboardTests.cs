@@ -139,13 +139,21 @@ namespace Tests
 		[Fact]
 		public void WithNoConnectionTheBoardShowsTheAlertAndLeavesAndWithTheServerItOpens()
 		{
-			var game = NewFacebookUser(online: false);
-			game.Do("tap UiManager/mainScreen/leaderboardButton", "wait 0.5");
-			Assert.False(game.Shown(Board));
-			Assert.True(game.Shown("UiManager/mainScreen"));
-			Assert.True(game.Shown("UiManager/alertScreen"));
-			Assert.Equal("Please Check Internet Settings", UiManager.Instance.alertScreen.messageText.text);
-			game.Do("tap UiManager/alertScreen/okButton");
+			// A returning user (its first start made a referral code online) starts with no connection; each open alerts.
+			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", LoopbackServer.Url);
+			var first = Online.NewUser();
+			first.player.Quit();
+			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", null);
+			var game = new Session(first.folder);
+			for (int open = 0; open < 2; open++)
+			{
+				game.Do("tap UiManager/mainScreen/leaderboardButton", "wait 0.5");
+				Assert.False(game.Shown(Board));
+				Assert.True(game.Shown("UiManager/mainScreen"));
+				Assert.True(game.Shown("UiManager/alertScreen"));
+				Assert.Equal("Please Check Internet Settings", UiManager.Instance.alertScreen.messageText.text);
+				game.Do("tap UiManager/alertScreen/okButton");
+			}
 
 			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", LoopbackServer.Url);
 			int asked = LoopbackServer.Requests;

@@ -201,7 +201,7 @@ namespace Core
                 case ReferralActionEnum.UseID:
                     reason = "Please check internet connection and try again.";
                     break;
-                case ReferralActionEnum.FetchBonus: return;
+                case ReferralActionEnum.FetchBonus: InternetConnectionNotifier.Instance.Release(); return;
             }
             currentAction = ReferralActionEnum.None;
             if (OnConnectionUnAvailable != null)
