@@ -737,6 +737,9 @@ public class Dice : MonoBehaviour
     /// </summary>
     void OnDoubleRollButtonClicked()
     {
+        // In UpdateDoubleRollUI's unaffordable state the tap rolls nothing and takes nothing.
+        if (FTUEDoubleRollDone != 1 && !(Wallet.Instance.GemCount >= doubleRollCoinValue && currentDoubleRollCount < maximumDoubleRollCountForCurrentGame))
+            return;
         EnableDoubleDice(true);
 
         if (GamePlayManager.Instance.gameMode == GamePlayManager.GameMode.dice && GamePlayManager.Instance.winner == 0 && !diceClicked &&

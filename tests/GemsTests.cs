@@ -225,6 +225,9 @@ namespace Tests
 			Wallet.Instance.GemCount = 3;
 			nextTurn();
 			Assert.Equal(0, button.integers["DoubleRollButtonStatus"]);  // 4 gems needed, 3 held
+			game.Do("tap " + dice + "doubleRollButton");  // rolls nothing and takes nothing
+			Assert.False(game.Shown(dice + "doubleDice1"));
+			Assert.Equal(3, Wallet.Instance.GemCount);
 		}
 	}
 }
