@@ -201,7 +201,7 @@ namespace Core
                 case ReferralActionEnum.UseID:
                     reason = "Please check internet connection and try again.";
                     break;
-                case ReferralActionEnum.FetchBonus: return;
+                case ReferralActionEnum.FetchBonus: InternetConnectionNotifier.Instance.Release(); return;
             }
             currentAction = ReferralActionEnum.None;
             if (OnConnectionUnAvailable != null)
@@ -348,6 +348,7 @@ namespace Core
         private void OnRefereeIDValid()
         {
             Wallet.Instance.GemCount += ReferralBonusInGemsForEachReferral;
+            Wallet.Instance.SetGemsEarned(GameConfig.GemsEarnedMode.Referrals, ReferralBonusInGemsForEachReferral);
 
             Firebase.FirebaseApp.DefaultInstance.SetEditorDatabaseUrl("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
             var firebaseRef = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
