@@ -1,3 +1,9 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
 using Core;
 using UnityEngine;
 using UnityEngine.UI;
@@ -138,6 +144,55 @@ namespace Tests
 			Assert.True(opened.Shown(Friends));
 			Assert.False(opened.Shown("UiManager/mainScreen"));
 			Assert.True(DirectJoin(opened));
+		}
+
+		/// <summary>A friend on a second device: the host program in a process of its own (its own DEVICE_ID and PlayerPrefs),
+		/// sharing Photon's rooms through PHOTON_SHARED_FOLDER, joins by the code that this start hosts, and sees its roll.</summary>
+		[Fact]
+		public void AFriendInASecondProcessJoinsTheHostedRoomByItsCodeAndSeesTheHostsRoll()
+		{
+			string folder = Directory.CreateTempSubdirectory("ludo-friend").FullName;
+			Environment.SetEnvironmentVariable("PHOTON_SHARED_FOLDER", Path.Combine(folder, "photon"));
+			var start = new ProcessStartInfo("dotnet", typeof(Host.Program).Assembly.Location) { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = folder };
+			start.Environment["PLAYERPREFS_FILE"] = Path.Combine(folder, "friend-prefs.json");
+			start.Environment["FIREBASE_DATABASE_FILE"] = Path.Combine(folder, "friend-database.json");
+			start.Environment["DEVICE_ID"] = "friend-device";
+			var printed = new StringBuilder();
+			using var friend = Process.Start(start);
+			friend.OutputDataReceived += (sender, line) => { lock (printed) printed.AppendLine(line.Data); };
+			friend.BeginOutputReadLine();
+			// Sends the friend's commands and returns what they printed, once the "wait 0" sent after them has begun.
+			string Friend(params string[] commands)
+			{
+				int before;
+				lock (printed) before = printed.Length;
+				foreach (string command in commands.Append("wait 0")) friend.StandardInput.WriteLine(command);
+				for (int i = 0; i < 600; i++, Thread.Sleep(50))
+					lock (printed) if (printed.ToString(before, printed.Length - before).Contains("> wait 0")) return printed.ToString(before, printed.Length - before);
+				return "";
+			}
+			try
+			{
+				var game = Session.Named();
+				game.Do("tap UiManager/mainScreen/PlayFriendsButton", "tap " + Friends + "/yellowButton", "tap " + Friends + "/JoinCreateScreen/host", "wait 2");
+				Friend("tap UiManager/languageSelectionScreen/contentContainer/languageChoicePrefab(Clone)[0]", "tap UiManager/languageSelectionScreen/okButton",
+					"tap UiManager/LoginScreen/guestButton", "type UiManager/nameScreen/nameField Ravi", "tap UiManager/nameScreen/doneButton",
+					"tap UiManager/interstitialPopUp/okButton", "tap UiManager/mainScreen/PlayFriendsButton", "tap " + Friends + "/blueButton",
+					"type " + Friends + "/JoinCreateScreen/enteredRoomNo " + game.Text(Friends + "/waitingScreen/roomName"), "tap " + Friends + "/JoinCreateScreen/join", "wait 2");
+				game.Do("wait 2");
+				Assert.Equal("RAVI", game.Text("UiManager/gamePlayScreen/playerHUD3/playerName"));
+
+				Friend("wait 2");
+				game.Do("wait 3", "tap UiManager/gamePlayScreen/Dice/SingleDiceButton");
+				string seen = Friend("wait 2");
+				Assert.Contains("OnPropertyChanged:DiceNo:" + Singleton<GamePlayManager>.Instance.diceNo, seen);
+				Assert.Contains("Dice rolled from remote", seen);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("PHOTON_SHARED_FOLDER", null);
+				friend.Kill();
+			}
 		}
 	}
 }

@@ -1,10 +1,13 @@
-// Stand-in for Photon PUN classic's PhotonNetwork: one client in this process and no server. Connecting,
-// creating, joining (by name or at random) and leaving rooms, room and player custom properties and
-// RaiseEvent work on an in-process list of rooms; no other player ever joins. Each answer comes as the
-// PUN callback on every active PunBehaviour (events through OnEventCall) in a later frame, from the Update
-// of a hidden handler object, and waits while isMessageQueueRunning is false, as PUN's message queue does.
-// Rooms are kept apart by the game version given to ConnectUsingSettings. PHOTON_REFUSE_CONNECTION=1 makes
-// every connect fail with OnFailedToConnectToPhoton. Each network action logs one "Photon: ..." line.
+// Stand-in for Photon PUN classic's PhotonNetwork, with no server. Connecting, creating, joining (by name or at
+// random) and leaving rooms, room and player custom properties and RaiseEvent with its room cache are operations
+// in a journal (Journal.cs) that every client replays in order: each keeps the rooms as the journal builds them
+// and hears what concerns its own room. Alone (no PHOTON_SHARED_FOLDER) this process is the one client, and no
+// other player ever joins; with that setting, host processes started with the same folder share the rooms as
+// clients of one server (PhotonNetwork.time is then the wall clock). Each answer comes as the PUN callback on
+// every active PunBehaviour (events through OnEventCall) in a later frame, from the Update of a hidden handler
+// object, and waits while isMessageQueueRunning is false, as PUN's message queue does. Rooms are kept apart by
+// the game version given to ConnectUsingSettings. PHOTON_REFUSE_CONNECTION=1 makes every connect fail with
+// OnFailedToConnectToPhoton. Each network action logs one "Photon: ..." line.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,9 +38,10 @@ public static class PhotonNetwork
 	static State state;
 	static string appVersion = "";
 	static Room current;
-	static readonly PhotonPlayer localPlayer = new PhotonPlayer();
+	static readonly PhotonPlayer localPlayer = new PhotonPlayer { client = Guid.NewGuid().ToString("N") };
 	static readonly List<Room> rooms = new List<Room>();
 	static readonly List<Pending> pending = new List<Pending>();
+	static readonly Journal journal = new Journal();
 	static PhotonHandler handler;
 
 	// ---- what the game reads ----
@@ -53,8 +57,12 @@ public static class PhotonNetwork
 	public static PhotonPlayer[] playerList { get { return inRoom ? current.players.ToArray() : new PhotonPlayer[0]; } }
 	public static PhotonPlayer[] otherPlayers { get { return inRoom ? current.players.Where(p => p != localPlayer).ToArray() : new PhotonPlayer[0]; } }
 
-	/// <summary>The server's clock in seconds: a millisecond count that wraps at 2^32, here the simulated time.</summary>
-	public static double time { get { return (uint)(Time.unscaledTime * 1000.0) / 1000.0; } }
+	/// <summary>The server's clock in seconds: a millisecond count that wraps at 2^32; the simulated time when alone,
+	/// the wall clock when processes share rooms, so that all of them read the same.</summary>
+	public static double time
+	{
+		get { return (journal.Shared ? (uint)DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() : (uint)(Time.unscaledTime * 1000.0)) / 1000.0; }
+	}
 
 	// ---- operations ----
 
@@ -85,12 +93,16 @@ public static class PhotonNetwork
 		return true;
 	}
 
+	/// <summary>Leaves the room (or the join under way); a later connection is another client, as with a server.</summary>
 	public static void Disconnect()
 	{
 		Check();
 		if (state == State.Disconnected) return;
 		bool hadRoom = state == State.InRoom || state == State.Leaving;
-		if (current != null) LeaveCurrent();
+		if (state == State.InRoom || state == State.Joining) journal.Append(Mine("leave"));
+		current = null;
+		localPlayer.actorNumber = -1;
+		localPlayer.client = Guid.NewGuid().ToString("N");
 		state = State.Disconnected;
 		pending.Clear();
 		Debug.Log("Photon: disconnected");
@@ -104,70 +116,30 @@ public static class PhotonNetwork
 	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
 	{
 		if (!OnMaster("CreateRoom")) return false;
-		string name = string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName;
-		var created = new Room(name, appVersion, roomOptions ?? new RoomOptions());
-		state = State.Joining;
-		Later(() =>
-		{
-			if (Find(name) != null)
-			{
-				state = State.OnMaster;
-				Debug.Log("Photon: create room " + name + " failed: a room of that name exists");
-				return;
-			}
-			rooms.Add(created);
-			Enter(created);
-			Debug.Log("Photon: created room " + name);
-			Callback(b => b.OnCreatedRoom());
-			if (current == created) Callback(b => b.OnJoinedRoom());
-		});
+		var options = roomOptions ?? new RoomOptions();
+		Operation create = Request("create");
+		create.room = string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName;
+		create.max = options.MaxPlayers;
+		create.open = options.IsOpen;
+		create.visible = options.IsVisible;
+		create.props = Journal.Encode(options.CustomRoomProperties);
+		journal.Append(create);
 		return true;
 	}
 
 	public static bool JoinRoom(string roomName)
 	{
 		if (!OnMaster("JoinRoom")) return false;
-		state = State.Joining;
-		Later(() =>
-		{
-			Room found = Find(roomName);
-			object[] error = found == null ? new object[] { (short)32758, "Game does not exist" }
-				: !found.IsOpen ? new object[] { (short)32764, "Game closed" }
-				: Full(found) ? new object[] { (short)32765, "Game full" }
-				: null;
-			if (error != null)
-			{
-				state = State.OnMaster;
-				Debug.Log("Photon: join room " + roomName + " failed: " + error[1]);
-				Callback(b => b.OnPhotonJoinRoomFailed(error));
-				return;
-			}
-			Enter(found);
-			Debug.Log("Photon: joined room " + roomName);
-			Callback(b => b.OnJoinedRoom());
-		});
+		Operation join = Request("join");
+		join.room = roomName;
+		journal.Append(join);
 		return true;
 	}
 
 	public static bool JoinRandomRoom()
 	{
 		if (!OnMaster("JoinRandomRoom")) return false;
-		state = State.Joining;
-		Later(() =>
-		{
-			Room found = rooms.FirstOrDefault(r => r.appVersion == appVersion && r.IsOpen && r.IsVisible && !Full(r));
-			if (found == null)
-			{
-				state = State.OnMaster;
-				Debug.Log("Photon: join random room failed: no open room");
-				object[] error = { (short)32760, "No match found" };
-				Callback(b => b.OnPhotonRandomJoinFailed(error));
-				return;
-			}
-			Enter(found);
-			Debug.Log("Photon: joined random room " + found.Name);
-			Callback(b => b.OnJoinedRoom());
-		});
+		journal.Append(Request("random"));
 		return true;
 	}
 
@@ -181,7 +153,9 @@ public static class PhotonNetwork
 			return false;
 		}
 		string name = current.Name;
-		LeaveCurrent();
+		journal.Append(Mine("leave"));
+		current = null;
+		localPlayer.actorNumber = -1;
 		state = State.Leaving;
 		Debug.Log("Photon: left room " + name);
 		Later(() =>
@@ -197,7 +171,7 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	/// <summary>Sends an event to the room: Others reaches nobody (no other player), All reaches this client through OnEventCall.</summary>
+	/// <summary>Sends an event to the room (All: this client too, Others: the rest); AddToRoomCacheGlobal keeps it for those who join later.</summary>
 	public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options)
 	{
 		Check();
@@ -207,23 +181,17 @@ public static class PhotonNetwork
 			return false;
 		}
 		options = options ?? RaiseEventOptions.Default;
-		Room target = current;
-		int sender = localPlayer.actorNumber;
-		Debug.Log("Photon: raised event " + eventCode + " to " + options.Receivers + " in room " + target.Name);
-		if (options.Receivers == ReceiverGroup.All)
-			Later(() =>
-			{
-				if (current != target || OnEventCall == null) return;
-				foreach (EventCallback call in OnEventCall.GetInvocationList())
-				{
-					try { call(eventCode, eventContent, sender); }
-					catch (Exception e) { Debug.LogException(e); }
-				}
-			});
+		Operation raise = Mine("event");
+		raise.code = eventCode;
+		raise.content = Journal.Encode(eventContent);
+		raise.others = options.Receivers == ReceiverGroup.Others;
+		raise.cache = options.CachingOption == EventCaching.AddToRoomCacheGlobal;
+		journal.Append(raise);
+		Debug.Log("Photon: raised event " + eventCode + " to " + options.Receivers + " in room " + current.Name);
 		return true;
 	}
 
-	/// <summary>The master client removes another player from the room; only this client is ever here.</summary>
+	/// <summary>The master client removes another player from the room: that client leaves it.</summary>
 	public static bool CloseConnection(PhotonPlayer kickPlayer)
 	{
 		if (!isMasterClient || kickPlayer == localPlayer || !current.players.Contains(kickPlayer))
@@ -231,14 +199,14 @@ public static class PhotonNetwork
 			Debug.LogWarning("Photon: CloseConnection failed: not the master client or no such other player");
 			return false;
 		}
-		Room target = current;
-		target.players.Remove(kickPlayer);
+		Operation kick = Mine("kick");
+		kick.actor = kickPlayer.actorNumber;
+		journal.Append(kick);
 		Debug.Log("Photon: closed the connection of " + kickPlayer.NickName);
-		Later(() => { if (current == target) Callback(b => b.OnPhotonPlayerDisconnected(kickPlayer)); });
 		return true;
 	}
 
-	// ---- room properties (Room.SetCustomProperties) ----
+	// ---- room and player properties (Room.SetCustomProperties, IsOpen, IsVisible, PhotonPlayer.SetCustomProperties) ----
 
 	internal static void SetRoomProperties(Room target, Hashtable propertiesToSet)
 	{
@@ -250,16 +218,179 @@ public static class PhotonNetwork
 			return;
 		}
 		target.CustomProperties.Merge(propertiesToSet);
-		Hashtable changed = propertiesToSet.Copy();
-		Debug.Log("Photon: room " + target.Name + " properties set: " + changed.KeyList());
-		Later(() => { if (current == target) Callback(b => b.OnPhotonCustomRoomPropertiesChanged(changed)); });
+		Operation set = Mine("props");
+		set.props = Journal.Encode(propertiesToSet);
+		journal.Append(set);
+		Debug.Log("Photon: room " + target.Name + " properties set: " + propertiesToSet.KeyList());
+	}
+
+	/// <summary>IsOpen ("open") or IsVisible ("visible") of this client's room, set for every client.</summary>
+	internal static void SetRoomFlag(Room target, string flag)
+	{
+		if (state != State.InRoom || target != current) return;
+		Operation set = Mine(flag);
+		set.open = target.open;
+		set.visible = target.visible;
+		journal.Append(set);
+	}
+
+	/// <summary>The local player's properties reach the others in its room; outside a room they go with the next join.</summary>
+	internal static void SetPlayerProperties(PhotonPlayer target, Hashtable propertiesToSet)
+	{
+		if (target != localPlayer || state != State.InRoom) return;
+		Operation set = Mine("player");
+		set.player = Journal.Encode(propertiesToSet);
+		journal.Append(set);
+	}
+
+	// ---- the journal ----
+
+	/// <summary>A create or join of this client, which is joining from now; it carries what the others see of its player.</summary>
+	static Operation Request(string kind)
+	{
+		state = State.Joining;
+		Operation request = Mine(kind);
+		request.version = appVersion;
+		request.nick = localPlayer.NickName;
+		request.user = localPlayer.UserId;
+		request.player = Journal.Encode(localPlayer.customProperties);
+		return request;
+	}
+
+	static Operation Mine(string kind)
+	{
+		return new Operation { op = kind, client = localPlayer.client };
+	}
+
+	/// <summary>Applies an operation to the rooms and answers this client for what concerns it.</summary>
+	static void Replay(Operation op)
+	{
+		bool mine = op.client == localPlayer.client;
+		Room room = rooms.FirstOrDefault(r => r.players.Any(p => p.client == op.client));
+		PhotonPlayer sender = room == null ? null : room.players.First(p => p.client == op.client);
+		switch (op.op)
+		{
+			case "create":
+				if (Find(op.room, op.version) != null)
+				{
+					if (mine) Failed("create room " + op.room + " failed: a room of that name exists", null);
+					return;
+				}
+				var created = new Room(op.room, op.version, op.max, op.open, op.visible, Journal.Decode(op.props));
+				rooms.Add(created);
+				Enter(created, op, mine);
+				if (!mine) return;
+				Debug.Log("Photon: created room " + created.Name);
+				Callback(b => b.OnCreatedRoom());
+				if (current == created) Callback(b => b.OnJoinedRoom());
+				return;
+			case "join":
+				Room found = Find(op.room, op.version);
+				object[] error = found == null ? new object[] { (short)32758, "Game does not exist" }
+					: !found.IsOpen ? new object[] { (short)32764, "Game closed" }
+					: Full(found) ? new object[] { (short)32765, "Game full" }
+					: null;
+				if (error != null)
+				{
+					if (mine) Failed("join room " + op.room + " failed: " + error[1], b => b.OnPhotonJoinRoomFailed(error));
+					return;
+				}
+				Joined(found, op, mine, "joined room " + found.Name);
+				return;
+			case "random":
+				Room open = rooms.FirstOrDefault(r => r.appVersion == op.version && r.IsOpen && r.IsVisible && !Full(r));
+				if (open == null)
+				{
+					object[] none = { (short)32760, "No match found" };
+					if (mine) Failed("join random room failed: no open room", b => b.OnPhotonRandomJoinFailed(none));
+					return;
+				}
+				Joined(open, op, mine, "joined random room " + open.Name);
+				return;
+		}
+		if (room == null) return;
+		switch (op.op)
+		{
+			case "leave":
+				room.players.Remove(sender);
+				if (room.master == sender) room.master = room.players.FirstOrDefault();
+				if (room.players.Count == 0) rooms.Remove(room);
+				if (current == room && !mine) Callback(b => b.OnPhotonPlayerDisconnected(sender));
+				break;
+			case "props":
+				Hashtable changed = Journal.Decode(op.props);
+				room.CustomProperties.Merge(changed);
+				if (current == room) Callback(b => b.OnPhotonCustomRoomPropertiesChanged(changed));
+				break;
+			case "open":
+				room.open = op.open;
+				break;
+			case "visible":
+				room.visible = op.visible;
+				break;
+			case "player":
+				if (!mine) sender.customProperties.Merge(Journal.Decode(op.player));
+				break;
+			case "event":
+				op.actor = sender.actorNumber;
+				if (op.cache) room.cache.Add(op);
+				Deliver(room, op);
+				break;
+			case "kick":
+				if (current == room && localPlayer.actorNumber == op.actor) LeaveRoom();
+				break;
+		}
+	}
+
+	static void Failed(string message, Action<Photon.PunBehaviour> call)
+	{
+		state = State.OnMaster;
+		Debug.Log("Photon: " + message);
+		if (call != null) Callback(call);
+	}
+
+	/// <summary>A player enters a room; the one who joined hears OnJoinedRoom, then the room's cached events.</summary>
+	static void Joined(Room r, Operation op, bool mine, string message)
+	{
+		var cached = r.cache.ToList();
+		Enter(r, op, mine);
+		if (!mine) return;
+		Debug.Log("Photon: " + message);
+		Callback(b => b.OnJoinedRoom());
+		foreach (Operation e in cached) Deliver(r, e);
+	}
+
+	static void Enter(Room r, Operation op, bool mine)
+	{
+		PhotonPlayer entering = mine ? localPlayer : new PhotonPlayer { client = op.client, NickName = op.nick, UserId = op.user };
+		if (!mine) entering.customProperties.Merge(Journal.Decode(op.player));
+		r.players.Add(entering);
+		entering.actorNumber = ++r.lastActorNumber;
+		if (r.master == null) r.master = entering;
+		if (mine)
+		{
+			current = r;
+			state = State.InRoom;
+		}
+		else if (current == r) Callback(b => b.OnPhotonPlayerConnected(entering));
+	}
+
+	static void Deliver(Room r, Operation e)
+	{
+		if (current != r || OnEventCall == null || (e.others && e.client == localPlayer.client)) return;
+		object content = Journal.Decode(e.content);
+		foreach (EventCallback call in OnEventCall.GetInvocationList())
+		{
+			try { call((byte)e.code, content, e.actor); }
+			catch (Exception ex) { Debug.LogException(ex); }
+		}
 	}
 
 	// ---- the room list ----
 
-	static Room Find(string name)
+	static Room Find(string name, string version)
 	{
-		return rooms.FirstOrDefault(r => r.Name == name && r.appVersion == appVersion);
+		return rooms.FirstOrDefault(r => r.Name == name && r.appVersion == version);
 	}
 
 	static bool Full(Room r)
@@ -275,36 +406,22 @@ public static class PhotonNetwork
 		return false;
 	}
 
-	static void Enter(Room r)
-	{
-		r.players.Add(localPlayer);
-		localPlayer.actorNumber = ++r.lastActorNumber;
-		if (r.master == null) r.master = localPlayer;
-		current = r;
-		state = State.InRoom;
-	}
-
-	static void LeaveCurrent()
-	{
-		current.players.Remove(localPlayer);
-		if (current.master == localPlayer) current.master = current.players.FirstOrDefault();
-		if (current.players.Count == 0) rooms.Remove(current);
-		localPlayer.actorNumber = -1;
-		current = null;
-	}
-
 	// ---- the message queue ----
 
-	/// <summary>A fresh start of the player (Engine.Reset forgets the handler object) starts this client afresh: disconnected, no rooms.</summary>
+	/// <summary>A fresh start of the player (Engine.Reset forgets the handler object), or another shared folder,
+	/// starts this client afresh: disconnected, the rooms read again from the journal.</summary>
 	static void Check()
 	{
-		if (ReferenceEquals(handler, null) || (handler && Engine.roots.Contains(handler.gameObject))) return;
+		string folder = Environment.GetEnvironmentVariable("PHOTON_SHARED_FOLDER");
+		if (folder == journal.folder && (ReferenceEquals(handler, null) || (handler && Engine.roots.Contains(handler.gameObject)))) return;
 		handler = null;
 		state = State.Disconnected;
 		current = null;
 		localPlayer.actorNumber = -1;
+		localPlayer.client = Guid.NewGuid().ToString("N");
 		rooms.Clear();
 		pending.Clear();
+		journal.Reset(folder);
 		isMessageQueueRunning = true;
 	}
 
@@ -319,7 +436,7 @@ public static class PhotonNetwork
 		pending.Add(new Pending { frame = Time.frameCount, action = action });
 	}
 
-	/// <summary>Runs the answers queued in earlier frames, while the message queue runs.</summary>
+	/// <summary>Runs the answers queued in earlier frames, then replays the journal, while the message queue runs.</summary>
 	internal static void Dispatch()
 	{
 		while (isMessageQueueRunning && pending.Count > 0 && pending[0].frame < Time.frameCount)
@@ -328,6 +445,9 @@ public static class PhotonNetwork
 			pending.RemoveAt(0);
 			action();
 		}
+		journal.Read();
+		Operation op;
+		while (isMessageQueueRunning && (op = journal.Next()) != null) Replay(op);
 	}
 
 	static void Callback(Action<Photon.PunBehaviour> call)

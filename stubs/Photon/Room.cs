@@ -1,6 +1,6 @@
 // Stand-in for Photon PUN classic's room and player types (Room, PhotonPlayer, RoomOptions, TypedLobby,
-// RaiseEventOptions, ReceiverGroup, EventCaching, DisconnectCause, AuthenticationValues). A Room is the one
-// in-process record of that room (there is no server copy); PhotonNetwork keeps the list of them.
+// RaiseEventOptions, ReceiverGroup, EventCaching, DisconnectCause, AuthenticationValues). A Room is this
+// client's copy of that room as PhotonNetwork builds it from the journal; PhotonNetwork keeps the list of them.
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
 using UnityEngine;
@@ -12,17 +12,18 @@ public class Room
 	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
 	internal PhotonPlayer master;
 	internal int lastActorNumber;
+	internal readonly List<Operation> cache = new List<Operation>();
 	readonly Hashtable properties = new Hashtable();
-	bool open, visible;
+	internal bool open, visible;
 
-	internal Room(string name, string appVersion, RoomOptions options)
+	internal Room(string name, string appVersion, int maxPlayers, bool open, bool visible, Hashtable customRoomProperties)
 	{
 		Name = name;
 		this.appVersion = appVersion;
-		maxPlayers = options.MaxPlayers;
-		open = options.IsOpen;
-		visible = options.IsVisible;
-		if (options.CustomRoomProperties != null) properties.Merge(options.CustomRoomProperties);
+		this.maxPlayers = maxPlayers;
+		this.open = open;
+		this.visible = visible;
+		properties.Merge(customRoomProperties);
 	}
 
 	public string Name { get; private set; }
@@ -30,25 +31,26 @@ public class Room
 	public bool IsOpen
 	{
 		get { return open; }
-		set { if (open != value) { open = value; Debug.Log("Photon: room " + Name + (value ? " opened" : " closed")); } }
+		set { if (open != value) { open = value; Debug.Log("Photon: room " + Name + (value ? " opened" : " closed")); PhotonNetwork.SetRoomFlag(this, "open"); } }
 	}
 
 	public bool IsVisible
 	{
 		get { return visible; }
-		set { if (visible != value) { visible = value; Debug.Log("Photon: room " + Name + (value ? " made visible" : " hidden")); } }
+		set { if (visible != value) { visible = value; Debug.Log("Photon: room " + Name + (value ? " made visible" : " hidden")); PhotonNetwork.SetRoomFlag(this, "visible"); } }
 	}
 
 	public Hashtable CustomProperties { get { return properties; } }
 	public Hashtable customProperties { get { return properties; } }
 
-	/// <summary>Merges the given properties (a null value removes its key); every client in the room, this one, hears OnPhotonCustomRoomPropertiesChanged.</summary>
+	/// <summary>Merges the given properties (a null value removes its key); every client in the room, this one too, hears OnPhotonCustomRoomPropertiesChanged.</summary>
 	public void SetCustomProperties(Hashtable propertiesToSet) { PhotonNetwork.SetRoomProperties(this, propertiesToSet); }
 }
 
 public class PhotonPlayer
 {
 	internal int actorNumber = -1;
+	internal string client;
 	readonly Hashtable properties = new Hashtable();
 
 	public string NickName { get; set; } = "";
@@ -56,12 +58,13 @@ public class PhotonPlayer
 	public string UserId { get; set; }
 	public Hashtable customProperties { get { return properties; } }
 
-	/// <summary>Merges the given properties into this player's (a null value removes its key).</summary>
+	/// <summary>Merges the given properties into this player's (a null value removes its key); the others in the room see them.</summary>
 	public void SetCustomProperties(Hashtable propertiesToSet)
 	{
 		if (propertiesToSet == null) return;
 		properties.Merge(propertiesToSet);
 		Debug.Log("Photon: player " + NickName + " properties set: " + propertiesToSet.KeyList());
+		PhotonNetwork.SetPlayerProperties(this, propertiesToSet);
 	}
 }
 
