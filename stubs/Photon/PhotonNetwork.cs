@@ -52,7 +52,8 @@ public static class PhotonNetwork
 	public static bool connecting { get { Check(); return state == State.Connecting; } }
 	public static bool connectedAndReady { get { Check(); return state == State.OnMaster || state == State.InRoom; } }
 	public static bool inRoom { get { Check(); return state == State.InRoom; } }
-	public static Room room { get { return inRoom ? current : null; } }
+	/// <summary>The room this client is in; after Disconnect still the one it was in, until the disconnect is done, as in PUN.</summary>
+	public static Room room { get { Check(); return current; } }
 	public static bool isMasterClient { get { return inRoom && current.master == localPlayer; } }
 	public static PhotonPlayer[] playerList { get { return inRoom ? current.players.ToArray() : new PhotonPlayer[0]; } }
 	public static PhotonPlayer[] otherPlayers { get { return inRoom ? current.players.Where(p => p != localPlayer).ToArray() : new PhotonPlayer[0]; } }
@@ -100,7 +101,6 @@ public static class PhotonNetwork
 		if (state == State.Disconnected) return;
 		bool hadRoom = state == State.InRoom || state == State.Leaving;
 		if (state == State.InRoom || state == State.Joining) journal.Append(Mine("leave"));
-		current = null;
 		localPlayer.actorNumber = -1;
 		localPlayer.client = Guid.NewGuid().ToString("N");
 		state = State.Disconnected;
@@ -108,6 +108,7 @@ public static class PhotonNetwork
 		Debug.Log("Photon: disconnected");
 		Later(() =>
 		{
+			current = null;
 			if (hadRoom) Callback(b => b.OnLeftRoom());
 			Callback(b => b.OnDisconnectedFromPhoton());
 		});
@@ -282,7 +283,7 @@ public static class PhotonNetwork
 				if (!mine) return;
 				Debug.Log("Photon: created room " + created.Name);
 				Callback(b => b.OnCreatedRoom());
-				if (current == created) Callback(b => b.OnJoinedRoom());
+				if (In(created)) Callback(b => b.OnJoinedRoom());
 				return;
 			case "join":
 				Room found = Find(op.room, op.version);
@@ -315,12 +316,12 @@ public static class PhotonNetwork
 				room.players.Remove(sender);
 				if (room.master == sender) room.master = room.players.FirstOrDefault();
 				if (room.players.Count == 0) rooms.Remove(room);
-				if (current == room && !mine) Callback(b => b.OnPhotonPlayerDisconnected(sender));
+				if (In(room) && !mine) Callback(b => b.OnPhotonPlayerDisconnected(sender));
 				break;
 			case "props":
 				Hashtable changed = Journal.Decode(op.props);
 				room.CustomProperties.Merge(changed);
-				if (current == room) Callback(b => b.OnPhotonCustomRoomPropertiesChanged(changed));
+				if (In(room)) Callback(b => b.OnPhotonCustomRoomPropertiesChanged(changed));
 				break;
 			case "open":
 				room.open = op.open;
@@ -337,7 +338,7 @@ public static class PhotonNetwork
 				Deliver(room, op);
 				break;
 			case "kick":
-				if (current == room && localPlayer.actorNumber == op.actor) LeaveRoom();
+				if (In(room) && localPlayer.actorNumber == op.actor) LeaveRoom();
 				break;
 		}
 	}
@@ -372,12 +373,12 @@ public static class PhotonNetwork
 			current = r;
 			state = State.InRoom;
 		}
-		else if (current == r) Callback(b => b.OnPhotonPlayerConnected(entering));
+		else if (In(r)) Callback(b => b.OnPhotonPlayerConnected(entering));
 	}
 
 	static void Deliver(Room r, Operation e)
 	{
-		if (current != r || OnEventCall == null || (e.others && e.client == localPlayer.client)) return;
+		if (!In(r) || OnEventCall == null || (e.others && e.client == localPlayer.client)) return;
 		object content = Journal.Decode(e.content);
 		foreach (EventCallback call in OnEventCall.GetInvocationList())
 		{
@@ -387,6 +388,11 @@ public static class PhotonNetwork
 	}
 
 	// ---- the room list ----
+
+	static bool In(Room r)
+	{
+		return state == State.InRoom && current == r;
+	}
 
 	static Room Find(string name, string version)
 	{
