@@ -171,10 +171,10 @@ namespace Firebase.Database
         }
 
         // long for integers, double for other numbers, bool, string, Dictionary<string, object>
-        // for objects (List<object> when the keys are array indexes), null when absent.
+        // for objects, null when absent.
         public object Value
         {
-            get { return DatabaseTree.ToValue(node); }
+            get { return node; }
         }
 
         public object GetValue(bool useExportFormat)
@@ -347,18 +347,13 @@ namespace Firebase.Database
             {
                 return value;
             }
-            if (value is sbyte || value is byte || value is short || value is ushort || value is int || value is uint || value is long)
+            if (value is int || value is long)
             {
                 return Convert.ToInt64(value, CultureInfo.InvariantCulture);
             }
-            if (value is ulong || value is float || value is double || value is decimal)
+            if (value is double)
             {
-                double number = Convert.ToDouble(value, CultureInfo.InvariantCulture);
-                if (double.IsNaN(number) || double.IsInfinity(number))
-                {
-                    throw new ArgumentException("The database cannot store " + number);
-                }
-                return Number(number);
+                return Number((double)value);
             }
             var dictionary = value as IDictionary;
             if (dictionary != null)
@@ -379,22 +374,6 @@ namespace Firebase.Database
                     {
                         map[Convert.ToString(entry.Key, CultureInfo.InvariantCulture)] = child;
                     }
-                }
-                return map.Count > 0 ? map : null;
-            }
-            var list = value as IEnumerable;
-            if (list != null)
-            {
-                var map = new Dictionary<string, object>();
-                int index = 0;
-                foreach (object item in list)
-                {
-                    object child = ToNode(item, now);
-                    if (child != null)
-                    {
-                        map[index.ToString(CultureInfo.InvariantCulture)] = child;
-                    }
-                    index++;
                 }
                 return map.Count > 0 ? map : null;
             }
@@ -424,51 +403,6 @@ namespace Firebase.Database
                 copy[pair.Key] = Copy(pair.Value);
             }
             return copy;
-        }
-
-        // A node as DataSnapshot.Value gives it: objects whose keys are mostly the indexes
-        // 0..n-1 come back as a List<object> (gaps are null), other objects as dictionaries.
-        internal static object ToValue(object node)
-        {
-            var map = node as Dictionary<string, object>;
-            if (map == null)
-            {
-                return node;
-            }
-            int max = -1;
-            bool isArray = true;
-            foreach (string key in map.Keys)
-            {
-                int index;
-                if (!IsIndex(key, out index))
-                {
-                    isArray = false;
-                    break;
-                }
-                max = Math.Max(max, index);
-            }
-            if (isArray && map.Count * 2 > max + 1)
-            {
-                var list = new List<object>();
-                for (int i = 0; i <= max; i++)
-                {
-                    object item;
-                    list.Add(map.TryGetValue(i.ToString(CultureInfo.InvariantCulture), out item) ? ToValue(item) : null);
-                }
-                return list;
-            }
-            var value = new Dictionary<string, object>();
-            foreach (var pair in map)
-            {
-                value[pair.Key] = ToValue(pair.Value);
-            }
-            return value;
-        }
-
-        static bool IsIndex(string key, out int index)
-        {
-            return int.TryParse(key, NumberStyles.None, CultureInfo.InvariantCulture, out index)
-                && index.ToString(CultureInfo.InvariantCulture) == key;
         }
 
         // Keys: those that read as 32-bit integers first, in numeric order, then the rest as text.
@@ -542,31 +476,9 @@ namespace Firebase.Database
             {
                 return;
             }
-            try
+            using (var document = JsonDocument.Parse(File.ReadAllText(filePath)))
             {
-                string text = File.ReadAllText(filePath);
-                if (text.Trim().Length == 0)
-                {
-                    return;
-                }
-                var options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
-                using (var document = JsonDocument.Parse(text, options))
-                {
-                    root = FromJson(document.RootElement);
-                }
-            }
-            catch (Exception e) when (e is JsonException || e is IOException || e is UnauthorizedAccessException)
-            {
-                // Keep the unreadable file beside the one about to be rewritten.
-                Debug.Log("Firebase Database: cannot read " + filePath + " (" + e.Message + "); starting empty, the old file is kept as " + filePath + ".unreadable");
-                try
-                {
-                    File.Copy(filePath, filePath + ".unreadable", true);
-                }
-                catch (IOException)
-                {
-                }
-                root = null;
+                root = FromJson(document.RootElement);
             }
         }
 
@@ -584,21 +496,6 @@ namespace Firebase.Database
                         {
                             map[property.Name] = child;
                         }
-                    }
-                    return map.Count > 0 ? map : null;
-                }
-                case JsonValueKind.Array:
-                {
-                    var map = new Dictionary<string, object>();
-                    int index = 0;
-                    foreach (var item in element.EnumerateArray())
-                    {
-                        object child = FromJson(item);
-                        if (child != null)
-                        {
-                            map[index.ToString(CultureInfo.InvariantCulture)] = child;
-                        }
-                        index++;
                     }
                     return map.Count > 0 ? map : null;
                 }
@@ -624,33 +521,21 @@ namespace Firebase.Database
 
         static void Save()
         {
-            try
+            using (var stream = new MemoryStream())
             {
-                string folder = Path.GetDirectoryName(filePath);
-                if (!string.IsNullOrEmpty(folder))
+                using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true }))
                 {
-                    Directory.CreateDirectory(folder);
-                }
-                using (var stream = new MemoryStream())
-                {
-                    using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = true }))
+                    if (root == null)
                     {
-                        if (root == null)
-                        {
-                            writer.WriteStartObject();
-                            writer.WriteEndObject();
-                        }
-                        else
-                        {
-                            WriteJson(writer, root);
-                        }
+                        writer.WriteStartObject();
+                        writer.WriteEndObject();
                     }
-                    File.WriteAllText(filePath, Encoding.UTF8.GetString(stream.ToArray()) + Environment.NewLine);
+                    else
+                    {
+                        WriteJson(writer, root);
+                    }
                 }
-            }
-            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
-            {
-                Debug.Log("Firebase Database: cannot write " + filePath + " (" + e.Message + ")");
+                File.WriteAllText(filePath, Encoding.UTF8.GetString(stream.ToArray()) + Environment.NewLine);
             }
         }
 

@@ -78,53 +78,19 @@ namespace Firebase.RemoteConfig
             {
                 return values;
             }
-            try
+            using (var document = JsonDocument.Parse(File.ReadAllText(path)))
             {
-                var options = new JsonDocumentOptions { AllowTrailingCommas = true, CommentHandling = JsonCommentHandling.Skip };
-                using (var document = JsonDocument.Parse(File.ReadAllText(path), options))
+                foreach (var property in document.RootElement.EnumerateObject())
                 {
-                    if (document.RootElement.ValueKind != JsonValueKind.Object)
-                    {
-                        Debug.Log("Firebase Remote Config: " + path + " is not a JSON object; using the defaults");
-                        return values;
-                    }
-                    foreach (var property in document.RootElement.EnumerateObject())
-                    {
-                        switch (property.Value.ValueKind)
-                        {
-                            case JsonValueKind.String:
-                                values[property.Name] = property.Value.GetString();
-                                break;
-                            case JsonValueKind.True:
-                                values[property.Name] = "true";
-                                break;
-                            case JsonValueKind.False:
-                                values[property.Name] = "false";
-                                break;
-                            case JsonValueKind.Null:
-                                break;
-                            default:
-                                values[property.Name] = property.Value.GetRawText();
-                                break;
-                        }
-                    }
+                    values[property.Name] = property.Value.ValueKind == JsonValueKind.String ? property.Value.GetString() : property.Value.GetRawText();
                 }
-                Debug.Log("Firebase Remote Config: fetched " + values.Count + " values from " + path);
             }
-            catch (Exception e) when (e is JsonException || e is IOException || e is UnauthorizedAccessException)
-            {
-                Debug.Log("Firebase Remote Config: cannot read " + path + " (" + e.Message + "); using the defaults");
-                values.Clear();
-            }
+            Debug.Log("Firebase Remote Config: fetched " + values.Count + " values from " + path);
             return values;
         }
 
         static string ToText(object value)
         {
-            if (value == null)
-            {
-                return string.Empty;
-            }
             if (value is bool)
             {
                 return (bool)value ? "true" : "false";

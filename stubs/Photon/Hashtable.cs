@@ -29,13 +29,6 @@ namespace ExitGames.Client.Photon
 			}
 		}
 
-		internal Hashtable Copy()
-		{
-			var copy = new Hashtable();
-			foreach (KeyValuePair<object, object> pair in (Dictionary<object, object>)this) copy.Add(pair.Key, pair.Value);
-			return copy;
-		}
-
 		internal string KeyList()
 		{
 			return string.Join(", ", Keys);
