@@ -1,11 +1,5 @@
-// The player's input routing: each line of standard input is one user command.
-//   tap PATH                            clicks the Button or Toggle of the object at PATH (e.g. UiManager/mainScreen/QuickPlayButton)
-//   type PATH TEXT                      fills the InputField at PATH and ends the edit
-//   wait SECONDS                        runs frames for that many simulated seconds
-//   call PATH COMPONENT.METHOD [ARG]    calls a public method of a component, as a button wired in the inspector does
-//   back                                presses the device's back key (Escape)
-//   show                                prints the active objects with their Texts, tappable objects and last animation
-//   quit                                ends
+// The player's input routing: each line of standard input is one user command (tap, type, wait, call, back, show,
+// quit: README.md says what each does).
 using System;
 using System.Globalization;
 using System.Linq;

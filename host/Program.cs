@@ -1,7 +1,5 @@
-// The start: Unity's player and no more. It creates the root objects of each scene as the scene would,
-// runs the frames, and routes a user's input read from standard input, one command a line. At a terminal,
-// while no line is waiting, the frames go on in real time, so what another device (another host process)
-// does shows as it arrives; input from a file or a pipe runs frames only as its commands do.
+// The start: Unity's player and no more. It builds each scene's root objects, runs the frames and routes standard
+// input, one command a line; at a terminal the frames go on in real time while no line waits.
 using System;
 using System.Collections.Concurrent;
 using System.Threading;

@@ -1,7 +1,6 @@
-// Stand-in for the Google Mobile Ads (AdMob) Unity plugin: an interstitial loads at once (it reports
-// loaded in the next frame) and, shown, opens and is watched to the end (opening in the next frame,
-// closed in the frame after), so the game's own shown and close handling runs. Each ad shown logs one
-// line. Each event is raised on the main loop (Engine.NextFrame), as the plugin delivers them.
+// Stand-in for the Google Mobile Ads (AdMob) Unity plugin: an interstitial reports loaded in the next frame and,
+// shown, logs one line, opens in the next frame and closes in the one after (Engine.NextFrame, on the main loop),
+// so the game's own shown and close handling runs.
 using System;
 using UnityEngine;
 

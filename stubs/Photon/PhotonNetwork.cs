@@ -1,13 +1,8 @@
-// Stand-in for Photon PUN classic's PhotonNetwork, with no server. Connecting, creating, joining (by name or at
-// random) and leaving rooms, room and player custom properties and RaiseEvent with its room cache are operations
-// in a journal (Journal.cs) that every client replays in order: each keeps the rooms as the journal builds them
-// and hears what concerns its own room. Alone (no PHOTON_SHARED_FOLDER) this process is the one client, and no
-// other player ever joins; with that setting, host processes started with the same folder share the rooms as
-// clients of one server (PhotonNetwork.time is then the wall clock). Each answer comes as the PUN callback on
-// every active PunBehaviour (events through OnEventCall) in a later frame, from the Update of a hidden handler
-// object, and waits while isMessageQueueRunning is false, as PUN's message queue does. Rooms are kept apart by
-// the game version given to ConnectUsingSettings. PHOTON_REFUSE_CONNECTION=1 makes every connect fail with
-// OnFailedToConnectToPhoton. Each network action logs one "Photon: ..." line.
+// Stand-in for Photon PUN classic's PhotonNetwork, with no server: rooms (kept apart by game version), their
+// properties and RaiseEvent with its room cache are operations in a journal (Journal.cs) that every client replays
+// in order. Alone this process is the one client; host processes with the same PHOTON_SHARED_FOLDER share the rooms
+// (PhotonNetwork.time is then the wall clock). Answers come as PUN callbacks (events through OnEventCall) in a later
+// frame, held while isMessageQueueRunning is false. PHOTON_REFUSE_CONNECTION=1 makes connecting fail.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,7 +42,7 @@ public static class PhotonNetwork
 	// ---- what the game reads ----
 
 	public static PhotonPlayer player { get { return localPlayer; } }
-	public static string playerName { get { return localPlayer.NickName; } set { localPlayer.NickName = value ?? ""; } }
+	public static string playerName { get { return localPlayer.NickName; } set { localPlayer.NickName = value; } }
 	public static bool connected { get { Check(); return state != State.Disconnected && state != State.Connecting; } }
 	public static bool connecting { get { Check(); return state == State.Connecting; } }
 	public static bool connectedAndReady { get { Check(); return state == State.OnMaster || state == State.InRoom; } }
@@ -75,7 +70,7 @@ public static class PhotonNetwork
 			Debug.LogWarning("Photon: ConnectUsingSettings failed: already connected or connecting");
 			return false;
 		}
-		appVersion = gameVersion ?? "";
+		appVersion = gameVersion;
 		state = State.Connecting;
 		Later(() =>
 		{
@@ -117,13 +112,12 @@ public static class PhotonNetwork
 	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
 	{
 		if (!OnMaster("CreateRoom")) return false;
-		var options = roomOptions ?? new RoomOptions();
 		Operation create = Request("create");
 		create.room = string.IsNullOrEmpty(roomName) ? Guid.NewGuid().ToString() : roomName;
-		create.max = options.MaxPlayers;
-		create.open = options.IsOpen;
-		create.visible = options.IsVisible;
-		create.props = Journal.Encode(options.CustomRoomProperties);
+		create.max = roomOptions.MaxPlayers;
+		create.open = roomOptions.IsOpen;
+		create.visible = roomOptions.IsVisible;
+		create.props = Journal.Encode(roomOptions.CustomRoomProperties);
 		journal.Append(create);
 		return true;
 	}
@@ -181,7 +175,6 @@ public static class PhotonNetwork
 			Debug.LogWarning("Photon: RaiseEvent " + eventCode + " failed: not in a room");
 			return false;
 		}
-		options = options ?? RaiseEventOptions.Default;
 		Operation raise = Mine("event");
 		raise.code = eventCode;
 		raise.content = Journal.Encode(eventContent);

@@ -145,15 +145,13 @@ namespace UnityEngine
 		{
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				string childName = value.ValueKind == JsonValueKind.String ? value.GetString() : value.GetProperty("name").GetString();
+				string childName = value.GetString();
 				var go = owner.transform.Find(childName)?.gameObject;
 				if (go == null)
 				{
 					go = new GameObject(childName, owner.gameObject.isAsset) { isPlaceholder = true };
 					go.transform.SetParent(owner.transform, false);
 				}
-				if (value.ValueKind == JsonValueKind.Object && value.TryGetProperty("position", out var pos))
-					go.transform.localPosition = JsonSerializer.Deserialize<Vector3>(pos.GetRawText(), options);
 				if (type == typeof(GameObject)) return go;
 				return typeof(Transform).IsAssignableFrom(type) ? go.transform : go.GetComponent(type);
 			}

@@ -1,7 +1,6 @@
-// Stand-in for Unity Ads (UnityEngine.Advertisements): the platform is supported, initializing makes
-// every placement ready at once, and a shown ad logs one line and reports that it was watched to the end
-// (ShowResult.Finished) one frame later on the main loop (Engine.NextFrame), so the game's own reward
-// handling runs.
+// Stand-in for Unity Ads (UnityEngine.Advertisements): the platform is supported, initializing makes every
+// placement ready at once, and a shown ad (the game shows only a ready one) logs one line and reports that it was
+// watched to the end (ShowResult.Finished) one frame later (Engine.NextFrame), so the game's own reward handling runs.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -27,15 +26,8 @@ namespace UnityEngine.Advertisements
 
 		public static void Show(string placementId, ShowOptions options)
 		{
-			Action<ShowResult> callback = options?.resultCallback;
-			if (!IsReady(placementId))
-			{
-				Debug.LogError("UnityAds: placement " + placementId + " is not ready");
-				if (callback != null) Engine.NextFrame(() => callback(ShowResult.Failed));
-				return;
-			}
 			Debug.Log("UnityAds: placement " + placementId + " shown and watched to the end");
-			if (callback != null) Engine.NextFrame(() => callback(ShowResult.Finished));
+			Engine.NextFrame(() => options.resultCallback(ShowResult.Finished));
 		}
 	}
 

@@ -1,10 +1,7 @@
-// Stand-in for UnityEngine.WWW: a real HTTP GET through System.Net.Http, started when the object is made
-// and finished on a background task; a coroutine that yields it waits until it is done. Offline rule:
-// STANDIN_HTTP_SERVER (e.g. "http://127.0.0.1:8080", a server on this machine) takes the place of the
-// scheme, host and port of every URL, keeping path and query; with none set, every request fails at
-// once as it does offline ("Cannot resolve destination host"), so the code's offline path runs.
-// A file:// URL reads the local file, as Unity's WWW does. A server that is not loopback is refused, and no proxy is used: no other host is ever contacted.
-// texture is a blank 2x2 Texture2D (nothing is drawn).
+// Stand-in for UnityEngine.WWW: a real HTTP GET, started when the object is made; a coroutine that yields it waits
+// until it is done. STANDIN_HTTP_SERVER (a server on this machine, never another host) takes the place of the
+// scheme, host and port of every URL; with none set, every request fails at once as it does offline. A file:// URL
+// reads the local file. texture is a blank 2x2 Texture2D (nothing is drawn).
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;

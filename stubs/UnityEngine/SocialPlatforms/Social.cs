@@ -1,22 +1,14 @@
 // Stand-in for UnityEngine's Social API (UnityEngine.Social and UnityEngine.SocialPlatforms, .Impl, .GameCenter):
-// Social passes every call to the active platform (Social.Active), which the game sets to Google Play Games.
-// Until a platform is activated, the default one signs nobody in and accepts no reports. Game Center is iOS
-// only, so its call does nothing on this (Android) player.
+// Social passes every call to the active platform (Social.Active), which the game sets to Google Play Games at
+// its start. Game Center is iOS only, so its call does nothing on this (Android) player.
 using System;
 using UnityEngine.SocialPlatforms;
-using UnityEngine.SocialPlatforms.Impl;
 
 namespace UnityEngine
 {
 	public static class Social
 	{
-		static ISocialPlatform active;
-
-		public static ISocialPlatform Active
-		{
-			get { return active ?? (active = new Local()); }
-			set { active = value; }
-		}
+		public static ISocialPlatform Active { get; set; }
 
 		public static ILocalUser localUser { get { return Active.localUser; } }
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback) { Active.ReportProgress(achievementID, progress, callback); }
@@ -53,27 +45,6 @@ namespace UnityEngine.SocialPlatforms
 	public interface ILeaderboard
 	{
 		string id { get; set; }
-	}
-
-	/// <summary>The platform before any is activated: nobody signs in, no report is accepted.</summary>
-	sealed class Local : ISocialPlatform, ILocalUser
-	{
-		public ILocalUser localUser { get { return this; } }
-		public string userName { get { return string.Empty; } }
-		public string id { get { return string.Empty; } }
-		public bool authenticated { get { return false; } }
-
-		public void Authenticate(Action<bool> callback) { Fail("Authenticate", callback); }
-		public void ReportProgress(string achievementID, double progress, Action<bool> callback) { Fail("ReportProgress", callback); }
-		public void ReportScore(long score, string board, Action<bool> callback) { Fail("ReportScore", callback); }
-		public IAchievement CreateAchievement() { return new Achievement(); }
-		public ILeaderboard CreateLeaderboard() { return new Leaderboard(); }
-
-		static void Fail(string call, Action<bool> callback)
-		{
-			Debug.Log("Social." + call + ": no social platform is active");
-			callback?.Invoke(false);
-		}
 	}
 }
 
