@@ -149,6 +149,19 @@ namespace Tests
 			Assert.Equal("ID : " + userId, game.Text("UiManager/settingsScreen/userID"));
 		}
 
+		[Fact]
+		public void OfflineThePlayWithFriendsProfilePopupOffersItsButtonsAndCancelGoesBackToTheMainScreen()
+		{
+			const string Popup = "UiManager/userProfileRestoreScreen";
+			var game = Session.Named();
+			game.Do("tap UiManager/mainScreen/PlayFriendsButton", "wait 1");
+			Assert.Equal("Please connect to internet & check again.", game.Text(Popup + "/messageText"));
+			Assert.True(game.Shown(Popup + "/okayButton") && game.Shown(Popup + "/cancelButton"));
+			game.Do("call " + Popup + " UserProfileRestoreScreen.OnCloseButtonClicked");
+			Assert.False(game.Shown(Popup));
+			Assert.True(game.Shown("UiManager/mainScreen"));
+		}
+
 		[Theory]
 		[InlineData(true, 30)]
 		[InlineData(false, 20)]

@@ -80,6 +80,13 @@ namespace Tests
 			Assert.Equal(wins + (won ? 1 : 0), Stats.TotalOnlineRandomGameWins);
 			Assert.Equal(trophies + (won ? 2 : 0), Stats.OfflineTrophies);
 			Assert.Equal(won ? "+2" : "0", game.Text("UiManager/winnerScreen/winnerBanner(Clone)[" + (won ? 0 : 1) + "]/score"));
+
+			// A second online game of the same start seats the computer again.
+			game.Do("tap UiManager/winnerScreen/mainMenu", "wait 1");
+			Open(game);
+			game.Do("tap " + Online + "/twoPlayer", "tap " + Online + "/redButton", "wait 5");
+			Assert.True(game.Shown("UiManager/gamePlayScreen"));
+			Assert.Equal(PlayerMode.Computer, Players.players[1].mode);
 		}
 
 		[Fact]

@@ -96,6 +96,14 @@ public static class PhotonNetwork
 		if (state == State.Disconnected) return;
 		bool hadRoom = state == State.InRoom || state == State.Leaving;
 		if (state == State.InRoom || state == State.Joining) journal.Append(Mine("leave"));
+		Room was = rooms.FirstOrDefault(r => r.players.Contains(localPlayer));
+		if (was != null)
+		{
+			// the room holds the leaving player under its old id until its leave is replayed; this client is new
+			var left = new PhotonPlayer { client = localPlayer.client, NickName = localPlayer.NickName, actorNumber = localPlayer.actorNumber };
+			was.players[was.players.IndexOf(localPlayer)] = left;
+			if (was.master == localPlayer) was.master = left;
+		}
 		localPlayer.actorNumber = -1;
 		localPlayer.client = Guid.NewGuid().ToString("N");
 		state = State.Disconnected;

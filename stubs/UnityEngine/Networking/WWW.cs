@@ -1,7 +1,8 @@
 // Stand-in for UnityEngine.WWW: a real HTTP GET, started when the object is made; a coroutine that yields it waits
 // until it is done. STANDIN_HTTP_SERVER (a server on this machine, never another host) takes the place of the
-// scheme, host and port of every URL; with none set, every request fails at once as it does offline. A file:// URL
-// reads the local file. texture is a blank 2x2 Texture2D (nothing is drawn).
+// scheme, host and port of every URL; with none set, every request fails as it does offline. A file:// URL reads
+// the local file. As with a real request, none is done in the frame that makes it. texture is a blank 2x2
+// Texture2D (nothing is drawn).
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -12,10 +13,11 @@ namespace UnityEngine
 	public class WWW : CustomYieldInstruction
 	{
 		readonly Task<StandInHttp.Reply> request;
+		readonly int frame = Time.frameCount;
 
 		public WWW(string url) { request = StandInHttp.Get(url); }
 
-		public bool isDone { get { return request.IsCompleted; } }
+		public bool isDone { get { return request.IsCompleted && Time.frameCount > frame; } }
 		public override bool keepWaiting { get { return !isDone; } }
 
 		/// <summary>Null while loading and on success, else what went wrong.</summary>
