@@ -25,6 +25,7 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<Object, float>> pendingDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, GameObject> foundPlaceholders = new Dictionary<string, GameObject>();
 		static readonly MainThreadScheduler scheduler = new MainThreadScheduler();
+		internal static TaskScheduler MainThread { get { return scheduler; } }
 		static List<Component> building;
 		internal static bool Building { get { return building != null; } }
 		static readonly HashSet<Component> sceneComponents = new HashSet<Component>();
