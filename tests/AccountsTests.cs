@@ -195,12 +195,18 @@ namespace Tests
 		{
 			using var online = new Online();
 			var game = Online.NewUser();
+			Singleton<Metrics>.Instance.TotalOnlineRandomGameWins = 4;
+			Singleton<Metrics>.Instance.BlitzOnlineRandomGameWins = 1;
+			long trophies = Singleton<Metrics>.Instance.Trophies;
 			Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference.Child("Compensation/g0000000001")
-				.SetValueAsync(new System.Collections.Generic.Dictionary<string, object> { ["GemWallet"] = 100L, ["TotalGames"] = 3L });
+				.SetValueAsync(new System.Collections.Generic.Dictionary<string, object> { ["GemWallet"] = 100L, ["TotalGames"] = 3L,
+					["TotalOnlineRandomGameWins"] = 6L, ["BlitzOnlineRandomGameWins"] = 2L });
 			Engine.Run(() => Singleton<Compensation>.Instance.FetchAsync());
 			game.Do("wait 1");
 			Assert.Equal(120, Singleton<Wallet>.Instance.GemCount);
 			Assert.Equal(3, Singleton<Metrics>.Instance.TotalGames);
+			// Trophies grow by the fetched wins, not by the merged totals.
+			Assert.Equal(trophies + 8, Singleton<Metrics>.Instance.Trophies);
 			Assert.Null(Online.Db(game)["Compensation"]);
 		}
 

@@ -169,9 +169,7 @@ namespace Core
 				if (ds.Child ("TotalOnlineRandomGameWins").Value != null)
 				{
 					Metrics.Instance.TotalOnlineRandomGameWins += Int64.Parse (ds.Child ("TotalOnlineRandomGameWins").Value.ToString ());
-					// Adds the running total after the merge, not just the fetched value; e.g.
-					// local 4 plus fetched 6 adds 10 trophies.
-					Metrics.Instance.Trophies += Metrics.Instance.TotalOnlineRandomGameWins;
+					Metrics.Instance.Trophies += Int64.Parse (ds.Child ("TotalOnlineRandomGameWins").Value.ToString ());
 				}
 				
 				if (ds.Child ("TotalGamesBlitz").Value != null)
@@ -202,7 +200,7 @@ namespace Core
 				if (ds.Child ("BlitzOnlineRandomGameWins").Value != null)
 				{
 					Metrics.Instance.BlitzOnlineRandomGameWins += Int64.Parse (ds.Child ("BlitzOnlineRandomGameWins").Value.ToString ());
-					Metrics.Instance.Trophies += Metrics.Instance.BlitzOnlineRandomGameWins;
+					Metrics.Instance.Trophies += Int64.Parse (ds.Child ("BlitzOnlineRandomGameWins").Value.ToString ());
 				}
 				
 				//Restoring Wallet Objects
