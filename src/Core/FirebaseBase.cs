@@ -103,7 +103,7 @@ namespace Core
         {
             try
             {
-                dbReference.Child(tableName).Child(rowRoot).Child(rowParent).Child(row);
+                dbReference.Child(tableName).Child(rowRoot).Child(rowParent).Child(row).SetValueAsync(value);
             }
             catch (Exception e)
             {

@@ -1,4 +1,5 @@
 using Firebase.Analytics;
+using Firebase.Extensions;
 using Firebase.Unity.Editor;
 using System;
 using UnityEngine;
@@ -147,7 +148,7 @@ namespace Core
         {
             get
             {
-                return PlayerPrefs.GetInt(PlayerPrefsStrings.REFERRAL_BONUS_LIMIT_IN_GEMS);
+                return PlayerPrefs.GetInt(PlayerPrefsStrings.REFERRAL_BONUS_LIMIT_IN_GEMS, DefaultValues.REFERRAL_BONUS_LIMIT_IN_GEMS);
             }
             set
             {
@@ -296,7 +297,7 @@ namespace Core
             {
                 Firebase.FirebaseApp.DefaultInstance.SetEditorDatabaseUrl("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
                 var firebaseRef = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
-                firebaseRef.Child("Referral").Child(generatedReferralID).GetValueAsync().ContinueWith(task =>
+                firebaseRef.Child("Referral").Child(generatedReferralID).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (!task.IsFaulted)
                     {
@@ -377,7 +378,7 @@ namespace Core
             {
                 Firebase.FirebaseApp.DefaultInstance.SetEditorDatabaseUrl("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
                 var firebaseRef = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
-                firebaseRef.Child("Referral").Child(passedRefereeID).GetValueAsync().ContinueWith(task =>
+                firebaseRef.Child("Referral").Child(passedRefereeID).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (!task.IsFaulted)
                     {
@@ -436,7 +437,7 @@ namespace Core
             {
                 Firebase.FirebaseApp.DefaultInstance.SetEditorDatabaseUrl("https://YOUR_FIREBASE_PROJECT.firebaseio.com/");
                 var firebaseRef = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
-                firebaseRef.Child("Referral").Child(MyReferralID).GetValueAsync().ContinueWith(task =>
+                firebaseRef.Child("Referral").Child(MyReferralID).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (!task.IsFaulted)
                     {
