@@ -47,7 +47,7 @@ public class AvatarManager : Singleton<AvatarManager> {
 	/// </summary>
 	public Sprite GetImageFromDict(string userId, bool getIfAbsent = true)
 	{
-		if(profilePicImages.ContainsKey(userId))
+		if(userId != null && profilePicImages.ContainsKey(userId))
 			return profilePicImages[userId];
 
 		else if(getIfAbsent && !string.IsNullOrEmpty(userId))

@@ -145,13 +145,13 @@ public class Wallet : Singleton<Wallet>
 	}
 
 	/// <summary>
-	/// The reward flag is set but not saved here; it persists on the next PlayerPrefs.Save, such as
-	/// the one in SetGemsEarned.
+	/// The reward flag is saved at once, so a restart does not grant the reward again.
 	/// </summary>
 	public void GiveFBLoginReward(){
 		GemCount += BONUS_GEM_COUNT_FOR_FB_LOGIN;
 		SetGemsEarned (GameConfig.GemsEarnedMode.FB_Login, BONUS_GEM_COUNT_FOR_FB_LOGIN);
 		PlayerPrefs.SetInt (Wallet.Instance.FB_CONNECT_REWARD_RECIEVED, 1);
+		PlayerPrefs.Save ();
 		new UserInfo().Log ();
 	}
 	

@@ -548,6 +548,7 @@ namespace Core
             {
                 callback(www.texture);
             }
+            www.Dispose();
         }
 
         public void GetFriends()
@@ -600,7 +601,7 @@ namespace Core
 
             if (result.ResultDictionary.TryGetValue("data", out var friends))
             {
-                List<object> invitableFriends = (List<object>)friends;
+                invitableFriends = (List<object>)friends;
             }
         }
 

@@ -10,7 +10,7 @@ using UnityEngine.Networking;
 
 namespace UnityEngine
 {
-	public class WWW : CustomYieldInstruction
+	public class WWW : CustomYieldInstruction, IDisposable
 	{
 		readonly Task<StandInHttp.Reply> request;
 		readonly int frame = Time.frameCount;
@@ -24,6 +24,7 @@ namespace UnityEngine
 		public string error { get { return isDone ? request.Result.error : null; } }
 		public string text { get { return isDone ? request.Result.text : ""; } }
 		public Texture2D texture { get { return new Texture2D(2, 2); } }
+		public void Dispose() { }
 	}
 }
 
