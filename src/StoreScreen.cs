@@ -92,6 +92,9 @@ public class StoreScreen : MonoBehaviour
     {
         gemCountText.text = Singleton<Wallet>.Instance.GemCount.ToString();
         Singleton<Wallet>.Instance.OnGemsCountChanged += OnWalletGemCountChanged;
+        // Kept while the store is hidden, so a purchase that completes after the player left is
+        // still granted.
+        Core.Singleton<IAPManager>.Instance.OnPurchaseSucceededEvent += OnStorePurchaseSucceeded;
         acknowlegmentPopUpButton.GetComponent<Button>().onClick.AddListener(OnAcknowlegmentPopUpButtonClicked);
         PopulateItems();
 
@@ -130,12 +133,12 @@ public class StoreScreen : MonoBehaviour
 
         isBuyButtonClicked = false;
 
-        // Subscribed here and removed in OnDisable so a hidden store never shows purchase popups.
+        // Subscribed here and removed in OnDisable so a hidden store never shows these popups; the
+        // success handler is added once in Start.
         Core.Singleton<IAPManager>.Instance.OnInitStart += OnStoreInitStart;
         Core.Singleton<IAPManager>.Instance.OnInitialised += OnStoreInitialised;
         Core.Singleton<IAPManager>.Instance.OnInitialisationFailed += OnStoreInitialisationFailed;
         Core.Singleton<IAPManager>.Instance.OnPurchaseStart += OnStorePurchaseStart;
-        Core.Singleton<IAPManager>.Instance.OnPurchaseSucceededEvent += OnStorePurchaseSucceeded;
         Core.Singleton<IAPManager>.Instance.OnPurchaseCancelled += OnStorePurchaseCancelled;
         Core.Singleton<IAPManager>.Instance.OnPurchaseFailedEvent += OnStorePurchaseFailed;
 
@@ -375,7 +378,7 @@ public class StoreScreen : MonoBehaviour
 
     /// <summary>
     /// Removing every handler added in OnEnable keeps the IAP manager from calling a disabled
-    /// screen.
+    /// screen; only the success handler stays until OnDestroy.
     /// </summary>
     public void OnDisable()
     {
@@ -384,9 +387,13 @@ public class StoreScreen : MonoBehaviour
         Core.Singleton<IAPManager>.Instance.OnInitialised -= OnStoreInitialised;
         Core.Singleton<IAPManager>.Instance.OnInitialisationFailed -= OnStoreInitialisationFailed;
         Core.Singleton<IAPManager>.Instance.OnPurchaseStart -= OnStorePurchaseStart;
-        Core.Singleton<IAPManager>.Instance.OnPurchaseSucceededEvent -= OnStorePurchaseSucceeded;
         Core.Singleton<IAPManager>.Instance.OnPurchaseCancelled -= OnStorePurchaseCancelled;
         Core.Singleton<IAPManager>.Instance.OnPurchaseFailedEvent -= OnStorePurchaseFailed;
+    }
+
+    void OnDestroy()
+    {
+        Core.Singleton<IAPManager>.Instance.OnPurchaseSucceededEvent -= OnStorePurchaseSucceeded;
     }
 
     #endregion

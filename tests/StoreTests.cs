@@ -47,6 +47,20 @@ namespace Tests
 		}
 
 		[Fact]
+		public void APurchaseThatCompletesAfterThePlayerLeftTheStoreStillAwardsTheGems()
+		{
+			var game = Session.Named();
+			game.Do("tap UiManager/mainScreen/storeButton");
+			StandInStore.ApproveNextPurchaseForTest();
+			// The store answers a frame after the tap: the player has left by then.
+			Engine.Run(() => { game.At(Item + "[1]").GetComponent<Button>().Press(); game.At(Store + "/backButton").GetComponent<Button>().Press(); });
+			game.Do("wait 1");
+			Assert.False(game.Shown(Store));
+			Assert.Equal(95, Wallet.Instance.GemCount);
+			Assert.Equal(75, Wallet.Instance.GetGemsEarned(GameConfig.GemsEarnedMode.Bought));
+		}
+
+		[Fact]
 		public void BoughtAdRemovalHidesItsItemAndTheLifetimePackHidesEveryAdsItem()
 		{
 			var game = Session.Named();
