@@ -84,8 +84,6 @@ public class ProfileScreenController : MonoBehaviour {
 
         modeNumber=0;
 
-        ChangeMode();
-
 	}
 
     private void Core_ReferralManager_Instance_OnReferralBonusAvailable()
@@ -131,8 +129,6 @@ public class ProfileScreenController : MonoBehaviour {
             Firebase.Analytics.FirebaseAnalytics.LogEvent("ProfileScreenVisited_FirstTime");
         }
         Firebase.Analytics.FirebaseAnalytics.LogEvent("ProfileScreenTotalVisit");
-
-        Firebase.Analytics.FirebaseAnalytics.LogEvent("ProfileScreenVisit_"+modeOrder[modeNumber].ToString());
     }
 
     public void GetProfilePic()
@@ -205,8 +201,8 @@ public class ProfileScreenController : MonoBehaviour {
     }
 
     /// <summary>
-    /// Fills the combined, classic and blitz fields in turn; the weekly and streak texts are
-    /// written three times, so blitz values are what stay.
+    /// Fills the combined, classic and blitz fields; the weekly and streak texts, the mode label and
+    /// the mode image show the selected mode.
     /// </summary>
     void ChangeMode() {
         
@@ -215,7 +211,7 @@ public class ProfileScreenController : MonoBehaviour {
         playedText.text = Metrics.Instance.TotalOnlineRandomGames.ToString();
         totalWinsText.text = Metrics.Instance.TotalOnlineRandomGameWins.ToString();
 
-        
+        if (modeOrder[modeNumber] == ScoreModes.Overall) {
 		currentWeekWinsText.text=Metrics.Instance.WeeklyHighScore.ToString();
 		currentWinStreakText.text=Metrics.Instance.CurrentWinningStreakCombined.ToString();
 		longestWinStreakText.text=Metrics.Instance.BestWinningStreakCombined.ToString();
@@ -223,7 +219,7 @@ public class ProfileScreenController : MonoBehaviour {
         {
             g.SetActive(false);
         }
-       
+        }
 
         // Classic counts come from total minus blitz, e.g. 50 games with 20 blitz show 30 classic.
         playedTextClassic.text = (Metrics.Instance.TotalOnlineRandomGames - Metrics.Instance.BlitzOnlineRandomGames).ToString();
@@ -261,6 +257,7 @@ public class ProfileScreenController : MonoBehaviour {
 
         totalWinsTextClassic.text = (Metrics.Instance.TotalOnlineRandomGameWins - Metrics.Instance.BlitzOnlineRandomGameWins).ToString();
 
+        if (modeOrder[modeNumber] == ScoreModes.Classic) {
 		currentWeekWinsText.text=Metrics.Instance.WeeklyHighScoreClassic.ToString();
 		currentWinStreakText.text=Metrics.Instance.CurrentWinningStreakClassic.ToString();
 		longestWinStreakText.text=Metrics.Instance.BestWinningStreakClassic.ToString();
@@ -269,11 +266,13 @@ public class ProfileScreenController : MonoBehaviour {
 
         ScoreModeImages[0].SetActive(true);
         ScoreModeImages[1].SetActive(false);
+        }
 
         playedTextBlitz.text = Metrics.Instance.BlitzOnlineRandomGames.ToString();
 
         totalWinsTextBlitz.text = Metrics.Instance.BlitzOnlineRandomGameWins.ToString();
 
+        if (modeOrder[modeNumber] == ScoreModes.Blitz) {
 		currentWeekWinsText.text=Metrics.Instance.WeeklyHighScoreBlitz.ToString();
 		currentWinStreakText.text=Metrics.Instance.CurrentWinningStreakBlitz.ToString();
 		longestWinStreakText.text=Metrics.Instance.BestWinningStreakBlitz.ToString();
@@ -282,6 +281,7 @@ public class ProfileScreenController : MonoBehaviour {
 
         ScoreModeImages[1].SetActive(true);
         ScoreModeImages[0].SetActive(false);
+        }
 
         Firebase.Analytics.FirebaseAnalytics.LogEvent("ProfileScreenVisit_"+modeOrder[modeNumber].ToString());
     }

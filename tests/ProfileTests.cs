@@ -96,6 +96,13 @@ namespace Tests
 					["currentWinStreakText"] = "2", ["longestWinStreakText"] = "2", ["diamondMedalWinsText"] = "0",
 				};
 				foreach (var p in shown) Assert.Equal(p.Value, again.Text(Profile + "/" + p.Key));
+				Assert.Equal("Overall", again.Text(Profile + "/modeText"));
+
+				// Each mode shows its own streak, label and image.
+				again.Do("tap " + Profile + "/rightArrow");
+				Assert.Equal(new[] { "", "0", "True", "False" }, new[] { again.Text(Profile + "/modeText"), again.Text(Profile + "/currentWinStreakText"),
+					again.Shown(Profile + "/classicScoreModeImage").ToString(), again.Shown(Profile + "/blitzScoreModeImage").ToString() });
+				again.Do("tap " + Profile + "/leftArrow");
 
 				logged.Clear();
 				again.Do("tap " + Profile + "/rightArrow", "tap " + Profile + "/rightArrow", "tap " + Profile + "/rightArrow", "tap " + Profile + "/leftArrow");
