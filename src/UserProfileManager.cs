@@ -9,6 +9,7 @@ using GooglePlayGames.BasicApi.SavedGame;
 using Firebase;
 using Firebase.Database;
 using Firebase.Unity.Editor;
+using Firebase.Extensions;
 using System.Text;
 
 /// <summary>
@@ -338,8 +339,8 @@ public class UserProfileManager : Singleton<UserProfileManager>
         return GetFromPlayerPrefs();
     }
     /// <summary>
-    /// When the user is not signed in, no callback runs and no event is raised. The in-progress
-    /// flag then stays set until something else clears it.
+    /// When the user is not signed in, the step is aborted and OnFetchDUIDFailed is raised, as on
+    /// any other failure.
     /// </summary>
     private void GetFromGooglePlayServices()
     {
@@ -360,6 +361,14 @@ public class UserProfileManager : Singleton<UserProfileManager>
                 {
                     OnFetchDUIDFailed();
                 }
+            }
+        }
+        else
+        {
+            AbortProcess();
+            if (OnFetchDUIDFailed != null)
+            {
+                OnFetchDUIDFailed();
             }
         }
     }
@@ -498,9 +507,9 @@ public class UserProfileManager : Singleton<UserProfileManager>
         long value = 0;
         if (ds != null)
         {
-            if (ds.Child("Total2PgamesPlayed").Value != null)
+            if (ds.Child("Total2PGamesPlayed").Value != null)
             {
-                value += long.Parse(ds.Child("Total2PgamesPlayed").Value.ToString());
+                value += long.Parse(ds.Child("Total2PGamesPlayed").Value.ToString());
             }
         }
         return value;
@@ -510,9 +519,9 @@ public class UserProfileManager : Singleton<UserProfileManager>
         long value = 0;
         if (ds != null)
         {
-            if (ds.Child("Total4PgamesPlayed").Value != null)
+            if (ds.Child("Total4PGamesPlayed").Value != null)
             {
-                value += long.Parse(ds.Child("Total4PgamesPlayed").Value.ToString());
+                value += long.Parse(ds.Child("Total4PGamesPlayed").Value.ToString());
             }
         }
         return value;
@@ -522,9 +531,9 @@ public class UserProfileManager : Singleton<UserProfileManager>
         long value = 0;
         if (ds != null)
         {
-            if (ds.Child("Total4PgamesWins").Value != null)
+            if (ds.Child("Total4PGameWins").Value != null)
             {
-                value += long.Parse(ds.Child("Total4PgamesWins").Value.ToString());
+                value += long.Parse(ds.Child("Total4PGameWins").Value.ToString());
             }
         }
         return value;
@@ -534,9 +543,9 @@ public class UserProfileManager : Singleton<UserProfileManager>
         long value = 0;
         if (ds != null)
         {
-            if (ds.Child("Total2PgamesWins").Value != null)
+            if (ds.Child("Total2PGameWins").Value != null)
             {
-                value += long.Parse(ds.Child("Total2PgamesWins").Value.ToString());
+                value += long.Parse(ds.Child("Total2PGameWins").Value.ToString());
             }
         }
         return value;
@@ -581,9 +590,9 @@ public class UserProfileManager : Singleton<UserProfileManager>
                 string childRoot = PlayerPrefs.GetString("UserProfileManager.DUID", SystemInfo.deviceUniqueIdentifier);
                 FirebaseEditorExtensions.SetEditorDatabaseUrl(FirebaseApp.DefaultInstance, "https://YOUR_PROJECT_ID.firebaseio.com/");
                 DatabaseReference reference = FirebaseDatabase.DefaultInstance.RootReference;
-                // This is a plain Task continuation, so the callback runs on whatever thread the
-                // scheduler picks, and the UI call and OnAProcessCompleted inherit that thread.
-                reference.Child(rootdata).Child(childRoot).GetValueAsync().ContinueWith(task =>
+                // The continuation runs on the main thread, where the UI call and OnAProcessCompleted
+                // must run.
+                reference.Child(rootdata).Child(childRoot).GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (!task.IsFaulted)
                     {
@@ -1080,7 +1089,7 @@ public class UserProfileManager : Singleton<UserProfileManager>
             // A node with a value means the ID is taken, and the step restarts with a new
             // candidate. A missing node, a null snapshot, a faulted task or a thrown exception all
             // accept the candidate.
-            reference.Child(rootdata).Child(childRoot).GetValueAsync().ContinueWith(task =>
+            reference.Child(rootdata).Child(childRoot).GetValueAsync().ContinueWithOnMainThread(task =>
             {
                 if (!task.IsFaulted)
                 {
