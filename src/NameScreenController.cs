@@ -156,9 +156,7 @@ public class NameScreenController : MonoBehaviour
     public void GetImage()
     {
         Sprite sprite;
-        // This looks up PicName, not the Facebook user ID, so the handler only unsubscribes once
-        // that sprite is available.
-        sprite = AvatarManager.Instance.GetImageFromDict(PlayersManager.Instance.PicName, true);
+        sprite = AvatarManager.Instance.GetImageFromDict(FacebookManager.Instance.UserID, true);
         if (sprite != null)
         {
             fbPicSlot.sprite = sprite;
