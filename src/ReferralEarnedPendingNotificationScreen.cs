@@ -48,8 +48,8 @@ public class ReferralEarnedPendingNotificationScreen : MonoBehaviour
     title.text = "Referral Bonus Received";
     message.text = "Your friend(s) used your code. You received " + Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGemsPendingNotification + " gems";
     Singleton<ReferralManager>.Instance.ReferralBonusEarnedInGemsPendingNotification = 0;
-    // A listener is added on every enable and never removed, so repeated opens stack handlers on
-    // the close button.
+    // Removed first, so repeated opens keep one handler on the close button.
+    closeButton.onClick.RemoveListener(OnCloseButtonClicked);
     closeButton.onClick.AddListener(OnCloseButtonClicked);
   }
 

@@ -58,6 +58,18 @@ public class UserProfileRestoreScreen : MonoBehaviour {
         Singleton<UserProfileManager>.Instance.OnConnectionUnAvailable += UserProfileManager_Instance_OnConnectionUnAvailable;
     }
 
+    void OnDestroy() {
+        Singleton<UserProfileManager>.Instance.OnAuthenticationSucceded -= UserProfileManager_Instance_OnAuthenticationSucceded;
+        Singleton<UserProfileManager>.Instance.OnAuthenticationFailed -= UserProfileManager_Instance_OnAuthenticationFailed;
+        Singleton<UserProfileManager>.Instance.OnFetchProfileSucceded -= UserProfileManager_Instance_OnFetchProfileSucceded;
+        Singleton<UserProfileManager>.Instance.OnFetchProfileFailed -= UserProfileManager_Instance_OnFetchProfileFailed;
+        Singleton<UserProfileManager>.Instance.OnFetchDUIDFailed -= UserProfileManager_Instance_OnFetchDUIDFailed;
+        Singleton<UserProfileManager>.Instance.OnFetchDUIDSucceded -= UserProfileManager_Instance_OnFetchDUIDSucceded;
+        Singleton<UserProfileManager>.Instance.OnRestoreProfileSucceded -= UserProfileManager_Instance_OnRestoreProfileSucceded;
+        Singleton<UserProfileManager>.Instance.OnUserIDAvailable -= UserProfileManager_Instance_OnUserIDAvailable;
+        Singleton<UserProfileManager>.Instance.OnConnectionUnAvailable -= UserProfileManager_Instance_OnConnectionUnAvailable;
+    }
+
     void UserProfileManager_Instance_OnConnectionUnAvailable() {
         if (isCalledFromReferralScreen) {
             messageText.text = Singleton<LanguageManager>.Instance.Localise("We need internet to generate a referral code! Please connect to internet & check again.");
