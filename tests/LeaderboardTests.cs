@@ -98,6 +98,19 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TwoWinsBeforeTheWeekIsFetchedBothCount()
+		{
+			var game = NewFacebookUser(online: true);
+			long week = WeekTables.Instance.CurrentWeek;
+			// Two results in one frame: the second comes before the first one's week fetch returns.
+			Engine.Run(() => { DatabaseWeeklyLeaderboard.Instance.UpdateWinsForTheCurrentLeaderboardWeek(2); DatabaseWeeklyLeaderboard.Instance.UpdateWinsForTheCurrentLeaderboardWeek(3); });
+			game.Do("wait 0.5");
+			Assert.Equal(5L, WeekTables.Instance.CurrentWeekScore);
+			var mine = FirebaseDatabase.DefaultInstance.RootReference.Child("/DatabaseWeeklyLeaderboard/WeekTables/" + week + "/" + Me);
+			Assert.Equal(5L, mine.Child("Score").GetValueAsync().Result.Value);
+		}
+
+		[Fact]
 		public void ANewWeekRollsTheTableOverAndLastWeeksRankGivesItsDivisionsMedal()
 		{
 			var game = NewFacebookUser(online: true);

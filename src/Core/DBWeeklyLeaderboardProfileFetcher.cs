@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Firebase.Database;
 using Firebase.Unity.Editor;
 using Firebase;
+using Firebase.Extensions;
 using UnityEngine;
 
 
@@ -88,10 +89,14 @@ namespace Core
 					.Child(leaderboardWeek.ToString())
 					.Child(Singleton<FacebookManager>.Instance.UserID)
 					.Child("Score")
-					.GetValueAsync().ContinueWith((Task<DataSnapshot> task) => 
+					.GetValueAsync().ContinueWithOnMainThread((Task<DataSnapshot> task) => 
 						{
-							// A missing, faulted or non-integer score leaves 0, and the fetch
-							// still counts as done.
+							// A faulted read leaves the fetch undone, so a later BeginProcessAsync
+							// retries it; a missing or non-integer score leaves 0.
+							if (task.IsFaulted) {
+								isInProgress=false;
+								return;
+							}
 							long score=0;
 							if (!task.IsFaulted&&task.Result!=null&&task.Result.Value!=null) {
 								try
@@ -125,7 +130,7 @@ namespace Core
 				dbReference
 						.Child("/DatabaseWeeklyLeaderboard/Medals/")
 						.Child(Singleton<FacebookManager>.Instance.UserID)
-						.GetValueAsync().ContinueWith((Task<DataSnapshot> task) => 
+						.GetValueAsync().ContinueWithOnMainThread((Task<DataSnapshot> task) => 
 							{
 						// Each child must have a non-empty key and a long value; others are
 						// skipped.
@@ -145,6 +150,13 @@ namespace Core
 									}
 								}
 							}
+						}
+						else
+						{
+							// A faulted read leaves the medals unfetched, so a later
+							// BeginProcessAsync retries them.
+							isInProgress=false;
+							return;
 						}
 						foreach(System.Collections.Generic.KeyValuePair<string,long> pair in medals)
 						{

@@ -5,6 +5,7 @@ using System.Globalization;
 
 using Firebase.Database;
 using Firebase;
+using Firebase.Extensions;
 using Firebase.Unity.Editor;
 using UnityEngine.UI;
 
@@ -45,7 +46,7 @@ namespace Core
                 // Writes the server's own timestamp and reads it back, giving a clock the device
                 // cannot change.
                 dbReference.Child(tableName).Child(rowName).Child("ServerTime")
-                    .SetValueAsync(ServerValue.Timestamp).ContinueWith(task =>
+                    .SetValueAsync(ServerValue.Timestamp).ContinueWithOnMainThread(task =>
                     {
                         // Continues whether or not the write succeeded; a failed write means the
                         // read returns an older stored time.
@@ -61,7 +62,7 @@ namespace Core
         {
             try
             {
-                dbReference.Child(tableName).Child(rowName).Child("ServerTime").GetValueAsync().ContinueWith(task =>
+                dbReference.Child(tableName).Child(rowName).Child("ServerTime").GetValueAsync().ContinueWithOnMainThread(task =>
                 {
                     if (!task.IsFaulted && task.Result != null)
                     {
@@ -69,8 +70,7 @@ namespace Core
                         // The stored value is epoch milliseconds; 86400000 becomes 2 January 1970.
                         Int64 now = (Int64)snapshot.GetValue(false);
                         Debug.Log("Leaderboard:Metadata:Base_OnSetValue:now:"+now);
-                        // Callbacks run on a worker thread, so event handlers must not touch Unity
-                        // objects directly.
+                        // Callbacks run on the main thread, so event handlers may touch Unity objects.
                         OnGetServerTime(new DateTime(1970, 1, 1).AddMilliseconds(now));
                     }
                 });
@@ -87,9 +87,9 @@ namespace Core
             int hardCodedYear = 2017;
             DateTime LeaderboardStartTimeStamp = new DateTime(hardCodedYear, 1, 1);
             Debug.Log("Leaderboard:DatabaseWeeklyLeaderboard:FetchCurrentLeaderboardWeek:Before currentyear");
-            // The year comes from the device clock rather than serverTime, as do the week numbers
+            // The year comes from serverTime rather than the device clock, as do the week numbers
             // below.
-            DateTime currentyear = new DateTime(DateTime.UtcNow.Year, 1, 1);
+            DateTime currentyear = new DateTime(serverTime.Year, 1, 1);
             Debug.Log("Leaderboard:DatabaseWeeklyLeaderboard:FetchCurrentLeaderboardWeek:After currentyear");
             DateTime iterativeDate = LeaderboardStartTimeStamp;
             int currentLeaderboardWeek = 0;
@@ -97,7 +97,7 @@ namespace Core
             {
                 if (iterativeDate.Year == currentyear.Year)
                 {
-                    currentLeaderboardWeek += GameConfig.cultureUsed.Calendar.GetWeekOfYear(DateTime.UtcNow, CalendarWeekRule.FirstFullWeek, GameConfig.cultureUsed.DateTimeFormat.FirstDayOfWeek);
+                    currentLeaderboardWeek += GameConfig.cultureUsed.Calendar.GetWeekOfYear(serverTime, CalendarWeekRule.FirstFullWeek, GameConfig.cultureUsed.DateTimeFormat.FirstDayOfWeek);
                     // Week 47 of the start year counts as week 1: for that year the result is week
                     // - 47 + 1.
                     currentLeaderboardWeek -= hardCodedWeek; //adjustment for initial weeks
@@ -124,16 +124,20 @@ namespace Core
                     }
                     if (iterativeDate.Year == currentyear.Year)
                     {
-                        currentLeaderboardWeek += GameConfig.cultureUsed.Calendar.GetWeekOfYear(DateTime.UtcNow, CalendarWeekRule.FirstFullWeek, GameConfig.cultureUsed.DateTimeFormat.FirstDayOfWeek);
+                        int weekOfYear = GameConfig.cultureUsed.Calendar.GetWeekOfYear(serverTime, CalendarWeekRule.FirstFullWeek, GameConfig.cultureUsed.DateTimeFormat.FirstDayOfWeek);
+                        // Days before the year's first full week get the last week of the year
+                        // before, which is already counted above.
+                        if (serverTime.Month > 1 || weekOfYear < 52)
+                            currentLeaderboardWeek += weekOfYear;
                     }
                     
                     break;
                 }
             } while (true);
 
-            // Days since the culture's first weekday; if that first day is later in the enum than
-            // the current day, the result goes negative.
-            int weekDaysPassed = (int)GameConfig.cultureUsed.Calendar.GetDayOfWeek(serverTime) - (int)GameConfig.cultureUsed.DateTimeFormat.FirstDayOfWeek;
+            // Days since the culture's first weekday, 0 to 6, also when that first day is later in
+            // the enum than the current day.
+            int weekDaysPassed = ((int)GameConfig.cultureUsed.Calendar.GetDayOfWeek(serverTime) - (int)GameConfig.cultureUsed.DateTimeFormat.FirstDayOfWeek + 7) % 7;
             // Day 0 of the week leaves 6 days; the last day leaves 0.
             int daysLeft = 6 - weekDaysPassed;
             if (OnDaysLeftCalculated != null)

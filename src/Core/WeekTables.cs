@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Firebase.Database;
 using Firebase.Unity.Editor;
 using Firebase;
+using Firebase.Extensions;
 using UnityEngine;
 
 namespace Core {
@@ -135,11 +136,11 @@ namespace Core {
                     PlayerPrefs.Save();
                 }
                 else if (value > CurrentWeekScore) {
-                    diffScore = value - CurrentWeekScore;
+                    diffScore += value - CurrentWeekScore;
                     currentOperation = Operation.UpdateScore;
                     metadata.FetchCurrentLeaderboardWeekAsync();
                 }
-                else {
+                else if (value < CurrentWeekScore) {
                     throw new OperationCanceledException("CurrentWeekScore can not be decremented");
                 }
             }
@@ -162,7 +163,7 @@ namespace Core {
 
         private void UpdateMedalCounts(string week) {
             List<Entry> top50Entries = new List<Entry>();
-            dbReference.Child(tableName).Child(CurrentWeek.ToString()).OrderByChild("Score").LimitToLast(50).GetValueAsync().ContinueWith(task => {
+            dbReference.Child(tableName).Child(CurrentWeek.ToString()).OrderByChild("Score").LimitToLast(50).GetValueAsync().ContinueWithOnMainThread(task => {
                 if (!task.IsFaulted) {
                     foreach (DataSnapshot snapshot in task.Result.Children) {
                         try {
@@ -230,7 +231,7 @@ namespace Core {
                     break;
                 case Operation.FetchTop50:
                     List<Entry> top50Entries = new List<Entry>();
-                    dbReference.Child(tableName).Child(CurrentWeek.ToString()).OrderByChild("Score").LimitToLast(50).GetValueAsync().ContinueWith(task => {
+                    dbReference.Child(tableName).Child(CurrentWeek.ToString()).OrderByChild("Score").LimitToLast(50).GetValueAsync().ContinueWithOnMainThread(task => {
                         if (!task.IsFaulted) {
                             foreach(DataSnapshot snapshot in task.Result.Children) {
                                 try {
