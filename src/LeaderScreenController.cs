@@ -213,7 +213,7 @@ public class LeaderScreenController : MonoBehaviour
 
     public LeaderboardContentController GetSocialLBEntryBarFromPool()
     {
-        LeaderboardContentController foundItem = socialLBEntryBarPoolList.Find(x => x.gameObject.activeInHierarchy == false);
+        LeaderboardContentController foundItem = socialLBEntryBarPoolList.Find(x => x.gameObject.activeSelf == false);
 
         if (foundItem)
         {
@@ -297,7 +297,7 @@ public class LeaderScreenController : MonoBehaviour
         }
 
         breakLoop = false;
-        // Added on each enable. OnDisable does not remove it.
+        // Added on each enable and removed in OnDisable.
         Singleton<UserProfileManager>.Instance.OnAuthenticationSucceded += OnGCClicked;
         Singleton<FacebookManager>.Instance.OnLoginSucceeded += HandleOnLoginSucceeded;
         Singleton<FacebookManager>.Instance.OnLoginFailed += HandleOnFBLoginFailed;
@@ -366,6 +366,8 @@ public class LeaderScreenController : MonoBehaviour
 
     private void OnDisable()
     {
+        Singleton<UserProfileManager>.Instance.OnAuthenticationSucceded -= OnGCClicked;
+        Singleton<FacebookManager>.Instance.OnLoginFailed -= HandleOnFBLoginFailed;
         Singleton<FacebookManager>.Instance.OnLoginSucceeded -= HandleOnLoginSucceeded;
         Singleton<FacebookManager>.Instance.OnLeaderboardUpdated -= HandleOnLeaderboardUpdated;
         Singleton<FacebookManager>.Instance.OnFBProfileDataFetched -= HandleOnLoginSucceeded;

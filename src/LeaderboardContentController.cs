@@ -94,6 +94,7 @@ public class LeaderboardContentController : MonoBehaviour
             {
                 // The image is not cached yet, so the row waits for the manager's event. GetImage
                 // unsubscribes once its own image arrives, and OnDisable unsubscribes too.
+                Core.Singleton<Core.FacebookManager>.Instance.OnAcquiringAnImage -= GetImage;
                 Core.Singleton<Core.FacebookManager>.Instance.OnAcquiringAnImage += GetImage;
             }
             else

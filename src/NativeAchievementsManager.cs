@@ -79,6 +79,11 @@ public class NativeAchievementsManager : Core.Singleton<NativeAchievementsManage
 			OnGameFirstLaunch();
 			PlayerPrefs.SetInt("NativeAchievementsManager.Installed", version);
 		}
+		achievement1 = PlayerPrefs.GetInt("achievement1", 0);
+		achievement2 = PlayerPrefs.GetInt("achievement2", 0);
+		achievement3 = PlayerPrefs.GetInt("achievement3", 0);
+		achievement4 = PlayerPrefs.GetInt("achievement4", 0);
+		achievement5 = PlayerPrefs.GetInt("achievement5", 0);
 	}
 
 	/// <summary>
@@ -111,13 +116,13 @@ public class NativeAchievementsManager : Core.Singleton<NativeAchievementsManage
 		// The counter lives only in memory and starts at 0, so it counts sixes from this run only,
 		// not across launches.
 		highRoller++;
-		// The flag check makes the report fire once per run; once highRoller reaches 50, later
+		// The flag check, stored and loaded in Awake, makes the report fire once; after it, later
 		// calls skip the block.
 		if (achievement1 != 1 && highRoller >= 50)
 		{
 			Social.ReportProgress(achievement1Key, 100, (bool success) => Reported(success));
 			// The field is set without waiting for the report callback, so a failed report is not
-			// retried in this run.
+			// retried.
 			achievement1 = 1;
 			PlayerPrefs.SetInt("achievement1", 1);
 		}

@@ -199,6 +199,24 @@ namespace Tests
 		}
 
 		[Fact]
+		public void ABoardClosedEarlierDoesNotOpenTheNativeLeaderboardWhenGooglePlayGamesSignsInLater()
+		{
+			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", null);
+			var game = Session.Named();
+			// Offline, each opening shows the alert and closes the board.
+			for (int open = 0; open < 2; open++)
+				game.Do("tap UiManager/mainScreen/leaderboardButton", "wait 0.5", "tap UiManager/alertScreen/okButton");
+			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", LoopbackServer.Url);
+			var logged = new List<string>();
+			Action<string> log = logged.Add;
+			Debug.logged += log;
+			// Earn gems opens the profile restore, whose process signs in to Google Play Games.
+			try { game.Do("tap UiManager/mainScreen/earnGemsButton"); Assert.True(Until(() => logged.Contains("You've successfully logged in"))); }
+			finally { Debug.logged -= log; }
+			Assert.DoesNotContain(logged, l => l.StartsWith("Google Play Games: would show leaderboard"));
+		}
+
+		[Fact]
 		public void AchievementsAndTheNativeLeaderboardScoreArePostedToGooglePlayGames()
 		{
 			var game = NewFacebookUser(online: true);
