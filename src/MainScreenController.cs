@@ -360,7 +360,7 @@ public class MainScreenController : MonoBehaviour
         // With no stored date, today is used, so daysDiff is 0 on first run. Dates are kept as
         // "dd/MM/yyyy" with the invariant culture; a stored string in another format makes
         // ParseExact throw.
-        storedDateRateUs = PlayerPrefs.GetString("LastRateUsDisplayDate", currentDate.ToString("dd/MM/yyyy"));
+        storedDateRateUs = PlayerPrefs.GetString("LastRateUsDisplayDate", currentDate.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture));
         lastRatedDate = DateTime.ParseExact(storedDateRateUs, "dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             TimeSpan diff = currentDate.Subtract(lastRatedDate);
             // Truncates toward zero, e.g. 9.8 elapsed days counts as 9, so the popup waits for the
@@ -562,7 +562,11 @@ public class MainScreenController : MonoBehaviour
 
     private void OnRateButtonClicked()
     {
+#if UNITY_IOS
+        Application.OpenURL(IOS_URL_STORE);
+#else
         Application.OpenURL(ANDROID_URL_STORE);
+#endif
         AudioManager.Instance.Click();
         Firebase.Analytics.FirebaseAnalytics.LogEvent("HomeScren_RateUs");
     }

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using UnityEngine.UI;
 using Xunit;
@@ -32,6 +33,15 @@ namespace Tests
 			Assert.False(again.Shown("UiManager/LoginScreen"));
 			Assert.Equal("ASHA", again.At("UiManager/mainScreen/nameChangeButtonAndText").GetComponent<Text>().text);
 			Assert.Equal("English", UnityEngine.PlayerPrefs.GetString("LanguageSelected"));
+		}
+
+		[Fact]
+		public void OnADeviceWhoseDatesUseDotsTheMainScreenStillFinishesItsSetup()
+		{
+			var culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try { Assert.True(new Session().Shown("UiManager/interstitialPopUp")); }
+			finally { CultureInfo.CurrentCulture = culture; }
 		}
 	}
 }
