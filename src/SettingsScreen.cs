@@ -303,9 +303,10 @@ public class SettingsScreen : MonoBehaviour
 			colorAOutline.enabled = false;
 			colorBOutline.enabled = true;
 		}            
-        // The labels come from PlayerPrefs, with these defaults when no name is stored.
-        colorAText.text = PlayerPrefs.GetString("Color1_SchemeName", "BLOOM");
-        colorBText.text = PlayerPrefs.GetString("Color2_SchemeName", "SOMBER");
+        // The labels come from PlayerPrefs, with these defaults when no name is stored: A is
+        // labelled with the somber name (Color2) and B with the bloom name (Color1).
+        colorAText.text = PlayerPrefs.GetString("Color2_SchemeName", "SOMBER");
+        colorBText.text = PlayerPrefs.GetString("Color1_SchemeName", "BLOOM");
     }
 
     void OnDisable()

@@ -148,6 +148,7 @@ namespace Tests
 			Assert.False(again.Shown(Settings + "/soundOFFButton") || again.Shown(Settings + "/musicOFFButton"));
 			Assert.True(again.At(Settings + "/colorBOutline").GetComponent<Image>().enabled);
 			Assert.False(again.At(Settings + "/colorAOutline").GetComponent<Image>().enabled);
+			Assert.Equal(new[] { "SOMBER", "BLOOM" }, new[] { "/colorAText", "/colorBText" }.Select(t => again.Text(Settings + t)));
 			// Offline the profile process can't complete: the sync button shows instead of the ID.
 			Assert.True(again.Shown(Settings + "/profileSync"));
 			Assert.False(again.Shown(Settings + "/userID"));
