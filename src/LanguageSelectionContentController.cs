@@ -76,8 +76,6 @@ public class LanguageSelectionContentController : MonoBehaviour
         BgImage.color = selectedColor;
         this.tickImage.gameObject.SetActive(true);
         UiManager.Instance.languageSelectionScreen.languageSelected = this.language;
-        // Records that the player chose a language rather than getting the default.
-        PlayerPrefs.SetInt("LanguageSelectedExplicitly", 1);
     }
 
     public void Deselect()

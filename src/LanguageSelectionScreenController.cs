@@ -87,6 +87,8 @@ public class LanguageSelectionScreenController : MonoBehaviour
     {
         // Applies the pending choice only on OK; Back leaves the previous language in place.
         LanguageManager.Instance.LanguageSelected = this.languageSelected;
+        // Records that the player chose a language rather than getting the default.
+        PlayerPrefs.SetInt("LanguageSelectedExplicitly", 1);
         LanguageManager.Instance.ChangeLanguage();
         this.gameObject.SetActive(false);
         // Toggling a visible screen off and on reruns OnEnable on its labels so they pick up the

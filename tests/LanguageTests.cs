@@ -60,6 +60,25 @@ namespace Tests
 		}
 
 		[Fact]
+		public void OpeningTheLanguageScreenWithoutPickingLeavesTheDeviceLanguageInCharge()
+		{
+			var device = Application.systemLanguage;
+			Application.systemLanguage = SystemLanguage.French;
+			try
+			{
+				var game = new Session();
+				Assert.Equal("French", LanguageManager.Instance.LanguageSelected);
+				game.Do("tap UiManager/mainScreen/SettingsButton", "tap UiManager/settingsScreen/languageChangeButton", "back");
+				game.player.Quit();
+
+				Application.systemLanguage = SystemLanguage.Portuguese;
+				new Session(game.folder);
+				Assert.Equal("Portuguese", LanguageManager.Instance.LanguageSelected);
+			}
+			finally { Application.systemLanguage = device; }
+		}
+
+		[Fact]
 		public void LocaliseMakesOneTagOfEachPhraseAndKeepsItsCasing()
 		{
 			var lm = Loaded("French");
