@@ -10,8 +10,10 @@ public class CrossPromotionManager : Singleton<CrossPromotionManager> {
 	private GameObject crossPromotionAd;
 	void Awake () {
 		isStoreIconClicked = PlayerPrefs.GetInt("CrossPromotionManager.StoreIconClicked")==1 ? true : false;
-		// The default is now, so on a fresh install the first ad waits 3.5 days.
+		// The default is now, so on a fresh install the first ad waits 3.5 days; it is stored so
+		// that a restart keeps the wait.
 		lastAdShownAt = new DateTime(Int64.Parse(PlayerPrefs.GetString("CrossPromotionManager.LastAdShownAt",DateTime.UtcNow.Ticks.ToString())));
+		PlayerPrefs.SetString("CrossPromotionManager.LastAdShownAt",lastAdShownAt.Ticks.ToString());
 	}
 
 	public bool IsAdReady(){

@@ -133,6 +133,21 @@ namespace Tests
 		}
 
 		[Fact]
+		public void TheCrossPromotionWaitCountsFromTheFirstStartNotFromEachStart()
+		{
+			const string ShownAt = "CrossPromotionManager.LastAdShownAt";
+			var game = new Session();
+			Assert.False(Singleton<CrossPromotionManager>.Instance.IsAdReady());
+			string firstStart = PlayerPrefs.GetString(ShownAt);
+			Assert.NotEmpty(firstStart);
+			game.player.Quit();
+
+			new Session(game.folder);
+			Assert.False(Singleton<CrossPromotionManager>.Instance.IsAdReady());
+			Assert.Equal(firstStart, PlayerPrefs.GetString(ShownAt));
+		}
+
+		[Fact]
 		public void TheDoubleRollOffersAsManyRollsAsTheGemsPayForUpToThePerGameMaximum()
 		{
 			var game = Session.Named();
