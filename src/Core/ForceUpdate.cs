@@ -63,7 +63,7 @@ namespace Core
 
         private void SetForceUpdate(bool force, bool setLocalNotification , float version, int build)
         {
-            PlayerPrefs.SetInt("ForceUpdate.ForceUpdate", force ? 1 : 0);
+            PlayerPrefs.SetString("ForceUpdate.ForceUpdate", force.ToString());
             PlayerPrefs.SetInt("ForceUpdate.SetLocalNotification", setLocalNotification ? 1 : 0);
             PlayerPrefs.SetFloat("ForceUpdate.Version", version);
             PlayerPrefs.SetInt("ForceUpdate.Build", build);

@@ -57,7 +57,7 @@ namespace Core
 
         private void SetSoftUpdate(bool force, bool setLocalNotification, float version, int build)
         {
-            PlayerPrefs.SetInt("SoftUpdate.SoftUpdate", force ? 1 : 0);
+            PlayerPrefs.SetString("SoftUpdate.SoftUpdate", force.ToString());
             PlayerPrefs.SetInt("SoftUpdate.SetLocalNotification", setLocalNotification ? 1 : 0);
             PlayerPrefs.SetFloat("SoftUpdate.Version", version);
             PlayerPrefs.SetInt("SoftUpdate.Build", build);
