@@ -166,6 +166,8 @@ namespace Tests
 				Assert.Equal("Please Check Internet Settings", UiManager.Instance.alertScreen.messageText.text);
 				game.Do("tap UiManager/alertScreen/okButton");
 			}
+			// Each alert releases the check that raised it, so none is left on Core polling the connection.
+			Assert.Empty(GameObject.Find("Core").GetComponents<InternetConnectionNotifier>());
 
 			Environment.SetEnvironmentVariable("STANDIN_HTTP_SERVER", LoopbackServer.Url);
 			int asked = LoopbackServer.Requests;

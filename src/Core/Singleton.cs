@@ -41,8 +41,7 @@ namespace Core
             if (null != core)
             {
                 instance = null;
-                T comp = core.GetComponent<T>();
-                comp.enabled = false;
+                Destroy(this);
             }
         }
     }
