@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine.UI;
 using Xunit;
@@ -42,6 +43,18 @@ namespace Tests
 			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			try { Assert.True(new Session().Shown("UiManager/interstitialPopUp")); }
 			finally { CultureInfo.CurrentCulture = culture; }
+		}
+
+		[Fact]
+		public void ANewBuildCountsTheFrameRateOfItsRoundsFromZero()
+		{
+			// An older build had counted eleven rounds, where counting stops.
+			string folder = Directory.CreateTempSubdirectory("ludo-test").FullName;
+			File.WriteAllText(Path.Combine(folder, "prefs.json"), "{\"gameVersion\": {\"float\": 2.0}, \"FrameRate.NumberOfFPSRuns\": {\"int\": 11}}");
+			var game = Session.Named(folder);
+			game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton", "wait 5",
+				"tap UiManager/gamePlayScreen/exitButton", "tap UiManager/gamePlayScreen/confirmationScreen/yesButton");
+			Assert.Equal(1, UnityEngine.PlayerPrefs.GetInt(Core.FrameRate.PlayerPrefsStrings.NUMBER_OF_FPS_RUNS));
 		}
 	}
 }

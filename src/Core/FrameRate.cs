@@ -58,6 +58,7 @@ public class FrameRate : Singleton<FrameRate>
 			PlayerPrefs.SetFloat (PlayerPrefsStrings.GAME_VERSION, BuildInfo.Instance.GetVersion ());
 			PlayerPrefs.SetInt (PlayerPrefsStrings.BUILD_NUMBER, BuildInfo.Instance.GetBuildNumber());
 			PlayerPrefs.SetInt (PlayerPrefsStrings.NUMBER_OF_FPS_RUNS, 0);
+			numberOfFPSRuns = 0;
 			PlayerPrefs.SetFloat (PlayerPrefsStrings.MAX_FPS, 0f);
 			PlayerPrefs.SetFloat (PlayerPrefsStrings.MIN_FPS, 0f);
 		}
