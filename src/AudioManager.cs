@@ -30,6 +30,7 @@ public class AudioManager : MonoBehaviour
     private int pawnMoveID;
     private int vsSFXID;
     private int countDownID;
+    private bool soundsSetUp;
 
 
     public AudioSource killSource;
@@ -81,23 +82,28 @@ public class AudioManager : MonoBehaviour
     void OnEnable()
     {
         Instance = this;
-        // Short effects play through AudioCenter by loaded ID; the rest get their own AudioSource
-        // below.
-        clickID = AudioCenter.loadSound("Click");
-        diceRollID = AudioCenter.loadSound("DiceRoll");
-        pawnMoveID = AudioCenter.loadSound("PawnMove");
-        vsSFXID = AudioCenter.loadSound("VS_SFX");
-        countDownID = AudioCenter.loadSound("CountDown");
+        // Sounds and sources are set up on the first enable only, so a later enable adds no copies.
+        if (!soundsSetUp)
+        {
+            // Short effects play through AudioCenter by loaded ID; the rest get their own AudioSource
+            // below.
+            clickID = AudioCenter.loadSound("Click");
+            diceRollID = AudioCenter.loadSound("DiceRoll");
+            pawnMoveID = AudioCenter.loadSound("PawnMove");
+            vsSFXID = AudioCenter.loadSound("VS_SFX");
+            countDownID = AudioCenter.loadSound("CountDown");
 
-        killSource = setupSound(kill, 0.5f, true, false);
-        musicSource = setupSound(music, 0.5f, true, false);
-        searchingSource = setupSound(searching, 0.3f, true, false);
-        winnerScreenSource = setupSound(winnerSceen, 0.5f, false, false);
-        looserScreenSource = setupSound(looserScreen, 0.5f, false, false);
-        safeSource = setupSound(safe, 0.5f, false, false);
-        packSource = setupSound(pack, 0.5f, false, false);
-        startGameSource = setupSound(startGame, 1f, false, false);
-        notificationsSource = setupSound(doubleRollFX, 1f, false, false);
+            killSource = setupSound(kill, 0.5f, true, false);
+            musicSource = setupSound(music, 0.5f, true, false);
+            searchingSource = setupSound(searching, 0.3f, true, false);
+            winnerScreenSource = setupSound(winnerSceen, 0.5f, false, false);
+            looserScreenSource = setupSound(looserScreen, 0.5f, false, false);
+            safeSource = setupSound(safe, 0.5f, false, false);
+            packSource = setupSound(pack, 0.5f, false, false);
+            startGameSource = setupSound(startGame, 1f, false, false);
+            notificationsSource = setupSound(doubleRollFX, 1f, false, false);
+            soundsSetUp = true;
+        }
 
         // PlayMusic and StopMusic ignore the saved setting, so it is applied here on enable.
         if (!IsMusicEnabled)

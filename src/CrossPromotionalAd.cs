@@ -18,6 +18,8 @@ public class CrossPromotionalAd
         {
             crossPromotionalAdScreen = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/CrossPromoScreen"));
             crossPromotionalAdScreen.SetActive(false);
+            // Closing the screen hides it, which tells the subscribers that the ad has closed.
+            crossPromotionalAdScreen.AddComponent<Core.QueueableDisplay>().OnClose += HandleOnClose;
             // Built while the loading scene is current: kept past its unload for the Game scene.
             UnityEngine.Object.DontDestroyOnLoad(crossPromotionalAdScreen);
         }
@@ -44,12 +46,15 @@ public class CrossPromotionalAd
     {
         if (IsAdReady())
         {
-            // OnAdClosed is raised before the screen is activated.
-            if(null != OnAdClosed)
-            {
-                OnAdClosed();
-            }
             crossPromotionalAdScreen.SetActive(true);
+        }
+    }
+
+    void HandleOnClose(GameObject gameObject)
+    {
+        if(null != OnAdClosed)
+        {
+            OnAdClosed();
         }
     }
 }

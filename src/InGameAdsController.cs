@@ -54,7 +54,8 @@ public class InGameAdsController : MonoBehaviour {
 
     void OnDisable()
     {
-        // timeElapsedThisGame is never assigned in this class, so this writes its default value.
-        PlayerPrefs.SetInt("InGameInterstitialAd.TimerElapsed", timeElapsedThisGame);
+        // The stored overall time is kept and this game's added; timeElapsedThisGame is never
+        // assigned in this class, so it adds nothing.
+        PlayerPrefs.SetInt("InGameInterstitialAd.TimerElapsed", timeAlreadyElapsedOverall + timeElapsedThisGame);
     }
 }

@@ -57,6 +57,7 @@ namespace Core
 			if (!isShowing&&displayQueue.Count>0) {
 				
 				GameObject display=displayQueue.Dequeue();
+				currentDisplayObject=display;
 				display.SetActive(true);
 				isShowing=true;
 			}

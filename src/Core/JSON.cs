@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 
 namespace Core
@@ -45,7 +46,7 @@ namespace Core
                 isFirst = false;
             else
                 JSONString.Insert(JSONString.Length - 1, ",");
-            JSONString.Insert(JSONString.Length - 1, new StringBuilder().AppendFormat("\"{0}\":{1}", key, value).ToString());
+            JSONString.Insert(JSONString.Length - 1, new StringBuilder().AppendFormat(CultureInfo.InvariantCulture, "\"{0}\":{1}", key, value).ToString());
         }
 
         public void Append(string key, double value)
@@ -54,7 +55,7 @@ namespace Core
                 isFirst = false;
             else
                 JSONString.Insert(JSONString.Length - 1, ",");
-            JSONString.Insert(JSONString.Length - 1, new StringBuilder().AppendFormat("\"{0}\":{1}", key, value).ToString());
+            JSONString.Insert(JSONString.Length - 1, new StringBuilder().AppendFormat(CultureInfo.InvariantCulture, "\"{0}\":{1}", key, value).ToString());
         }
     }
 }
