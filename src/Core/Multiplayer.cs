@@ -398,12 +398,13 @@ namespace Core
                 options.IsVisible = false;
             }
 
-            // Keeps generating names until CreateRoom accepts the request. This only covers a
-            // failure to send; a name clash on the server is reported through a callback instead.
+            // Keeps generating names until CreateRoom accepts the request, while the client is
+            // connected and ready. This only covers a failure to send; a name clash on the server
+            // is reported through a callback instead.
             do
             {
                 name = Config.Multiplayer.GetGeneratedRoomNumber();
-            } while (!PhotonNetwork.CreateRoom(name, options, null));
+            } while (!PhotonNetwork.CreateRoom(name, options, null) && PhotonNetwork.connectedAndReady);
 
         }
 
