@@ -819,9 +819,9 @@ public class WinnerScreen : MonoBehaviour
             case Multiplayer.DisconnectReasonEnum.Timeout:
                 rematchButton.SetActive(false);
                 revengeButton.SetActive(false);
-                // The internet message replaces the text only when some leaver text is already
-                // set. Otherwise the info object is shown empty.
-                if (playerLeftInfo.GetComponent<Text>().text != string.Empty)
+                // The internet message is written only when no leaver text is set, so a leaver's
+                // name stays shown.
+                if (playerLeftInfo.GetComponent<Text>().text == string.Empty)
                 {
                     playerLeftInfo.GetComponent<Text>().text = "Disconnected! Please check internet settings.";
                 }
