@@ -15,6 +15,14 @@ public class TurnBasedMultiplayer : MonoBehaviour {
         Multiplayer.Instance.OnSelfRoomJoined += Core_Multiplayer_Instance_OnJoined; 
     }
 
+    void OnDestroy() {
+        Multiplayer.Instance.OnHostedAGame -= Core_Multiplayer_Instance_OnHosted;
+        Multiplayer.Instance.OnOtherPlayerJoined -= Core_Multiplayer_Instance_OnPlayerJoined;
+        Multiplayer.Instance.OnOtherPlayerQuit -= Core_Multiplayer_Instance_OnPlayerQuit;
+        Multiplayer.Instance.OnSync -= Core_Multiplayer_Instance_OnSync;
+        Multiplayer.Instance.OnSelfRoomJoined -= Core_Multiplayer_Instance_OnJoined;
+    }
+
     private void Core_Multiplayer_Instance_OnSelfLeftRoom(string Name) {
         status.text += "We Quit The Game\n";
     }

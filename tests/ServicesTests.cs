@@ -84,6 +84,18 @@ namespace Tests
 			Assert.StartsWith("Room Name: ", scene.Text("UIManager/TurnBasedMultiplayer/status"));
 			scene.Do("call UIManager/TurnBasedMultiplayer TurnBasedMultiplayer.OnQuitClicked");
 			Assert.Contains("Multiplayer:OnPhotonJoinRoomFailed", Logged(scene, "call UIManager/TurnBasedMultiplayer TurnBasedMultiplayer.OnJoinClicked 999999X"));
+
+			// A screen that is gone (its scene loaded again, or its object destroyed) hears no more hosting: neither the
+			// TestCases one nor the one outside a namespace.
+			var gone = new[] { scene.At("UIManager/TurnBasedMultiplayer/status").GetComponent<UnityEngine.UI.Text>(), null };
+			Engine.Run(() => gone[1] = new GameObject("copy").AddComponent<TurnBasedMultiplayer>().status);
+			scene.Do("wait 1");
+			Engine.Run(() => { UnityEngine.Object.Destroy(gone[1].transform.parent.gameObject); Application.LoadLevelAsync("TestCases"); });
+			var shown = gone.Select(t => t.text).ToArray();
+			scene.Do("wait 1", "call UIManager/MainScreen MainScreen.OnTurnBasedMultiplayerClicked", "call UIManager/TurnBasedMultiplayer TurnBasedMultiplayer.OnQuitClicked",
+				"call UIManager/TurnBasedMultiplayer TurnBasedMultiplayer.OnHostClicked");
+			Assert.StartsWith("Room Name: ", scene.Text("UIManager/TurnBasedMultiplayer/status"));
+			Assert.Equal(shown, gone.Select(t => t.text));
 		}
 
 		[Fact]
