@@ -51,11 +51,11 @@ public class InGamePicController_new : MonoBehaviour
 					== PlayerMode.Computer)
                 {
 					StartCoroutine(GetBotPic());
-				} else
+				} else if (PhotonNetwork.otherPlayers.Length > 0)
                 {
                     object propertyValue = null;
-					// This assumes at least one other Photon player exists, and throws otherwise.
-					// It is only reached for non-bot opponents.
+					// Reached for non-bot opponents while another Photon player is in the room; once
+					// the opponent has left, the anonymous picture stays.
 					bool playerExists = PhotonNetwork.otherPlayers [0].customProperties.TryGetValue ("ProfilePic", out propertyValue);
                     if (playerExists)
                     {
