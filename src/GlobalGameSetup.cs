@@ -151,7 +151,6 @@ public class GlobalGameSetup : MonoBehaviour
 
         gameStarted = false;
         setupBots = false;
-        Core.Multiplayer.Instance.OnSync += Core_Multiplayer_Instance_OnSync;
         // Clears turn assignments left from the last room so SetupPlayer starts from an empty
         // table.
         Multiplayer.Instance.playerTurnDict.Clear();
