@@ -1380,6 +1380,7 @@ public class GamePlayScreen : MonoBehaviour
                 UiManager.Instance.alertScreen.gameObject.SetActive(true);
                 UiManager.Instance.alertScreen.DisplayMessage("Please Check Internet Settings");
             }
+            www.Dispose();
 
             yield return new  WaitForSeconds(5);
         }

@@ -1105,6 +1105,7 @@ public class GlobalGameSetup : MonoBehaviour
             {
                 connectedToInternet = false;
             }
+            www.Dispose();
             // The one-second pause keeps the poll from sending requests back to back.
             yield return new WaitForSeconds(1);
         }

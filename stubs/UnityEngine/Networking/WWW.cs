@@ -24,6 +24,7 @@ namespace UnityEngine
 		public string error { get { return isDone ? request.Result.error : null; } }
 		public string text { get { return isDone ? request.Result.text : ""; } }
 		public Texture2D texture { get { return new Texture2D(2, 2); } }
+		/// <summary>Frees what the engine held for the request: here nothing.</summary>
 		public void Dispose() { }
 	}
 }
