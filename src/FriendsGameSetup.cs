@@ -458,6 +458,7 @@ public class FriendsGameSetup : MonoBehaviour {
 			JoinCreateScreen.SetActive(false);
 			GetProfilePic();
 
+            opponentTile.SetActive(true);
             if (Singleton<GameStateManager>.Instance.OnlineSpecificNumberOfPlayers == GameStateManager.OnlineNumberOfPlayers.ThreePlayers)
             {
                 opponentTile.SetActive(true);
@@ -518,6 +519,7 @@ public class FriendsGameSetup : MonoBehaviour {
         shareButton.SetActive(false);
         roomName.text = PlayerPrefs.GetString("RoomNumberFromDeepLink");
         GetProfilePic();
+        opponentTile.SetActive(true);
         if (Singleton<GameStateManager>.Instance.OnlineSpecificNumberOfPlayers == GameStateManager.OnlineNumberOfPlayers.ThreePlayers)
         {
             opponentTile.SetActive(true);
