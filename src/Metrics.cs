@@ -20,6 +20,7 @@ public class Metrics : Singleton<Metrics>
     const ulong INITIAL_HIGH_SCORE = 0;
 
     private DateTime playStartTime;
+    private bool isGamePaused;
 
     private TimeSpan oneTimePlayTime;
     public TimeSpan OneTimePlayTime
@@ -361,8 +362,8 @@ public class Metrics : Singleton<Metrics>
     }
 
     /// <summary>
-    /// Set when matchmaking or hosting begins and read when the game starts. A game start with no
-    /// earlier begin event measures from DateTime's default value.
+    /// Set when matchmaking or hosting begins and read, then cleared, when the game starts. A game
+    /// start with no new begin event, such as a rematch, adds no setup time.
     /// </summary>
     DateTime OnlineRandomGameSetupStartTime { get; set; }
     DateTime OnlineFriendsGameSetupStartTime { get; set; }
@@ -955,17 +956,19 @@ public class Metrics : Singleton<Metrics>
     void HandleOnGameStart()
     {
         playStartTime = DateTime.UtcNow;
+        isGamePaused = false;
         LastPlayedTimeStamp = playStartTime;
         OneTimePlayTime = TimeSpan.Zero;
         oneTimedoubleRollCount = 0;
         switch (GameStateManager.Instance.CurrentGameMode)
         {
             // Online friend games add their setup time, which is measured from the hosting or
-            // joining event.
+            // joining event; a start with no new such event adds none.
             case GameStateManager.GameMode.OnlineSpecific:
                 TotalOnlineFriendsGames++;
                 if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz) BlitzOnlineFriendsGames++;
-                TotalOnlineFriendsGameSetupTime += DateTime.UtcNow.Subtract(OnlineFriendsGameSetupStartTime);
+                if (OnlineFriendsGameSetupStartTime != default(DateTime)) TotalOnlineFriendsGameSetupTime += DateTime.UtcNow.Subtract(OnlineFriendsGameSetupStartTime);
+                OnlineFriendsGameSetupStartTime = default(DateTime);
                 if (!FacebookManager.Instance.IsLoggedIn()) TotalGamesWhenFBIsOffline++;
                 break;
             // The random-bot mode is counted as an online random game. Only this branch splits
@@ -974,7 +977,8 @@ public class Metrics : Singleton<Metrics>
             case GameStateManager.GameMode.OnlineRandomBot:
                 TotalOnlineRandomGames++;
                 if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz) BlitzOnlineRandomGames++;
-                TotalOnlineRandomGameSetupTime += DateTime.UtcNow.Subtract(OnlineRandomGameSetupStartTime);
+                if (OnlineRandomGameSetupStartTime != default(DateTime)) TotalOnlineRandomGameSetupTime += DateTime.UtcNow.Subtract(OnlineRandomGameSetupStartTime);
+                OnlineRandomGameSetupStartTime = default(DateTime);
                 if (!FacebookManager.Instance.IsLoggedIn()) TotalGamesWhenFBIsOffline++;
                 if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two) Total2PgamesPlayed++;
                 if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Four) Total4PgamesPlayed++;
@@ -1002,26 +1006,28 @@ public class Metrics : Singleton<Metrics>
     /// <summary>
     /// Play time is built from stretches. Pause adds the stretch since the last start or resume,
     /// and Resume restarts the clock. For example, 4 min played, paused, then 3 min more before the
-    /// end gives 7 min, with the paused time left out.
+    /// end gives 7 min, with the paused time left out; a game ended while paused adds nothing more.
     /// </summary>
     void HandleOnGamePause()
     {
         OneTimePlayTime += DateTime.UtcNow - playStartTime;
+        isGamePaused = true;
         WriteToPlayerPrefs();
     }
 
     void HandleOnGameResume()
     {
         playStartTime = DateTime.UtcNow;
+        isGamePaused = false;
     }
 
     /// <summary>
-    /// Adds the final stretch, then rolls the game into the lifetime totals. This must come after
-    /// the stretch is added, or the last stretch is missed.
+    /// Adds the final stretch (none when the game ends while paused), then rolls the game into the
+    /// lifetime totals. This must come after the stretch is added, or the last stretch is missed.
     /// </summary>
     void HandleOnGameEnd()
     {
-        OneTimePlayTime += DateTime.UtcNow - playStartTime;
+        if (!isGamePaused) OneTimePlayTime += DateTime.UtcNow - playStartTime;
 
         TotalGames++;
         TotalPlayTime += oneTimePlayTime;
