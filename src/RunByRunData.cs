@@ -261,23 +261,16 @@ public  class RunByRunData : FirebaseBase
                 customNumbersToExitBase = UiManager.Instance.LocalPlayScreen.gameObject.GetComponent<LocalGameSetup>().customNumbersToExitBase.ToArray();
                 customNumbersForExtraTurn = UiManager.Instance.LocalPlayScreen.gameObject.GetComponent<LocalGameSetup>().customNumbersForExtraTurn.ToArray();
             }
-            // Each SetValue on the same key replaces the previous one, so only the last number of
-            // each array is stored.
-            for(int i =0; i< customNumbersToExitBase.Length ; i++)
-                SetValue("Rule3_StartRollNumbers",customNumbersToExitBase[i]);
-            for(int i =0; i< customNumbersForExtraTurn.Length ; i++)
-                SetValue("Rule3_ExtraRollNumbers",customNumbersForExtraTurn[i]);
+            // Each array is stored whole under its key, its numbers joined by commas, e.g. "1,6".
+            SetValue("Rule3_StartRollNumbers", string.Join(",", customNumbersToExitBase));
+            SetValue("Rule3_ExtraRollNumbers", string.Join(",", customNumbersForExtraTurn));
             
-            // The second check overwrites the first, so "Default" depends only on the extra-turn
-            // numbers containing both 1 and 6; the pawn-speed result set above is discarded.
-            if(Extensions.Contains(customNumbersToExitBase, 1) && Extensions.Contains(customNumbersToExitBase, 6))
-                rule1Merge = true;
-            else
+            // "Default" needs the default pawn speed and both arrays holding 1 and 6; any other
+            // choice makes the rules "Custom".
+            if(!(Extensions.Contains(customNumbersToExitBase, 1) && Extensions.Contains(customNumbersToExitBase, 6)))
                 rule1Merge = false;
 
-                if(Extensions.Contains(customNumbersForExtraTurn, 1) && Extensions.Contains(customNumbersForExtraTurn, 6))
-                    rule1Merge = true;
-                else
+                if(!(Extensions.Contains(customNumbersForExtraTurn, 1) && Extensions.Contains(customNumbersForExtraTurn, 6)))
                     rule1Merge = false;
             if(rule1Merge)
                 SetValue("Rules","Default");
