@@ -294,7 +294,7 @@ public class UserInfo : FirebaseBase
 
         SetValue("ReferralBonusEarnedInGems", ReferralManager.Instance.ReferralBonusEarnedInGems);
         SetValue("TotalSuccessfulReferrals", ReferralManager.Instance.TotalSuccessfulReferrals);
-        SetValue("TotalShares", ReferralManager.Instance.TotalShares);
+        SetValue("ReferralShares", ReferralManager.Instance.TotalShares);
 
         SetValue("TotalVideosWatched", AdPolicyManager.Instance.TotalVideosWatched);
     }

@@ -112,9 +112,7 @@ public class UserInfoLog : FirebaseBase {
     SetValue("MAXFPS", PlayerPrefs.GetFloat(FrameRate.PlayerPrefsStrings.MAX_FPS));
     SetValue("MINFPS", PlayerPrefs.GetFloat(FrameRate.PlayerPrefsStrings.MIN_FPS));
     SetValue("HighScore", Metrics.Instance.HighScore);
-    // This writes the "GameVersion" key a second time. Whichever of the two values SetValue keeps
-    // is the one stored under that key.
-    SetValue("GameVersion", BuildInfo.Instance.GetVersion());
+    SetValue("GameVersionNumber", BuildInfo.Instance.GetVersion());
     SetValue("GameBuildNumber", BuildInfo.Instance.GetBuildNumber());
     SetValue("TotalGames", Metrics.Instance.TotalGames);
     SetValue("TotalScore", Metrics.Instance.TotalScore);
@@ -238,9 +236,7 @@ public class UserInfoLog : FirebaseBase {
 
     SetValue("ReferralBonusEarnedInGems", ReferralManager.Instance.ReferralBonusEarnedInGems);
     SetValue("TotalSuccessfulReferrals", ReferralManager.Instance.TotalSuccessfulReferrals);
-    // This reuses the "TotalShares" key that was already filled from NativeShare, so only one of
-    // the two counts is stored under that name.
-    SetValue("TotalShares", ReferralManager.Instance.TotalShares);
+    SetValue("ReferralShares", ReferralManager.Instance.TotalShares);
     SetValue("TotalVideosWatched", AdPolicyManager.Instance.TotalVideosWatched);
     // This is stamped only after every value has been queued. If any call above throws, the date
     // is left unchanged and the next call tries again.

@@ -94,7 +94,7 @@ public class UserInfoLogDaily : FirebaseBase {
     SetValue("MAXFPS", PlayerPrefs.GetFloat(FrameRate.PlayerPrefsStrings.MAX_FPS));
     SetValue("MINFPS", PlayerPrefs.GetFloat(FrameRate.PlayerPrefsStrings.MIN_FPS));
     SetValue("HighScore", Metrics.Instance.HighScore);
-    SetValue("GameVersion", BuildInfo.Instance.GetVersion());
+    SetValue("GameVersionNumber", BuildInfo.Instance.GetVersion());
     SetValue("GameBuildNumber", BuildInfo.Instance.GetBuildNumber());
     SetValue("TotalGames", DailyMetrics.Instance.TotalGames);
     SetValue("TotalDoubleRolls", DailyMetrics.Instance.TotalDoubleRolls);
