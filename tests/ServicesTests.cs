@@ -105,7 +105,8 @@ namespace Tests
 			var game = Online.NewUser();
 			Assert.Null(Online.Db(game)["RunByRunData"]);
 
-			// What the winner screen calls when a match ends.
+			// What the winner screen calls when a match ends, after a share from the main menu.
+			game.Do("tap UiManager/mainScreen/shareButton");
 			Engine.Run(() => Singleton<Metrics>.Instance.SyncWithDatabase());
 			var db = Online.Db(game);
 			foreach (var table in new[] { "RunByRunData", "UserInfoLog", "UserInfoLogDaily" })
@@ -113,6 +114,7 @@ namespace Tests
 			var user = db["UserInfo"]["stand-in-device-0001"];
 			Assert.Equal("stand-in-device-0001", (string)user["DUID"]);
 			Assert.Equal(20, (int)user["GemWallet"]);
+			Assert.Equal(1, (int)user["TotalShares"]);   // the shares made, which a restore reads back
 			// The built-in avatar by its name without the prefix (a Facebook picture would be "FBImage").
 			Assert.Equal("TYRION", (string)user["CurrentAvatar"]);
 			Assert.Equal("TYRION", (string)db["UserInfoLog"].AsObject().Single().Value["CurrentAvatar"]);
@@ -123,6 +125,42 @@ namespace Tests
 			Engine.Run(() => Singleton<Metrics>.Instance.SyncWithDatabase());
 			Assert.Equal("stand-in-device-0001", (string)Online.Db(game)["BlackList"]["Gems"]["ID"]);
 			Assert.Equal(2, Online.Db(game)["RunByRunData"].AsObject().Count);
+		}
+
+		[Fact]
+		public void APassAndPlayRowKeepsEveryRuleNumberAndCallsAFasterPawnCustom()
+		{
+			using var online = new Online(false);
+			string settings = Path.Combine(Directory.CreateTempSubdirectory("ludo-config").FullName, "remote-config.json");
+			File.WriteAllText(settings, "{\"CustomRules_Enable\": true}");
+			Environment.SetEnvironmentVariable("FIREBASE_REMOTE_CONFIG_FILE", settings);
+			var game = Online.NewUser();
+			const string Setup = "UiManager/LocalPlayScreen/";
+			game.Do("tap UiManager/mainScreen/LocalPlayButton", "tap " + Setup + "player2Button", "tap " + Setup + "customizeButton",
+				"call " + Setup + "customizeScreen/pawnSpeedSlider Slider.set_value 1", "tap " + Setup + "customizeScreen/customizeScreenBackButton",
+				"tap " + Setup + "playButton", "wait 3");
+			Engine.Run(() => Singleton<Metrics>.Instance.SyncWithDatabase());
+			var row = Online.Db(game)["RunByRunData"].AsObject().Single().Value;
+			Assert.Equal("1,6", (string)row["Rule3_StartRollNumbers"]);
+			Assert.Equal("1,6", (string)row["Rule3_ExtraRollNumbers"]);
+			Assert.Equal("Custom", (string)row["Rules"]);
+		}
+
+		[Fact]
+		public void PlayTimeLeavesOutAPauseTheGameEndsInAndAStartWithNoHostingOrJoiningAddsNoSetupTime()
+		{
+			using var online = new Online(false);
+			var game = Online.NewUser();
+			var state = GameStateManager.Instance;
+			// A friends' game that starts as a rematch does: no hosting or joining before it.
+			Engine.Run(() => { state.CurrentGameMode = GameStateManager.GameMode.OnlineSpecific; state.GameStart(); });
+			Assert.Equal(TimeSpan.Zero, Singleton<Metrics>.Instance.TotalOnlineFriendsGameSetupTime);
+			// Played a moment, paused, then ended from the pause half a second later.
+			System.Threading.Thread.Sleep(50);
+			Engine.Run(state.GamePause);
+			System.Threading.Thread.Sleep(500);
+			Engine.Run(state.GameEnd);
+			Assert.InRange(Singleton<Metrics>.Instance.OneTimePlayTime, TimeSpan.FromMilliseconds(50), TimeSpan.FromMilliseconds(400));
 		}
 
 		[Fact]
