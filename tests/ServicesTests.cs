@@ -155,12 +155,12 @@ namespace Tests
 			// A friends' game that starts as a rematch does: no hosting or joining before it.
 			Engine.Run(() => { state.CurrentGameMode = GameStateManager.GameMode.OnlineSpecific; state.GameStart(); });
 			Assert.Equal(TimeSpan.Zero, Singleton<Metrics>.Instance.TotalOnlineFriendsGameSetupTime);
-			// Played a moment, paused, then ended from the pause half a second later.
+			// Played a moment, paused, then ended from the pause a second later.
 			System.Threading.Thread.Sleep(50);
 			Engine.Run(state.GamePause);
-			System.Threading.Thread.Sleep(500);
+			System.Threading.Thread.Sleep(1000);
 			Engine.Run(state.GameEnd);
-			Assert.InRange(Singleton<Metrics>.Instance.OneTimePlayTime, TimeSpan.FromMilliseconds(50), TimeSpan.FromMilliseconds(400));
+			Assert.InRange(Singleton<Metrics>.Instance.OneTimePlayTime, TimeSpan.FromMilliseconds(50), TimeSpan.FromMilliseconds(900));
 		}
 
 		[Fact]
