@@ -13,6 +13,9 @@ public class AvatarManager : Singleton<AvatarManager> {
 	void Start()
 	{
 		Core.FacebookManager.Instance.OnAcquiringAnImage += Core_FacebookManager_Instance_OnAcquiringAnImage;
+		// Pictures that arrived before this manager listened, such as the player's own one fetched
+		// while loading, are taken over now.
+		Core_FacebookManager_Instance_OnAcquiringAnImage();
 	}
 
 	public void OnFBLogout()

@@ -78,6 +78,12 @@ namespace Tests
 			Assert.Equal("PLAYER", game.Text("UiManager/mainScreen/nameChangeButtonAndText"));
 			Assert.Equal(Fb, PlayerPrefs.GetString("PicName"));
 			Assert.Equal("false", PlayerPrefs.GetString("MainScreen_NewUser"));
+
+			// The next start fetches the picture while loading; the name screen's Done still finds it.
+			game.player.Quit();
+			var again = new Session(game.folder);
+			again.Do("call UiManager/mainScreen MainScreenController.OnNameButtonClicked", "wait 2", "tap UiManager/nameScreen/doneButton");
+			Assert.False(again.Shown("UiManager/nameScreen"));
 		}
 
 		[Fact]
