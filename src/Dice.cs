@@ -732,15 +732,14 @@ public class Dice : MonoBehaviour
     }
 
     /// <summary>
-    /// The choice dice are shown before the turn checks below, so a click that fails those checks
-    /// still leaves them visible.
+    /// The choice dice are shown only once the turn checks below pass, so a click after the roll
+    /// or on another player's turn shows no dice to pick.
     /// </summary>
     void OnDoubleRollButtonClicked()
     {
         // In UpdateDoubleRollUI's unaffordable state the tap rolls nothing and takes nothing.
         if (FTUEDoubleRollDone != 1 && !(Wallet.Instance.GemCount >= doubleRollCoinValue && currentDoubleRollCount < maximumDoubleRollCountForCurrentGame))
             return;
-        EnableDoubleDice(true);
 
         if (GamePlayManager.Instance.gameMode == GamePlayManager.GameMode.dice && GamePlayManager.Instance.winner == 0 && !diceClicked &&
            PlayersManager.Instance.players[(int)PlayersManager.Instance.playerTurn].mode == PlayerMode.Human)
@@ -756,6 +755,7 @@ public class Dice : MonoBehaviour
                 || GameStateManager.Instance.CurrentGameMode ==
                 GameStateManager.GameMode.OnlineRandomBot && !GamePlayManager.Instance.disablePlayerInput)
             {
+                EnableDoubleDice(true);
                 pulsate = true;
 
                 GameStateManager.Instance.DoubleRollClicked();

@@ -186,6 +186,9 @@ namespace Tests
 
 			nextTurn();  // the screen's first turn opens with the button hidden; it shows from the next turn on
 			Assert.True(game.Shown(dice + "doubleRollButton"));
+			game.Do("tap " + dice + "SingleDiceButton", "tap " + dice + "doubleRollButton");  // once rolled, no dice to pick
+			Assert.False(game.Shown(dice + "doubleDice1"));
+			nextTurn();
 			Assert.Equal(2, button.integers["DoubleRollButtonStatus"]);  // the first double roll is free
 			game.Do("tap " + dice + "doubleRollButton");
 			Assert.Equal(20, Wallet.Instance.GemCount);
