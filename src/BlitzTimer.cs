@@ -88,6 +88,12 @@ public class BlitzTimer : MonoBehaviour {
         Multiplayer.Instance.OnSync -= Core_Multiplayer_Instance_OnSync;
     }
 
+    // Matches the subscription in OnEnable; Disable above is no engine message, so it never ran.
+    void OnDisable()
+    {
+        Multiplayer.Instance.OnSync -= Core_Multiplayer_Instance_OnSync;
+    }
+
     void BlinkLeadingPlayerPercentage()
     {
         Player leader = GetLeadingPlayer();
@@ -384,7 +390,7 @@ public class BlitzTimer : MonoBehaviour {
                     progressionList.Add(player.playerProgression);
                 }
             }
-            else
+            else if (player.GameResult == GameResultEnum.Quitter)
             {
                 firstIsQuitter = true;
             }
@@ -496,7 +502,7 @@ public class BlitzTimer : MonoBehaviour {
         {
             foreach (Player player in PlayersManager.Instance.players)
             {
-                if (player.playerProgression == progressionList[progressionList.Count - 1] && !firstIsQuitter && counterforAgonyLoser < noOfPlayers)
+                if (player.playerProgression == progressionList[progressionList.Count - 1] && !firstIsQuitter && player.PlayerID != null)
                 {
                     player.GameResult = GameResultEnum.Loser;
                 }
@@ -507,7 +513,7 @@ public class BlitzTimer : MonoBehaviour {
         {
             foreach (Player player in PlayersManager.Instance.players)
             {
-                if (player.playerProgression == progressionList[progressionList.Count - 1] && counterforAgonyLoser < noOfPlayers)
+                if (player.playerProgression == progressionList[progressionList.Count - 1] && player.PlayerID != null)
                 {
                     player.GameResult = GameResultEnum.Loser;
                 }

@@ -68,7 +68,7 @@ namespace Tests
 			Assert.True(game.Shown("UiManager/winnerScreen"));
 			Assert.True(Singleton<GamePlayManager>.Instance.GameTimedOut);
 			Assert.Equal(GameResultEnum.Winner, Players.players[1].GameResult);
-			Assert.Equal(GameResultEnum.FirstRunnerUp, Players.players[3].GameResult);
+			Assert.Equal(GameResultEnum.Loser, Players.players[3].GameResult);  // the empty seats are no quitters
 			var shown = game.At("UiManager/winnerScreen").GetComponentsInChildren<Text>().Select(t => t.text).ToList();
 			Assert.Contains(Players.players[1].playerProgression.ToString(), shown);
 		}
