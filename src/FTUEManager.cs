@@ -29,7 +29,7 @@ public class FTUEManager : Core.Singleton<FTUEManager>
     {
         get { return isFTUEEnabled; }
         // The in-memory flag always changes, but the stored done flag is written only while no
-        // game is running, and enabling sets done to 1, not 0.
+        // game is running: enabling marks the tutorial not done (0), disabling marks it done (1).
         set 
         { 
             isFTUEEnabled = value;
@@ -37,12 +37,12 @@ public class FTUEManager : Core.Singleton<FTUEManager>
             {
                 if (value)
                 {
-                    PlayerPrefs.SetInt("FTUEManager.IsFTUEDone", 1);
+                    PlayerPrefs.SetInt("FTUEManager.IsFTUEDone", 0);
                     PlayerPrefs.Save();
                 }
                 else
                 {
-                    PlayerPrefs.SetInt("FTUEManager.IsFTUEDone", 0);
+                    PlayerPrefs.SetInt("FTUEManager.IsFTUEDone", 1);
                     PlayerPrefs.Save();
                 }
             }
