@@ -89,6 +89,7 @@ public class GestureReader
 		foreach (Touch touch in Input.touches) {
 			switch (touch.phase) {
 			case TouchPhase.Began: 
+				ResetGestureRecognition ();
 				startingPosition = touch.position;
 				return Gesture.None;
 			case TouchPhase.Moved:
