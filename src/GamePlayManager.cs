@@ -119,10 +119,8 @@ public class GamePlayManager : Singleton<GamePlayManager> {
                 numberOfPlayers++;
         }
 
-        // The turn timer turns on only when two or more humans share the game. It is never reset
-        // to false here.
-        if (numberOfPlayers > 1)
-            timer = true;
+        // The turn timer is on only when two or more humans share the game.
+        timer = numberOfPlayers > 1;
 
         PulsatingColorManager.Instance.Init();
 
