@@ -903,13 +903,15 @@ public class Pawn : MonoBehaviour
                 Core.Singleton<GamePlayManager>.Instance.UpdateScaleOfPawns();
                 numberOfSteps = 0;
 
-                // The capture runs only if a rival was cached. EatPiece resets toEatPlayer to -1
-                // and toEatF to 0 only after an actual capture.
+                // The capture runs only if a rival was cached. The cache is cleared afterwards, also
+                // when the rival was safe and nothing was captured, so no later move reuses it.
                 if (toEatPlayer > -1 && toEatF > 0)
                 {
                     // The capture comes before ChangeMode, because eatenPlayer decides whether
                     // this player gets another roll.
                     EatPiece(ep, ef);
+                    toEatPlayer = -1;
+                    toEatF = 0;
                 }
 
                 ChangeMode();
@@ -1125,13 +1127,13 @@ public class Pawn : MonoBehaviour
     }
 
     /// <summary>
-    /// checks if a pawn is currentfield + diceNo > totalNumberOfMoves, if yes return false, else proceed
+    /// checks if a pawn is targetNumberOfMoves + diceNo > totalNumberOfMoves, if yes return false, else proceed
     /// if targetfield is greater than 2 moves of the home field, return true
     /// </summary>
     /// <returns></returns>
     public bool IsCPUHouse()
     {
-        int target = currentField + Core.Singleton<GamePlayManager>.Instance.diceNo;
+        int target = targetNumberOfMoves + Core.Singleton<GamePlayManager>.Instance.diceNo;
 
         if (target > totalNumberOfMoves)
         {
