@@ -357,7 +357,7 @@ public class BlitzTimer : MonoBehaviour {
         }
         foreach (Player player in PlayersManager.Instance.players)
         {
-            if (player.playerProgression == lowestProgression)
+            if ((player.mode != PlayerMode.Off || player.playerProgression == 100) && player.playerProgression == lowestProgression)
             {
                 count++;
             }

@@ -93,6 +93,14 @@ namespace Tests
 			// A quitter is left out of the tiers: the one tier left is a draw for every seat.
 			Assert.Equal(GameResultEnum.Draw, Players.players[3].GameResult);
 			Assert.Equal(GameResultEnum.Draw, Players.players[1].GameResult);
+
+			game = BlitzOnline();
+			Singleton<Metrics>.Instance.CurrentWinningStreakBlitz = 2;
+			Progress((1, 12));  // the user never left base, as the empty seats
+			Remaining(game, -1);
+			game.Do("wait 3");
+			Assert.Equal(GameResultEnum.Loser, Players.players[3].GameResult);
+			Assert.Equal(0, Singleton<Metrics>.Instance.CurrentWinningStreakBlitz);  // a loss ends the streak
 		}
 	}
 }
