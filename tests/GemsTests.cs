@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using Core;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -15,7 +14,7 @@ namespace Tests
 		const string VideoButton = "UiManager/mainScreen/videoAdButton";
 		const string RewardAds = "{\"AdPolicyManager_IsRewardAdEnabled\": true, \"AdPolicyManager_VideoAdsPerDay\": 3, \"AdPolicyManager_GemsForRewardAd\": 2, \"AdManager_EnableUnityAdSystem\": true, \"AdManager_EnableGoogleAdSystem\": true}";
 
-		static string Gems(Session game) { return game.At("UiManager/mainScreen/gemCountText").GetComponent<Text>().text; }
+		static string Gems(Session game) { return game.Text("UiManager/mainScreen/gemCountText"); }
 
 		/// <summary>A start with these Remote Config values served (the stand-in reads them at the start's fetch).</summary>
 		static Session WithRemoteConfig(string json, string folder, Func<string, Session> start)
@@ -54,7 +53,7 @@ namespace Tests
 			game.Do("tap " + VideoButton);
 			Assert.Equal("22", Gems(game));
 			Assert.True(game.Shown("UiManager/mainScreen/adRewardInfo"));
-			Assert.Equal("You got 2 gems", game.At("UiManager/mainScreen/adRewardInfo/videoAdRewardText").GetComponent<Text>().text);
+			Assert.Equal("You got 2 gems", game.Text("UiManager/mainScreen/adRewardInfo/videoAdRewardText"));
 			game.Do("tap UiManager/mainScreen/adRewardInfo/adRewardInfoCloseButton", "tap " + VideoButton, "tap " + VideoButton);
 			Assert.Equal("26", Gems(game));
 			Assert.False(game.Shown(VideoButton));
@@ -156,12 +155,12 @@ namespace Tests
 				const string count = "UiManager/gamePlayScreen/Dice/doublRollCount";
 				// The rolls cost 0, 2, 4, 6, 8 ... gems: 20 gems pay for five, the Remote Config maximum.
 				game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton");
-				Assert.Equal("5", game.At(count).GetComponent<Text>().text);
+				Assert.Equal("5", game.Text(count));
 				game.Do("tap UiManager/gamePlayScreen/exitButton", "tap UiManager/gamePlayScreen/confirmationScreen/yesButton", "wait 2", "tap UiManager/winnerScreen/mainMenu");
 
 				Wallet.Instance.GemCount = 5;
 				game.Do("tap UiManager/mainScreen/QuickPlayButton", "tap UiManager/QuickPlayScreen/playButton");
-				Assert.Equal("2", game.At(count).GetComponent<Text>().text);
+				Assert.Equal("2", game.Text(count));
 			}
 			finally { game.player.Quit(); }
 		}

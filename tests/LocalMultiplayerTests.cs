@@ -74,9 +74,9 @@ namespace Tests
 			Assert.Equal(new[] { GameResultEnum.Winner, GameResultEnum.FirstRunnerUp, GameResultEnum.Loser }, places.OrderBy(r => r));
 			Assert.Equal(GameResultEnum.Null, Players.players[3].GameResult);
 			string screen = "UiManager/localMultiPlayerWinnerScreen/";
-			Assert.Equal(Players.players[places.IndexOf(GameResultEnum.Winner)].name, game.At(screen + "winnerContainer/WinnerName").GetComponent<Text>().text);
-			Assert.Equal(Players.players[places.IndexOf(GameResultEnum.FirstRunnerUp)].name, game.At(screen + "firstRunnerUpContainer/FirstRunnerUpName").GetComponent<Text>().text);
-			Assert.Equal(Players.players[places.IndexOf(GameResultEnum.Loser)].name, game.At(screen + "looserContainer/LoserName").GetComponent<Text>().text);
+			Assert.Equal(Players.players[places.IndexOf(GameResultEnum.Winner)].name, game.Text(screen + "winnerContainer/WinnerName"));
+			Assert.Equal(Players.players[places.IndexOf(GameResultEnum.FirstRunnerUp)].name, game.Text(screen + "firstRunnerUpContainer/FirstRunnerUpName"));
+			Assert.Equal(Players.players[places.IndexOf(GameResultEnum.Loser)].name, game.Text(screen + "looserContainer/LoserName"));
 
 			// Only 6 brought a pawn out, for the people and for the computer, whose pawns nobody tapped.
 			Assert.Equal(new[] { 0, 1, 2 }, watch.leftBase.Keys.OrderBy(s => s));
@@ -117,7 +117,7 @@ namespace Tests
 			{
 				Assert.Equal(mode, Players.players[1].mode);
 				Assert.Equal(status != null, game.Shown(Setup + "player2Status"));
-				if (status != null) Assert.Equal(status, game.At(Setup + "player2Status").GetComponent<Text>().text);
+				if (status != null) Assert.Equal(status, game.Text(Setup + "player2Status"));
 				Assert.Equal(named, game.Shown(Setup + "inputPlayer2"));
 				Assert.Equal(mode == PlayerMode.Off, game.Shown(Setup + "overlay2"));
 				game.Do("tap " + Setup + "player2Button");
@@ -144,10 +144,10 @@ namespace Tests
 
 			game.Do("tap " + Rules + "startRollOne_toggle", "tap " + Rules + "startRollSix_toggle", "tap " + Rules + "customizeScreenBackButton");
 			Assert.True(game.Shown("UiManager/LocalPlayScreen/customizeScreen"));
-			Assert.Equal("Please select numbers to exit base", game.At(Rules + "warningText").GetComponent<Text>().text);
+			Assert.Equal("Please select numbers to exit base", game.Text(Rules + "warningText"));
 			Assert.True(setup.warningStar_StartRoll.activeSelf);
 			game.Do("tap " + Rules + "startRollSix_toggle", "tap " + Rules + "extraRollOne_toggle", "tap " + Rules + "extraRollSix_toggle", "tap " + Rules + "customizeScreenBackButton");
-			Assert.Equal("Please select numbers for extra turn", game.At(Rules + "warningText").GetComponent<Text>().text);
+			Assert.Equal("Please select numbers for extra turn", game.Text(Rules + "warningText"));
 			Assert.True(setup.warningStar_ExtraRoll.activeSelf);
 			Assert.False(PlayerPrefs.HasKey("StartRollOne"));   // nothing saved while a list is empty
 

@@ -25,14 +25,14 @@ namespace Tests
 			Assert.False(game.Shown("UiManager/nameScreen/doneButton"));
 			game.Do("type UiManager/nameScreen/nameField Asha", "tap UiManager/nameScreen/PP_KAPU_TYRION", "tap UiManager/nameScreen/doneButton");
 			Assert.False(game.Shown("UiManager/nameScreen"));
-			Assert.Equal("ASHA", game.At("UiManager/mainScreen/nameChangeButtonAndText").GetComponent<Text>().text);
-			Assert.Equal("20", game.At("UiManager/mainScreen/gemCountText").GetComponent<Text>().text);
+			Assert.Equal("ASHA", game.Text("UiManager/mainScreen/nameChangeButtonAndText"));
+			Assert.Equal("20", game.Text("UiManager/mainScreen/gemCountText"));
 			game.player.Quit();
 
 			var again = new Session(game.folder);
 			Assert.False(again.Shown(Languages));
 			Assert.False(again.Shown("UiManager/LoginScreen"));
-			Assert.Equal("ASHA", again.At("UiManager/mainScreen/nameChangeButtonAndText").GetComponent<Text>().text);
+			Assert.Equal("ASHA", again.Text("UiManager/mainScreen/nameChangeButtonAndText"));
 			Assert.Equal("English", UnityEngine.PlayerPrefs.GetString("LanguageSelected"));
 		}
 
