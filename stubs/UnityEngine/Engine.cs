@@ -288,7 +288,6 @@ namespace UnityEngine
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return null; }
 		}
 
-
 		// ---- destroying ----
 
 		internal static void ScheduleDestroy(Object obj, float t) { pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + t)); }
@@ -488,8 +487,7 @@ namespace UnityEngine
 				tt.localPosition = ft.localPosition; tt.localRotation = ft.localRotation; tt.localScale = ft.localScale;
 			}
 			if (from is Behaviour fb) ((Behaviour)to).enabled = fb.enabled;
-			var fields = CopiedFields(from.GetType());
-			foreach (var f in fields) f.SetValue(to, Remap(f.GetValue(from), map));
+			foreach (var f in CopiedFields(from.GetType())) f.SetValue(to, Remap(f.GetValue(from), map));
 		}
 
 		static object Remap(object value, Dictionary<Object, Object> map)
