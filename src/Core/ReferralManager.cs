@@ -88,8 +88,7 @@ namespace Core
             {
                 PlayerPrefs.SetString(PlayerPrefsStrings.REFERRAL_ID, value);
                 PlayerPrefs.Save();
-                var gg = new UserInfo();
-                gg.Log();
+                new UserInfo().Log();
             }
         }
 
@@ -103,8 +102,7 @@ namespace Core
             {
                 PlayerPrefs.SetString(PlayerPrefsStrings.REFEREE_ID, value);
                 PlayerPrefs.Save();
-                var gg = new UserInfo();
-                gg.Log();
+                new UserInfo().Log();
             }
         }
 
@@ -118,8 +116,7 @@ namespace Core
             {
                 PlayerPrefs.SetInt(PlayerPrefsStrings.REFERRAL_BONUS_EARNED_IN_GEMS, value);
                 PlayerPrefs.Save();
-                var gg = new UserInfo();
-                gg.Log();
+                new UserInfo().Log();
             }
         }
 
@@ -355,8 +352,7 @@ namespace Core
             var firebaseRef = Firebase.Database.FirebaseDatabase.DefaultInstance.RootReference;
             firebaseRef.Child("Referral").Child(ReferralIDOfThePersonWhoReferredMe).Child(UserProfileManager.Instance.SocialID).SetValueAsync(ReferralBonusInGemsForEachReferral);
 
-            var gg = new UserInfo();
-            gg.Log();
+            new UserInfo().Log();
 
             currentAction = ReferralActionEnum.None;
             if (OnRefereeIDAdded != null)
