@@ -235,21 +235,21 @@ public class NameScreenController : MonoBehaviour
         
         }
 
-        string Post = selectedImageName;
+        string currentAvatar = selectedImageName;
         // Names without either prefix are treated as the Facebook picture, whose object name is
         // the user ID, so analytics never carry that ID.
-        if (!Post.Contains("PP_KAPU_") && !Post.Contains("BP_KAPU_"))
-            Post = "FBImage";
+        if (!currentAvatar.Contains("PP_KAPU_") && !currentAvatar.Contains("BP_KAPU_"))
+            currentAvatar = "FBImage";
         else
         {
-            Post = Post.Replace("PP_KAPU_", string.Empty);
-            Post = Post.Replace("BP_KAPU_", string.Empty);
+            currentAvatar = currentAvatar.Replace("PP_KAPU_", string.Empty);
+            currentAvatar = currentAvatar.Replace("BP_KAPU_", string.Empty);
         }
 
         #region PlayerPrefs Analytics
         // History is only appended when the stored avatar differs, so pressing Done without a
         // change keeps the original change time.
-        if (PlayerPrefs.GetString("Avatar.CurrentAvatar", string.Empty) != Post)
+        if (PlayerPrefs.GetString("Avatar.CurrentAvatar", string.Empty) != currentAvatar)
         {
             string prevCurrentAvatar = PlayerPrefs.GetString("Avatar.CurrentAvatar", string.Empty);
             string prevHistoryLog = PlayerPrefs.GetString("Avatar.HistoryLog", string.Empty);
@@ -272,7 +272,7 @@ public class NameScreenController : MonoBehaviour
             PlayerPrefs.SetString("Avatar.ChangeTime", DateTime.UtcNow.Ticks.ToString());
         }
 
-        PlayerPrefs.SetString("Avatar.CurrentAvatar", Post);
+        PlayerPrefs.SetString("Avatar.CurrentAvatar", currentAvatar);
         #endregion
         UiManager.Instance.mainScreen.SetActive(true);
         this.gameObject.SetActive(false);
@@ -280,7 +280,7 @@ public class NameScreenController : MonoBehaviour
 
         if (newUser)
         {
-            FirebaseAnalytics.LogEvent("Newuser_" + Post + "_Done");
+            FirebaseAnalytics.LogEvent("Newuser_" + currentAvatar + "_Done");
         }
         else
         {
