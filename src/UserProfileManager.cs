@@ -1049,34 +1049,34 @@ public class UserProfileManager : Singleton<UserProfileManager>
     /// </summary>
     private void GenerateUserID()
     {
-        string parentString = Core.Singleton<PlayersManager>.Instance.UserName;
+        string gamerName = Core.Singleton<PlayersManager>.Instance.UserName;
         // A name shorter than 4 characters falls back to the Play Games user name, when one is
         // available.
-        if (string.IsNullOrEmpty(parentString) || parentString.Length < 4)
+        if (string.IsNullOrEmpty(gamerName) || gamerName.Length < 4)
         {
             if (Social.localUser.authenticated && !string.IsNullOrEmpty(Social.localUser.userName))
             {
-                parentString = Social.localUser.userName;
+                gamerName = Social.localUser.userName;
             }
         }
-        if (!string.IsNullOrEmpty(parentString))
+        if (!string.IsNullOrEmpty(gamerName))
         {
-            parentString = parentString.Replace(" ", string.Empty);
+            gamerName = gamerName.Replace(" ", string.Empty);
         }
         // The length is checked again after spaces are removed. If it is still under 4 characters,
         // the prefix comes from the current UTC ticks in base62, which is always far longer than 4
         // characters.
-        if (string.IsNullOrEmpty(parentString) || parentString.Length < 4 || parentString.Substring(0, 4).Trim().Length < 4)
+        if (string.IsNullOrEmpty(gamerName) || gamerName.Length < 4 || gamerName.Substring(0, 4).Trim().Length < 4)
         {
-            parentString = Util.ULongToBase62String((ulong)DateTime.UtcNow.Ticks);
+            gamerName = Util.ULongToBase62String((ulong)DateTime.UtcNow.Ticks);
         }
 
-        string one = parentString.Substring(0, 4);
+        string namePart = gamerName.Substring(0, 4);
         // The range is 10000000 to 99999998, because the upper bound is exclusive. 62^3 is 238328,
         // so every value here has at least 4 base62 digits and Substring(0, 4) cannot throw.
-        int random = UnityEngine.Random.Range(10000000, 99999999);
-        string two = Util.ULongToBase62String((ulong)random).Substring(0, 4);
-        generatedUserID = one + two;
+        int randomNumber = UnityEngine.Random.Range(10000000, 99999999);
+        string randomPart = Util.ULongToBase62String((ulong)randomNumber).Substring(0, 4);
+        generatedUserID = namePart + randomPart;
     }
     private void CheckTheUserIDAvailabilityAsync()
     {
@@ -1093,10 +1093,10 @@ public class UserProfileManager : Singleton<UserProfileManager>
             {
                 if (!task.IsFaulted)
                 {
-                    DataSnapshot ds = task.Result;
-                    if (ds != null)
+                    DataSnapshot snapshot = task.Result;
+                    if (snapshot != null)
                     {
-                        if (ds.Value != null)
+                        if (snapshot.Value != null)
                         {
                             //Exists
                             IDBeingUsed();
