@@ -226,10 +226,10 @@ namespace Core
                     foreach (DataSnapshot dataSnapshot in taskValue.Result.Children)
                     {
 
-                        var temp = dataSnapshot.GetValue(false);
-                        if (temp != null)
+                        var rowValue = dataSnapshot.GetValue(false);
+                        if (rowValue != null)
                         {
-                            res.Add(temp);
+                            res.Add(rowValue);
                         }
                     }
                 }
