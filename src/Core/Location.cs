@@ -36,8 +36,8 @@ namespace Core
 			XmlDocument response = new XmlDocument();
 			response.LoadXml(www.text);
 
-			StateName = ((XmlNode)response).SelectSingleNode("Response/RegionName").InnerText;
-			CountryName = ((XmlNode)response).SelectSingleNode("Response/CountryName").InnerText;
+			StateName = response.SelectSingleNode("Response/RegionName").InnerText;
+			CountryName = response.SelectSingleNode("Response/CountryName").InnerText;
 		}
 
 
