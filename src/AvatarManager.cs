@@ -35,9 +35,9 @@ public class AvatarManager : Singleton<AvatarManager> {
 	/// </summary>
 	void Core_FacebookManager_Instance_OnAcquiringAnImage ()
 	{
-		foreach (KeyValuePair<string,Sprite> dict in FacebookManager.Instance.friendsImages) {
-			if(!profilePicImages.ContainsKey(dict.Key)){
-				profilePicImages.Add(dict.Key,dict.Value);
+		foreach (KeyValuePair<string,Sprite> friendImage in FacebookManager.Instance.friendsImages) {
+			if(!profilePicImages.ContainsKey(friendImage.Key)){
+				profilePicImages.Add(friendImage.Key,friendImage.Value);
 				if(OnAcquiringAnImage != null)
 					OnAcquiringAnImage();
 			}
