@@ -31,8 +31,7 @@ public class StatsScreen : MonoBehaviour
 		gamesPlayed.text = Singleton<Metrics>.Instance.TotalOnlineRandomGames.ToString ();
 		gamesWon.text = Singleton<Metrics>.Instance.TotalOnlineRandomGameWins.ToString ();
 		// Losses are derived, not stored: 40 games with 25 wins shows 15 lost.
-		long gamesLostVar = Singleton<Metrics>.Instance.TotalOnlineRandomGames - Singleton<Metrics>.Instance.TotalOnlineRandomGameWins;
-		gamesLost.text = gamesLostVar.ToString ();
+		gamesLost.text = (Singleton<Metrics>.Instance.TotalOnlineRandomGames - Singleton<Metrics>.Instance.TotalOnlineRandomGameWins).ToString ();
 	}
 
 	void Start(){
