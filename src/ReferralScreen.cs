@@ -94,7 +94,7 @@ public class ReferralScreen : MonoBehaviour
   /// </summary>
   public Button shareScreenCloseButton;
 
-  void DisplayMyReferralIDAndFetchBonusIfAny(string referralID)
+  void DisplayMyReferralID(string referralID)
   {
     myReferralIDForShareScreen.text = referralID;
     myReferralIDForEnterAndShareScreen.text = referralID;
@@ -288,7 +288,7 @@ public class ReferralScreen : MonoBehaviour
     }
     else
     {
-      DisplayMyReferralIDAndFetchBonusIfAny(Singleton<ReferralManager>.Instance.MyReferralID);
+      DisplayMyReferralID(Singleton<ReferralManager>.Instance.MyReferralID);
     }
 
     //If we do not have the person who referred us, then activate the enter and share screen
@@ -321,7 +321,7 @@ public class ReferralScreen : MonoBehaviour
 
   void Core_ReferralManager_Instance_OnReferralIDAvailable()
   {
-    DisplayMyReferralIDAndFetchBonusIfAny(Singleton<ReferralManager>.Instance.MyReferralID);
+    DisplayMyReferralID(Singleton<ReferralManager>.Instance.MyReferralID);
     referralStatusScreen.SetActive(false);
   }
 
