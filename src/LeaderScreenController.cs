@@ -106,8 +106,8 @@ public class LeaderScreenController : MonoBehaviour
             // Convert.ToInt32 accepts the boxed score whether it arrives as a long, an int or a
             // numeric string. It throws if the value is outside int range.
             int score = System.Convert.ToInt32((entryAll["score"]));
-            LeaderScreenController.LeaderBoardItem temp = new LeaderScreenController.LeaderBoardItem(name, score, id);
-            fbLbEntries.Add(temp);
+            LeaderScreenController.LeaderBoardItem leaderboardItem = new LeaderScreenController.LeaderBoardItem(name, score, id);
+            fbLbEntries.Add(leaderboardItem);
         }
 
         // The entries are stored even while the pop-up is shown. A later PopulateLeaderboard call
@@ -124,15 +124,15 @@ public class LeaderScreenController : MonoBehaviour
         globalLBEntryBarPoolList = new List<LeaderboardContentController>();
         for (int i = 0; i < pooledGlobalAmount; i++)
         {
-            LeaderboardContentController temp = Instantiate(leaderboardContentPrefab);
-            temp.gameObject.name = leaderboardContentPrefab.gameObject.name + "_GLOBAL_" + i.ToString();
+            LeaderboardContentController entryBar = Instantiate(leaderboardContentPrefab);
+            entryBar.gameObject.name = leaderboardContentPrefab.gameObject.name + "_GLOBAL_" + i.ToString();
             // Idle bars sit under the shared profile pool object. Passing false to SetParent keeps
             // their local layout values rather than their world position.
-            temp.transform.SetParent(UiManager.Instance.fb_ProfilePool.transform, false);
-            temp.transform.localPosition = new Vector3(0f, 0f, 0f);
-            temp.isGlobal = true;
-            temp.gameObject.SetActive(false);
-            globalLBEntryBarPoolList.Add(temp);
+            entryBar.transform.SetParent(UiManager.Instance.fb_ProfilePool.transform, false);
+            entryBar.transform.localPosition = new Vector3(0f, 0f, 0f);
+            entryBar.isGlobal = true;
+            entryBar.gameObject.SetActive(false);
+            globalLBEntryBarPoolList.Add(entryBar);
         }
     }
 
@@ -141,13 +141,13 @@ public class LeaderScreenController : MonoBehaviour
         socialLBEntryBarPoolList = new List<LeaderboardContentController>();
         for (int i = 0; i < pooledSocialAmount; i++)
         {
-            LeaderboardContentController temp = Instantiate(leaderboardContentPrefab);
-            temp.gameObject.name = leaderboardContentPrefab.gameObject.name + "_SOCIAL_" + i.ToString();
-            temp.transform.SetParent(UiManager.Instance.fb_ProfilePool.transform, false);
-            temp.transform.localPosition = new Vector3(0f, 0f, 0f);
-            temp.isGlobal = false;
-            temp.gameObject.SetActive(false);
-            socialLBEntryBarPoolList.Add(temp);
+            LeaderboardContentController entryBar = Instantiate(leaderboardContentPrefab);
+            entryBar.gameObject.name = leaderboardContentPrefab.gameObject.name + "_SOCIAL_" + i.ToString();
+            entryBar.transform.SetParent(UiManager.Instance.fb_ProfilePool.transform, false);
+            entryBar.transform.localPosition = new Vector3(0f, 0f, 0f);
+            entryBar.isGlobal = false;
+            entryBar.gameObject.SetActive(false);
+            socialLBEntryBarPoolList.Add(entryBar);
         }
     }
 
@@ -156,9 +156,9 @@ public class LeaderScreenController : MonoBehaviour
         rankHeaderPoolList = new List<GameObject>();
         for (int i = 0; i < 4; i++)
         {
-            GameObject temp = Instantiate(divisionPrefab);
-            temp.SetActive(false);
-            rankHeaderPoolList.Add(temp);
+            GameObject rankHeader = Instantiate(divisionPrefab);
+            rankHeader.SetActive(false);
+            rankHeaderPoolList.Add(rankHeader);
         }
 
         friendsSubtitle = Instantiate(friendsSubtitleBar);
@@ -197,12 +197,12 @@ public class LeaderScreenController : MonoBehaviour
             // off, the caller gets null.
             if (willPoolListGrow)
             {
-                LeaderboardContentController temp = Instantiate(leaderboardContentPrefab);
-                temp.transform.SetParent(UiManager.Instance.fb_ProfilePool.transform, false);
-                temp.transform.localPosition = new Vector3(0f, 0f, 0f);
-                globalLBEntryBarPoolList.Add(temp);
-                temp.gameObject.SetActive(true);
-                return temp;
+                LeaderboardContentController entryBar = Instantiate(leaderboardContentPrefab);
+                entryBar.transform.SetParent(UiManager.Instance.fb_ProfilePool.transform, false);
+                entryBar.transform.localPosition = new Vector3(0f, 0f, 0f);
+                globalLBEntryBarPoolList.Add(entryBar);
+                entryBar.gameObject.SetActive(true);
+                return entryBar;
             }
             else
             {
@@ -223,12 +223,12 @@ public class LeaderScreenController : MonoBehaviour
         {
             if (willPoolListGrow)
             {
-                LeaderboardContentController temp = Instantiate(leaderboardContentPrefab);
-                temp.transform.SetParent(UiManager.Instance.fb_ProfilePool.transform, false);
-                temp.transform.localPosition = new Vector3(0f, 0f, 0f);
-                socialLBEntryBarPoolList.Add(temp);
-                temp.gameObject.SetActive(true);
-                return temp;
+                LeaderboardContentController entryBar = Instantiate(leaderboardContentPrefab);
+                entryBar.transform.SetParent(UiManager.Instance.fb_ProfilePool.transform, false);
+                entryBar.transform.localPosition = new Vector3(0f, 0f, 0f);
+                socialLBEntryBarPoolList.Add(entryBar);
+                entryBar.gameObject.SetActive(true);
+                return entryBar;
             }
             else
             {
@@ -482,22 +482,22 @@ public class LeaderScreenController : MonoBehaviour
         for (int y = 0; y < fbLbEntries.Count; y++)
         {
             LeaderBoardItem entry = fbLbEntries.ElementAt(y);
-            LeaderboardContentController secondGO = GetSocialLBEntryBarFromPool();
+            LeaderboardContentController entryBar = GetSocialLBEntryBarFromPool();
 
-            secondGO.transform.SetParent(socialScrollContainer.transform, false);
-            secondGO.transform.localPosition = new Vector3(secondGO.transform.localPosition.x, secondGO.transform.localPosition.y, 0f);
-            secondGO.transform.localScale = leaderboardContentPrefab.transform.localScale;
-            secondGO.transform.rotation = leaderboardContentPrefab.transform.rotation;
-            secondGO.gameObject.SetActive(true);
+            entryBar.transform.SetParent(socialScrollContainer.transform, false);
+            entryBar.transform.localPosition = new Vector3(entryBar.transform.localPosition.x, entryBar.transform.localPosition.y, 0f);
+            entryBar.transform.localScale = leaderboardContentPrefab.transform.localScale;
+            entryBar.transform.rotation = leaderboardContentPrefab.transform.rotation;
+            entryBar.gameObject.SetActive(true);
             if (y == fbLbEntries.Count - 1)
             {
-                secondGO.Populate(i+=1, entry.name, entry.trophy, entry.id, divDict.ElementAt(0).fillColor, divDict.ElementAt(0).meColor, true, false);
+                entryBar.Populate(i+=1, entry.name, entry.trophy, entry.id, divDict.ElementAt(0).fillColor, divDict.ElementAt(0).meColor, true, false);
             }
             else
             {
-                secondGO.Populate(i+=1, entry.name, entry.trophy, entry.id, divDict.ElementAt(0).fillColor, divDict.ElementAt(0).meColor, false, false);
+                entryBar.Populate(i+=1, entry.name, entry.trophy, entry.id, divDict.ElementAt(0).fillColor, divDict.ElementAt(0).meColor, false, false);
             }
-            socialEntriesToReset.Add(secondGO.gameObject);
+            socialEntriesToReset.Add(entryBar.gameObject);
         }
     }
 
@@ -562,25 +562,25 @@ public class LeaderScreenController : MonoBehaviour
                 }
 
                 LeaderBoardItem entry = globalLbEntries.ElementAt(i);
-                LeaderboardContentController secondGO = GetGlobalLBEntryBarFromPool();
+                LeaderboardContentController entryBar = GetGlobalLBEntryBarFromPool();
 
-                secondGO.transform.SetParent(globalScrollContainer.transform, false);
-                secondGO.transform.localPosition = new Vector3(secondGO.transform.localPosition.x, secondGO.transform.localPosition.y, 0f);
-                secondGO.transform.localScale = leaderboardContentPrefab.transform.localScale;
-                secondGO.transform.rotation = leaderboardContentPrefab.transform.rotation;
-                secondGO.gameObject.SetActive(true);
+                entryBar.transform.SetParent(globalScrollContainer.transform, false);
+                entryBar.transform.localPosition = new Vector3(entryBar.transform.localPosition.x, entryBar.transform.localPosition.y, 0f);
+                entryBar.transform.localScale = leaderboardContentPrefab.transform.localScale;
+                entryBar.transform.rotation = leaderboardContentPrefab.transform.rotation;
+                entryBar.gameObject.SetActive(true);
                 Singleton<FacebookManager>.Instance.GetImageFromID(entry.id);
                 if (i == globalLbEntries.Count - 1)
                 {
                     // k runs unbroken across divisions, so ranks stay 1..N while the fill colour
                     // changes per division. The true flag marks only the final row.
-                    secondGO.Populate(k=k+1, entry.name, entry.trophy, entry.id, divDict.ElementAt(y).fillColor, divDict.ElementAt(y).meColor, true, true);
+                    entryBar.Populate(k=k+1, entry.name, entry.trophy, entry.id, divDict.ElementAt(y).fillColor, divDict.ElementAt(y).meColor, true, true);
                 }
                 else
                 {
-                    secondGO.Populate(k=k+1, entry.name, entry.trophy, entry.id, divDict.ElementAt(y).fillColor, divDict.ElementAt(y).meColor, false, true);
+                    entryBar.Populate(k=k+1, entry.name, entry.trophy, entry.id, divDict.ElementAt(y).fillColor, divDict.ElementAt(y).meColor, false, true);
                 }
-                globalEntriesToReset.Add(secondGO.gameObject);
+                globalEntriesToReset.Add(entryBar.gameObject);
 
                 x++;
             }
