@@ -89,8 +89,8 @@ public class LeaderboardContentController : MonoBehaviour
         // sprite as it is.
         if (userID != "ME" && userID != string.Empty)
         {
-            Sprite t_image = Core.Singleton<Core.FacebookManager>.Instance.GetImageFromDict(userID);
-            if (t_image == null)
+            Sprite image = Core.Singleton<Core.FacebookManager>.Instance.GetImageFromDict(userID);
+            if (image == null)
             {
                 // The image is not cached yet, so the row waits for the manager's event. GetImage
                 // unsubscribes once its own image arrives, and OnDisable unsubscribes too.
@@ -99,8 +99,7 @@ public class LeaderboardContentController : MonoBehaviour
             }
             else
             {
-                Sprite temp_image = t_image;
-                profilePic.GetComponent<Image>().sprite = temp_image;
+                profilePic.GetComponent<Image>().sprite = image;
             }
         }
         else if (userID == string.Empty)
@@ -119,10 +118,9 @@ public class LeaderboardContentController : MonoBehaviour
 
         if (image != null)
         {
-            Sprite temp_image = image;
             if (profilePic != null)
             {
-                profilePic.GetComponent<Image>().sprite = temp_image;
+                profilePic.GetComponent<Image>().sprite = image;
                 Core.Singleton<Core.FacebookManager>.Instance.OnAcquiringAnImage -= GetImage;
             }
         }
