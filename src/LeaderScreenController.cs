@@ -74,8 +74,7 @@ public class LeaderScreenController : MonoBehaviour
     {
         // OrderByDescending is a stable sort, so friends with equal trophies keep their fetched
         // order. A new list is returned, and the argument is not sorted in place.
-        listToSort = listToSort.OrderByDescending(o => o.trophy).ToList();
-        return listToSort;
+        return listToSort.OrderByDescending(o => o.trophy).ToList();
     }
 
     private void HandleOnLoginSucceeded()

@@ -82,7 +82,7 @@ public class NativeLeaderboard : Core.Singleton<NativeLeaderboard>
   public void ReportScore()
   {
     //Step 4: Submit score to the leaderboard.
-    Social.ReportScore(System.Convert.ToInt64(Singleton<Metrics>.Instance.TotalOnlineRandomGameWins), leaderboardId, (bool success) =>
+    Social.ReportScore(Singleton<Metrics>.Instance.TotalOnlineRandomGameWins, leaderboardId, (bool success) =>
     {
       HighScoreCheck(success);
     });
