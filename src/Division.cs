@@ -13,11 +13,11 @@ public class Division
 	public Color fillColor;
 	public Color meColor;
 
-	public Division(string tt, Color dc, int n, Color fc)
+	public Division(string title, Color divisionColor, int number, Color fillColor)
 	{
-		title = tt;
-		divisionColor = dc;
-		number = n;
-		fillColor = fc;
+		this.title = title;
+		this.divisionColor = divisionColor;
+		this.number = number;
+		this.fillColor = fillColor;
 	}
 }

@@ -898,11 +898,11 @@ public class LeaderScreenController : MonoBehaviour
         public long trophy;
         public Texture2D pic;
         public string id;
-        public LeaderBoardItem(string nm, long ty, string idNum)
+        public LeaderBoardItem(string name, long trophy, string id)
         {
-            name = nm;
-            trophy = ty;
-            id = idNum;
+            this.name = name;
+            this.trophy = trophy;
+            this.id = id;
         }
     }
 }
