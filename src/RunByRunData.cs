@@ -88,7 +88,7 @@ public  class RunByRunData : FirebaseBase
         // Written back every call, so each Log call counts as one more game today.
         RunOfTheDay = runOfTheDay;
 
-        string OS1 = "Android";
+        string operatingSystem = "Android";
 
         SetValue("ServerTimeStamp", ServerValue.Timestamp);
         SetValue("GameMode", GameStateManager.Instance.CurrentGameMode.ToString());
@@ -234,19 +234,19 @@ public  class RunByRunData : FirebaseBase
 
         if(GameStateManager.Instance.CurrentGameMode == GameStateManager.GameMode.LocalSinglePlayer || GameStateManager.Instance.CurrentGameMode == GameStateManager.GameMode.LocalMultiPlayer)
         {
-            bool rule1Merge = true;
+            bool defaultRules = true;
             SetValue("BotLevel", CPU.Instance.botRank);
             if(GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Normal)
             {
                 SetValue("Rule1_PawnSpeed", GamePlayManager.Instance.pawnMoveSpeed_Classic);
                 if(GamePlayManager.Instance.pawnMoveSpeed_Classic > GamePlayManager.Instance.minPawnMoveSpeed_Classic)
-                    rule1Merge = false;
+                    defaultRules = false;
             }
             else
             {
                 SetValue("Rule1_PawnSpeed",GamePlayManager.Instance.pawnMoveSpeed_Blitz);
                 if(GamePlayManager.Instance.pawnMoveSpeed_Blitz > GamePlayManager.Instance.minPawnMoveSpeed_Blitz)
-                    rule1Merge = false;
+                    defaultRules = false;
             }
             int[] customNumbersToExitBase;
             int[] customNumbersForExtraTurn;
@@ -268,11 +268,11 @@ public  class RunByRunData : FirebaseBase
             // "Default" needs the default pawn speed and both arrays holding 1 and 6; any other
             // choice makes the rules "Custom".
             if(!(Extensions.Contains(customNumbersToExitBase, 1) && Extensions.Contains(customNumbersToExitBase, 6)))
-                rule1Merge = false;
+                defaultRules = false;
 
                 if(!(Extensions.Contains(customNumbersForExtraTurn, 1) && Extensions.Contains(customNumbersForExtraTurn, 6)))
-                    rule1Merge = false;
-            if(rule1Merge)
+                    defaultRules = false;
+            if(defaultRules)
                 SetValue("Rules","Default");
             else
                 SetValue("Rules","Custom");
@@ -302,7 +302,7 @@ public  class RunByRunData : FirebaseBase
         if(!IsOnlineGame())
         {
             SetValue("GameOfTheDay", RunOfTheDay);
-            SetValue("OS",OS1);
+            SetValue("OS",operatingSystem);
         }
         SetValue("Country",Core.Singleton<Core.Location>.Instance.CountryName);
 
