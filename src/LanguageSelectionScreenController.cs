@@ -43,9 +43,8 @@ public class LanguageSelectionScreenController : MonoBehaviour
         }
         children.ForEach(child => Destroy(child));
         allShownLanguages.Clear();
-        // Here "isFirst" is true once a default has been picked, so with no saved language only
-        // the first listed entry is selected.
-        bool isFirst = false;
+        // With no saved language only the first listed entry is selected.
+        bool isDefaultSelected = false;
         foreach (string language in langToShow)
         {
             LanguageSelectionContentController choice = Instantiate(languageChoicePrefab);
@@ -64,9 +63,9 @@ public class LanguageSelectionScreenController : MonoBehaviour
                 choice.PopulateContent(language, langaugeMap[language]);
             }
 
-            if (LanguageManager.Instance.LanguageSelected == string.Empty && !isFirst)
+            if (LanguageManager.Instance.LanguageSelected == string.Empty && !isDefaultSelected)
             {
-                isFirst = true;
+                isDefaultSelected = true;
                 choice.Select();
             }
             else if (LanguageManager.Instance.LanguageSelected == language)
