@@ -628,23 +628,23 @@ public class SettingsScreen : MonoBehaviour
 	/// </summary>
 	bool checkPackageAppIsPresent(string package)
 	{
-		AndroidJavaClass up = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
+		AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 
-		AndroidJavaObject currentActivity = up.GetStatic<AndroidJavaObject>("currentActivity");
+		AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
 		AndroidJavaObject PackageManager = currentActivity.Call<AndroidJavaObject>("getPackageManager");
 
 		AndroidJavaObject appList = PackageManager.Call<AndroidJavaObject>("getInstalledPackages",0);
 
-		int num = appList.Call<int>("size");
+		int packageCount = appList.Call<int>("size");
 
-		for(int i = 0 ; i < num ; i++)
+		for(int i = 0 ; i < packageCount ; i++)
 		{
 			AndroidJavaObject appInfo = appList.Call<AndroidJavaObject>("get",i);
-			String packageNew = appInfo.Get<string>("packageName");
+			String installedPackage = appInfo.Get<string>("packageName");
 
 			// CompareTo returns 0 only for equal strings.
-			if(packageNew.CompareTo(package) == 0)
+			if(installedPackage.CompareTo(package) == 0)
 			{
 				return true;
 			}
@@ -657,9 +657,9 @@ public class SettingsScreen : MonoBehaviour
 	/// Each rule handler adds or removes one die value. The Contains checks keep each value at most
 	/// once in its list.
 	/// </summary>
-	void OnStartRollSelectedOne(bool val)
+	void OnStartRollSelectedOne(bool isOn)
 	{
-		if (val == true) 
+		if (isOn == true) 
 		{
 			if (!customNumbersToExitBase.Contains (1)) 
 			{
@@ -676,9 +676,9 @@ public class SettingsScreen : MonoBehaviour
 	}
 
 
-	void OnStartRollSelectedSix(bool val)
+	void OnStartRollSelectedSix(bool isOn)
 	{
-		if (val == true) 
+		if (isOn == true) 
 		{
 			if (!customNumbersToExitBase.Contains (6)) 
 			{
@@ -694,9 +694,9 @@ public class SettingsScreen : MonoBehaviour
 		}
 	}
 
-	void OnExtraTurnSelectedOne(bool val)
+	void OnExtraTurnSelectedOne(bool isOn)
 	{
-		if (val == true) 
+		if (isOn == true) 
 		{
 			if (!customNumbersForExtraTurn.Contains (1)) 
 			{
@@ -712,9 +712,9 @@ public class SettingsScreen : MonoBehaviour
 		}
 	}
 
-	void OnExtraTurnSelectedSix(bool val)
+	void OnExtraTurnSelectedSix(bool isOn)
 	{
-		if (val == true) 
+		if (isOn == true) 
 		{
 			if (!customNumbersForExtraTurn.Contains (6)) 
 			{
