@@ -612,24 +612,24 @@ public class MainScreenController : MonoBehaviour
         }
         // A null result means the image isn't cached yet. GetImage is subscribed and unsubscribes
         // itself once the image arrives; OnDisable also removes it.
-        var tempImage = Singleton<AvatarManager>.Instance.GetImageFromDict(Singleton<PlayersManager>.Instance.PicName, true);
-        if (tempImage == null)
+        var profileSprite = Singleton<AvatarManager>.Instance.GetImageFromDict(Singleton<PlayersManager>.Instance.PicName, true);
+        if (profileSprite == null)
         {
             Singleton<AvatarManager>.Instance.OnAcquiringAnImage += GetImage;
         }
         else
         {
-            profilePic.GetComponent<Image>().sprite = tempImage;
+            profilePic.GetComponent<Image>().sprite = profileSprite;
             CheckFrame();
         }
     }
 
     public void GetImage()
     {
-        var tempImage = Singleton<AvatarManager>.Instance.GetImageFromDict(Singleton<PlayersManager>.Instance.PicName, true);
-        if (tempImage != null)
+        var profileSprite = Singleton<AvatarManager>.Instance.GetImageFromDict(Singleton<PlayersManager>.Instance.PicName, true);
+        if (profileSprite != null)
         {
-            profilePic.GetComponent<Image>().sprite = tempImage;
+            profilePic.GetComponent<Image>().sprite = profileSprite;
             CheckFrame();
             Singleton<AvatarManager>.Instance.OnAcquiringAnImage -= GetImage;
         }
