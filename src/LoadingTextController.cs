@@ -89,9 +89,9 @@ public class LoadingTextController : MonoBehaviour {
         // and Range's upper bound is exclusive, so the index is always valid.
         hintTextList = hintContent.Split(new char[] { '#' }).ToList();
 
-        int temp = UnityEngine.Random.Range(0, hintTextList.Count);
+        int hintIndex = UnityEngine.Random.Range(0, hintTextList.Count);
 
-        hintToDisplay.text = "TIP: " + hintTextList[temp];
+        hintToDisplay.text = "TIP: " + hintTextList[hintIndex];
     }
 
 }
