@@ -116,14 +116,14 @@ public class AudioManager : MonoBehaviour
     /// Returns null when the clip is unassigned, so a missing clip silences that sound instead of
     /// failing.
     /// </summary>
-    AudioSource setupSound(AudioClip clip, float volume, bool loop, bool poa)
+    AudioSource setupSound(AudioClip clip, float volume, bool loop, bool playOnAwake)
     {
         if (clip != null)
         {
             AudioSource audioSource = gameObject.AddComponent<AudioSource>();
             audioSource.loop = loop;
             audioSource.volume = volume;
-            audioSource.playOnAwake = poa;
+            audioSource.playOnAwake = playOnAwake;
 
             if (clip != null)
                 audioSource.clip = clip;
