@@ -18,7 +18,7 @@ public class FrameRate : Singleton<FrameRate>
 		public static string MIN_FPS 					= "FrameRate.MinFPS";
 	}
 
-	private int w = Screen.width, h = Screen.height;
+	private int screenWidth = Screen.width, screenHeight = Screen.height;
 	private GUIStyle style = new GUIStyle();
 	private Rect rect = new Rect (0, 0, Screen.width, Screen.height * 2 / 100);
 	private ulong numberOfFrames;
@@ -43,7 +43,7 @@ public class FrameRate : Singleton<FrameRate>
 	{
 		displayString = new StringBuilder ();
 		style.alignment = TextAnchor.UpperLeft;
-		style.fontSize = h * 2 / 100;
+		style.fontSize = screenHeight * 2 / 100;
 		style.normal.textColor = Color.red;
 
 		numberOfFPSRuns = PlayerPrefs.GetInt (PlayerPrefsStrings.NUMBER_OF_FPS_RUNS);
@@ -158,12 +158,12 @@ public class FrameRate : Singleton<FrameRate>
 	
 		// Turns the stored average back into a sum before adding this round: a stored 50 over 2
 		// runs plus 56 gives 156, and 156 / 3 = 52.
-		float tMaxFPS 		= PlayerPrefs.GetFloat (PlayerPrefsStrings.MAX_FPS) * numberOfFPSRuns + maxFPS; 
-		float tMinFPS 		= PlayerPrefs.GetFloat (PlayerPrefsStrings.MIN_FPS) * numberOfFPSRuns + minFPS;
+		float maxFPSSum 	= PlayerPrefs.GetFloat (PlayerPrefsStrings.MAX_FPS) * numberOfFPSRuns + maxFPS; 
+		float minFPSSum 	= PlayerPrefs.GetFloat (PlayerPrefsStrings.MIN_FPS) * numberOfFPSRuns + minFPS;
 		numberOfFPSRuns++;
 		
-		maxFPS = tMaxFPS / numberOfFPSRuns;
-		minFPS = tMinFPS / numberOfFPSRuns;
+		maxFPS = maxFPSSum / numberOfFPSRuns;
+		minFPS = minFPSSum / numberOfFPSRuns;
 
 
 		PlayerPrefs.SetInt (PlayerPrefsStrings.NUMBER_OF_FPS_RUNS, numberOfFPSRuns);
