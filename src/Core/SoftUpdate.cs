@@ -55,9 +55,9 @@ namespace Core
             }
         }
 
-        private void SetSoftUpdate(bool force, bool setLocalNotification, float version, int build)
+        private void SetSoftUpdate(bool softUpdate, bool setLocalNotification, float version, int build)
         {
-            PlayerPrefs.SetString("SoftUpdate.SoftUpdate", force.ToString());
+            PlayerPrefs.SetString("SoftUpdate.SoftUpdate", softUpdate.ToString());
             PlayerPrefs.SetInt("SoftUpdate.SetLocalNotification", setLocalNotification ? 1 : 0);
             PlayerPrefs.SetFloat("SoftUpdate.Version", version);
             PlayerPrefs.SetInt("SoftUpdate.Build", build);
