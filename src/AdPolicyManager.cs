@@ -150,11 +150,9 @@ public class AdPolicyManager :Singleton<AdPolicyManager>{
 	}
 
 	void HandleClassVersion(){
-		int currentPMVersion;
-		currentPMVersion = PlayerPrefs.GetInt("AdPolicyManager.Installed");
 		// Runs only when the install marker is below 1, so later launches never overwrite stored
 		// or remote values with these defaults.
-		if(currentPMVersion < 1){
+		if(PlayerPrefs.GetInt("AdPolicyManager.Installed") < 1){
 			WriteToPlayerPrefs();
 			PlayerPrefs.SetInt("AdPolicyManager.Installed",1);
 			PlayerPrefs.Save();

@@ -21,10 +21,9 @@ public class ComingSoonController : MonoBehaviour
     {
         titleText = PlayerPrefs.GetString("ComingSoon_TitleText", "COMING SOON");
         title.text = titleText;
-        string content_ = PlayerPrefs.GetString("ComingSoon_Text", string.Empty);
         // "[]" in the stored text becomes a blank line plus a bullet, so the text can hold a list
         // on one line.
-        textToFill = content_.Replace("[]", "\n\n• ");
+        textToFill = PlayerPrefs.GetString("ComingSoon_Text", string.Empty).Replace("[]", "\n\n• ");
         content.text = textToFill;
         int version = PlayerPrefs.GetInt("ComingSoon.Version", 0);
         // Copies the current version to the stored version, marking this announcement as seen.

@@ -6,8 +6,7 @@ namespace Core
     {
         public void NavigateToStore()
         {
-            var url = "https://store-link.example/update";
-            Application.OpenURL(url);
+            Application.OpenURL("https://store-link.example/update");
         }
 
         /// <summary>
@@ -49,14 +48,12 @@ namespace Core
             float version = PlayerPrefs.GetFloat("ForceUpdate.Version");
             int build = PlayerPrefs.GetInt("ForceUpdate.Build");
             // Version and build are joined with no separator, so 1.2 and build 5 give "1.25".
-            var versionString = new System.Text.StringBuilder(version.ToString()).Append(build.ToString());
-            return versionString.ToString();
+            return new System.Text.StringBuilder(version.ToString()).Append(build.ToString()).ToString();
         }
 
         public void SetUpdateNotification()
         {
-            bool setLocalNotification = PlayerPrefs.GetInt("ForceUpdate.SetLocalNotification") == 1;
-            if (setLocalNotification)
+            if (PlayerPrefs.GetInt("ForceUpdate.SetLocalNotification") == 1)
             {
             }
         }
