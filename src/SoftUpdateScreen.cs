@@ -1,6 +1,5 @@
 using Core;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class SoftUpdateScreen : MonoBehaviour
@@ -13,8 +12,8 @@ public class SoftUpdateScreen : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        updateButton.onClick.AddListener(new UnityAction(OnUpdateButtonClicked));
-        laterButton.onClick.AddListener(new UnityAction(OnLaterButtonClicked));
+        updateButton.onClick.AddListener(OnUpdateButtonClicked);
+        laterButton.onClick.AddListener(OnLaterButtonClicked);
     }
 
     void OnUpdateButtonClicked()
