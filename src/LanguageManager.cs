@@ -266,8 +266,8 @@ public class LanguageManager : Singleton<LanguageManager>
 		{
 			string lowerCaseString = phrase.ToLowerInvariant();
 			// A fixed en-US culture keeps tags the same whatever the device locale is.
-			System.Globalization.TextInfo myTI = new System.Globalization.CultureInfo("en-US", false).TextInfo;
-			string titleCaseString = myTI.ToTitleCase(lowerCaseString);
+			System.Globalization.TextInfo textInfo = new System.Globalization.CultureInfo("en-US", false).TextInfo;
+			string titleCaseString = textInfo.ToTitleCase(lowerCaseString);
 			phrase = titleCaseString;
 		}
 
