@@ -46,18 +46,18 @@ public class LanguageSelectionContentController : MonoBehaviour
         {
             if (wordArray[i].Contains("ि"))
             {
-                char[] cArray = wordArray[i].ToCharArray();
+                char[] letters = wordArray[i].ToCharArray();
                 // Stops before the last character, so a sign in final position is left alone; a
                 // sign at index 0 would read index -1.
-                for (int j = 0; j < cArray.Length - 1; j++)
+                for (int j = 0; j < letters.Length - 1; j++)
                 {
-                    if (cArray[j] == (char)2367)
+                    if (letters[j] == (char)2367)
                     {
-                        cArray[j] = cArray[j - 1];
-                        cArray[j - 1] = (char)2367;
+                        letters[j] = letters[j - 1];
+                        letters[j - 1] = (char)2367;
                     }
                 }
-                wordArray[i] = new string(cArray);
+                wordArray[i] = new string(letters);
             }
         }
         originalText = string.Join(" ", wordArray);
