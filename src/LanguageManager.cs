@@ -267,8 +267,7 @@ public class LanguageManager : Singleton<LanguageManager>
 			string lowerCaseString = phrase.ToLowerInvariant();
 			// A fixed en-US culture keeps tags the same whatever the device locale is.
 			System.Globalization.TextInfo textInfo = new System.Globalization.CultureInfo("en-US", false).TextInfo;
-			string titleCaseString = textInfo.ToTitleCase(lowerCaseString);
-			phrase = titleCaseString;
+			phrase = textInfo.ToTitleCase(lowerCaseString);
 		}
 
 		return phrase;

@@ -813,9 +813,7 @@ public class SettingsScreen : MonoBehaviour
 		bool _optExtraRollSix = bool.Parse (PlayerPrefs.GetString ("ExtraRollSix", "true"));
 
 		// Level 1 is used when nothing is saved, which highlights the third button.
-		int _botLvl = 1;
-		_botLvl = PlayerPrefs.GetInt("BotLvl", 1);
-		SelectBot (_botLvl);
+		SelectBot (PlayerPrefs.GetInt("BotLvl", 1));
 
 		pawnSpeedSlider.value = _pawnSpeed;
 
