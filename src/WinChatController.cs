@@ -144,8 +144,7 @@ public class WinChatController : UnityEngine.MonoBehaviour
 			// restoring them elsewhere must keep the same check.
 			if (!UiManager.Instance.winnerScreen.GetComponent<WinnerScreen>().disableRematchButton)
 			{
-				bool flag = this.isRematchMode;
-				if (flag)
+				if (this.isRematchMode)
 				{
 					this.rematchButton.SetActive(false);
 					this.revengeButton.SetActive(false);
@@ -162,8 +161,7 @@ public class WinChatController : UnityEngine.MonoBehaviour
 			// Each tap flips the state; the mute icon is visible exactly while reactions are
 			// muted.
 			this.isMuted = !this.isMuted;
-			bool flag2 = this.isMuted;
-			if (flag2)
+			if (this.isMuted)
 			{
 				this.muteImage.gameObject.SetActive(true);
 			}
@@ -183,8 +181,7 @@ public class WinChatController : UnityEngine.MonoBehaviour
 		this.homeButton.SetActive(true);
 		if (!UiManager.Instance.winnerScreen.GetComponent<WinnerScreen>().disableRematchButton)
 		{
-			bool flag = this.isRematchMode;
-			if (flag)
+			if (this.isRematchMode)
 			{
 				this.rematchButton.SetActive(true);
 			}
@@ -208,8 +205,7 @@ public class WinChatController : UnityEngine.MonoBehaviour
 		this.homeButton.SetActive(true);
 		if (!UiManager.Instance.winnerScreen.GetComponent<WinnerScreen>().disableRematchButton)
 		{
-			bool flag = this.isRematchMode;
-			if (flag)
+			if (this.isRematchMode)
 			{
 				this.rematchButton.SetActive(true);
 			}
@@ -224,8 +220,7 @@ public class WinChatController : UnityEngine.MonoBehaviour
 	{
 		// Muting only suppresses local display; a muted reaction is dropped, not queued, so
 		// unmuting later never replays it.
-		bool flag = !this.isMuted;
-		if (flag)
+		if (!this.isMuted)
 		{
 			this.chatEmojiDisplayArea.gameObject.SetActive(true);
 			// The trigger name is the enum member's name, so renaming a ChatEmojiEnum member
