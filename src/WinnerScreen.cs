@@ -60,7 +60,7 @@ public class WinnerScreen : MonoBehaviour
     int numberOfPlayersAcceptedRematch;
     float timerForBackGround;
     int numberOfWinners, numberOfFirstrunnerups, numberOfSecondrunnerups, numberOfLoosers;
-    List<GameObject> unds = new List<GameObject>();
+    List<GameObject> resultBanners = new List<GameObject>();
     List<Player> playersAcceptedRematch = new List<Player>();
 
     int winnerScore, firstRunnerupScore, secondRunnerupScore, drawScore;
@@ -112,7 +112,7 @@ public class WinnerScreen : MonoBehaviour
         firstRunnerupScore = 0;
         secondRunnerupScore = 0;
         drawScore = 0;
-        unds.Clear();
+        resultBanners.Clear();
         UiManager.Instance.gamePlayScreen.GetComponentInChildren<GamePlayScreen>().confirmationScreen.SetActive(false);
         isBotDisconnected = false;
         rematchRequestSent = false;
@@ -237,16 +237,16 @@ public class WinnerScreen : MonoBehaviour
         }
 
         // Banners are built in fixed rank order: winners, first runners-up, second runners-up,
-        // draws, undetermined, then losers and quitters. Their place in unds follows this order,
-        // and DisplayScores walks unds in the same order.
+        // draws, undetermined, then losers and quitters. Their place in resultBanners follows this order,
+        // and DisplayScores walks resultBanners in the same order.
         for (int i = 0; i < 4; i++)
         {
             if (PlayersManager.Instance.players[arrayOfPos[i]].GameResult == GameResultEnum.Winner)
             {
                 numberOfWinners++;
-                GameObject und = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
-                und.transform.localRotation = winnerBanner.transform.localRotation;
-                und.SetActive(true);
+                GameObject resultBanner = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
+                resultBanner.transform.localRotation = winnerBanner.transform.localRotation;
+                resultBanner.SetActive(true);
                 string progression = string.Empty;
                 if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
@@ -290,19 +290,19 @@ public class WinnerScreen : MonoBehaviour
                 {
                     position = " 1. ";
                 }
-                und.GetComponent<BannerContainer>().SetName(position + PlayersManager.Instance.players[arrayOfPos[i]].name, progression, sentence);
-                und.GetComponent<BannerContainer>().gameResult = 1;
-                und.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                und.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                unds.Add(und);
+                resultBanner.GetComponent<BannerContainer>().SetName(position + PlayersManager.Instance.players[arrayOfPos[i]].name, progression, sentence);
+                resultBanner.GetComponent<BannerContainer>().gameResult = 1;
+                resultBanner.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanner.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanners.Add(resultBanner);
                 if (PlayersManager.Instance.players[arrayOfPos[i]].name != string.Empty)
                 {
                     winner = PlayersManager.Instance.players[arrayOfPos[i]].name;
                 }
 
-                playerChat[arrayOfPos[i]] = und.GetComponent<BannerContainer>().chatDisplay.gameObject;
+                playerChat[arrayOfPos[i]] = resultBanner.GetComponent<BannerContainer>().chatDisplay.gameObject;
 
                 trophy.SetActive(true);
                 trophyShine.SetActive(true);
@@ -340,9 +340,9 @@ public class WinnerScreen : MonoBehaviour
             if (PlayersManager.Instance.players[arrayOfPos[i]].GameResult == GameResultEnum.FirstRunnerUp)
             {
                 numberOfFirstrunnerups++;
-                GameObject und = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
-                und.transform.localRotation = firstRunnerUp.transform.localRotation;
-                und.SetActive(true);
+                GameObject resultBanner = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
+                resultBanner.transform.localRotation = firstRunnerUp.transform.localRotation;
+                resultBanner.SetActive(true);
                 string progression = string.Empty;
                 if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
@@ -359,16 +359,16 @@ public class WinnerScreen : MonoBehaviour
                     position = " 2. ";
                 }
 
-                und.GetComponent<BannerContainer>().SetName(position + PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "SECOND");
-                und.GetComponent<BannerContainer>().gameResult = 2;
-                und.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                und.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                unds.Add(und);
+                resultBanner.GetComponent<BannerContainer>().SetName(position + PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "SECOND");
+                resultBanner.GetComponent<BannerContainer>().gameResult = 2;
+                resultBanner.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanner.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanners.Add(resultBanner);
                 draw.SetActive(false);
 
-                playerChat[arrayOfPos[i]] = und.GetComponent<BannerContainer>().chatDisplay.gameObject;
+                playerChat[arrayOfPos[i]] = resultBanner.GetComponent<BannerContainer>().chatDisplay.gameObject;
             }
         }
 
@@ -377,9 +377,9 @@ public class WinnerScreen : MonoBehaviour
             if (PlayersManager.Instance.players[arrayOfPos[i]].GameResult == GameResultEnum.SecondRunnerUp)
             {
                 numberOfSecondrunnerups++;
-                GameObject und = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
-                und.transform.localRotation = secondRunnerUp.transform.localRotation;
-                und.SetActive(true);
+                GameObject resultBanner = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
+                resultBanner.transform.localRotation = secondRunnerUp.transform.localRotation;
+                resultBanner.SetActive(true);
                 string progression = string.Empty;
                 if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
@@ -395,16 +395,16 @@ public class WinnerScreen : MonoBehaviour
                 {
                     position = " 3. ";
                 }
-                und.GetComponent<BannerContainer>().SetName(position + PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "THIRD");
-                und.GetComponent<BannerContainer>().gameResult = 3;
-                und.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                und.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                unds.Add(und);
+                resultBanner.GetComponent<BannerContainer>().SetName(position + PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "THIRD");
+                resultBanner.GetComponent<BannerContainer>().gameResult = 3;
+                resultBanner.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanner.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanners.Add(resultBanner);
                 draw.SetActive(false);
 
-                playerChat[arrayOfPos[i]] = und.GetComponent<BannerContainer>().chatDisplay.gameObject;
+                playerChat[arrayOfPos[i]] = resultBanner.GetComponent<BannerContainer>().chatDisplay.gameObject;
             }
         }
 
@@ -415,9 +415,9 @@ public class WinnerScreen : MonoBehaviour
                 // A draw adds to numberOfWinners. This count picks the Blitz score split, so
                 // a two-way draw scores like two winners.
                 numberOfWinners++;
-                GameObject und = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
-                und.transform.localRotation = winnerBanner.transform.localRotation;
-                und.SetActive(true);
+                GameObject resultBanner = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
+                resultBanner.transform.localRotation = winnerBanner.transform.localRotation;
+                resultBanner.SetActive(true);
                 string progression = string.Empty;
                 if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
@@ -428,15 +428,15 @@ public class WinnerScreen : MonoBehaviour
                     progression = string.Empty;
                 }
                 print("tie loop");
-                und.GetComponent<BannerContainer>().SetName(PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "TIE");
+                resultBanner.GetComponent<BannerContainer>().SetName(PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "TIE");
                 // gameResult 1 makes DisplayScores show winnerScore on a draw banner, which
                 // matches ScoreIncrementor giving Draw the winner score.
-                und.GetComponent<BannerContainer>().gameResult = 1;
-                und.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                und.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                unds.Add(und);
+                resultBanner.GetComponent<BannerContainer>().gameResult = 1;
+                resultBanner.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanner.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanners.Add(resultBanner);
                 if (PlayersManager.Instance.players[arrayOfPos[i]].name != string.Empty)
                 {
                     winner = PlayersManager.Instance.players[arrayOfPos[i]].name;
@@ -446,7 +446,7 @@ public class WinnerScreen : MonoBehaviour
                     winner = "COMPUTER";
                 }
 
-                playerChat[arrayOfPos[i]] = und.GetComponent<BannerContainer>().chatDisplay.gameObject;
+                playerChat[arrayOfPos[i]] = resultBanner.GetComponent<BannerContainer>().chatDisplay.gameObject;
 
                 trophy.SetActive(false);
                 draw.SetActive(true);
@@ -465,9 +465,9 @@ public class WinnerScreen : MonoBehaviour
             if (PlayersManager.Instance.players[arrayOfPos[i]].GameResult == GameResultEnum.Null &&
                PlayersManager.Instance.players[arrayOfPos[i]].PlayerID != null && GameStateManager.Instance.CurrentGameMode != GameStateManager.GameMode.LocalMultiPlayer)
             {
-                GameObject und = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
-                und.transform.localRotation = looserBanner.transform.localRotation;
-                und.SetActive(true);
+                GameObject resultBanner = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
+                resultBanner.transform.localRotation = looserBanner.transform.localRotation;
+                resultBanner.SetActive(true);
                 string progression = string.Empty;
                 if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
@@ -504,24 +504,24 @@ public class WinnerScreen : MonoBehaviour
                 // "-".
                 if (Multiplayer.Instance.NoOfPlayers == Multiplayer.NoOfPlayersGame.Two)
                 {
-                    und.GetComponent<BannerContainer>().SetName(PlayersManager.Instance.players[arrayOfPos[i]].name, progression, sentence);
+                    resultBanner.GetComponent<BannerContainer>().SetName(PlayersManager.Instance.players[arrayOfPos[i]].name, progression, sentence);
                     numberOfWinners++;
-                    und.GetComponent<BannerContainer>().gameResult = 1;
+                    resultBanner.GetComponent<BannerContainer>().gameResult = 1;
                 }
                 else
                 {
-                    und.GetComponent<BannerContainer>().SetName(PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "UNDETERMINED");
-                    und.GetComponent<BannerContainer>().gameResult = 5;
+                    resultBanner.GetComponent<BannerContainer>().SetName(PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "UNDETERMINED");
+                    resultBanner.GetComponent<BannerContainer>().gameResult = 5;
                 }
 
-                und.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                und.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                unds.Add(und);
+                resultBanner.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanner.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanners.Add(resultBanner);
                 draw.SetActive(false);
 
-                playerChat[arrayOfPos[i]] = und.GetComponent<BannerContainer>().chatDisplay.gameObject;
+                playerChat[arrayOfPos[i]] = resultBanner.GetComponent<BannerContainer>().chatDisplay.gameObject;
             }
         }
 
@@ -532,9 +532,9 @@ public class WinnerScreen : MonoBehaviour
             {
                 numberOfLoosers++;
                 print("looser loop");
-                GameObject und = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
-                und.transform.localRotation = looserBanner.transform.localRotation;
-                und.SetActive(true);
+                GameObject resultBanner = Instantiate(winnerBanner, winnerBanner.transform.parent, false);
+                resultBanner.transform.localRotation = looserBanner.transform.localRotation;
+                resultBanner.SetActive(true);
                 string progression = string.Empty;
                 if (GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Blitz && canDisplayPercentage)
                 {
@@ -559,23 +559,23 @@ public class WinnerScreen : MonoBehaviour
                         position = " 3. ";
                     }
 
-                    und.GetComponent<BannerContainer>().SetName(position + PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "NICE TRY !");
-                    und.GetComponent<BannerContainer>().gameResult = 4;
+                    resultBanner.GetComponent<BannerContainer>().SetName(position + PlayersManager.Instance.players[arrayOfPos[i]].name, progression, "NICE TRY !");
+                    resultBanner.GetComponent<BannerContainer>().gameResult = 4;
                 }
                 else
                 {
                     // A nameless loser is shown as COMPUTER. gameResult stays at its default here,
                     // so DisplayScores writes no score for it unless the prefab sets one.
-                    und.GetComponent<BannerContainer>().SetName("COMPUTER", progression, "LOSER");
+                    resultBanner.GetComponent<BannerContainer>().SetName("COMPUTER", progression, "LOSER");
                 }
-                und.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
-                und.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                und.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
-                unds.Add(und);
+                resultBanner.transform.Find("NameBG").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("ScoreContainer").GetComponent<Image>().color = UiColors[arrayOfPos[i]];
+                resultBanner.transform.Find("RightBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanner.transform.Find("LeftBanner").GetComponent<Image>().sprite = banner[arrayOfPos[i]];
+                resultBanners.Add(resultBanner);
                 draw.SetActive(false);
 
-                playerChat[arrayOfPos[i]] = und.GetComponent<BannerContainer>().chatDisplay.gameObject;
+                playerChat[arrayOfPos[i]] = resultBanner.GetComponent<BannerContainer>().chatDisplay.gameObject;
             }
         }
 
@@ -801,9 +801,9 @@ public class WinnerScreen : MonoBehaviour
         playerLeftInfo.SetActive(true);
         meChatButton.SetActive(false);
         disableRematchButton = true;
-        foreach (var und in unds)
+        foreach (var resultBanner in resultBanners)
         {
-            und.GetComponent<BannerContainer>().SetChatDisplay(false);
+            resultBanner.GetComponent<BannerContainer>().SetChatDisplay(false);
         }
     }
 
@@ -827,9 +827,9 @@ public class WinnerScreen : MonoBehaviour
                 }
                 playerLeftInfo.SetActive(true);
                 meChatButton.SetActive(false);
-                foreach (var und in unds)
+                foreach (var resultBanner in resultBanners)
                 {
-                    und.GetComponent<BannerContainer>().SetChatDisplay(false);
+                    resultBanner.GetComponent<BannerContainer>().SetChatDisplay(false);
                 }
                 break;
         }
@@ -981,23 +981,23 @@ public class WinnerScreen : MonoBehaviour
         revengeButton.SetActive(false);
         playerLeftInfo.SetActive(true);
         meChatButton.SetActive(false);
-        foreach (var und in unds)
+        foreach (var resultBanner in resultBanners)
         {
-            und.GetComponent<BannerContainer>().SetChatDisplay(false);
+            resultBanner.GetComponent<BannerContainer>().SetChatDisplay(false);
         }
     }
 
     /// <summary>
     /// Banners are cloned again on every OnEnable, so they are destroyed here to stop them piling
-    /// up. The unds list itself is cleared in OnEnable.
+    /// up. The resultBanners list itself is cleared in OnEnable.
     /// </summary>
     void OnDisable()
     {
-        if (unds != null)
+        if (resultBanners != null)
         {
-            foreach (var und in unds)
+            foreach (var resultBanner in resultBanners)
             {
-                Destroy(und);
+                Destroy(resultBanner);
             }
         }
     }
@@ -1161,32 +1161,32 @@ public class WinnerScreen : MonoBehaviour
 
     IEnumerator DisplayScores()
     {
-        // Scores appear one second after the screen opens, then one banner every 0.1 s in unds
+        // Scores appear one second after the screen opens, then one banner every 0.1 s in resultBanners
         // order. The null check covers banners destroyed in OnDisable during the wait.
         yield return new WaitForSeconds(1);
-        for (int i = 0; i < unds.Count; i++)
+        for (int i = 0; i < resultBanners.Count; i++)
         {
             yield return new WaitForSeconds(0.1f);
-            if (unds[i] != null)
+            if (resultBanners[i] != null)
             {
-                switch (unds[i].GetComponent<BannerContainer>().gameResult)
+                switch (resultBanners[i].GetComponent<BannerContainer>().gameResult)
                 {
                     // Codes 1 to 3 show the rank's score, 4 shows zero and 5 shows a dash. Draws
                     // use code 1.
                     case (1):
-                        unds[i].GetComponent<BannerContainer>().SetScore("+" + winnerScore.ToString());
+                        resultBanners[i].GetComponent<BannerContainer>().SetScore("+" + winnerScore.ToString());
                         break;
                     case (2):
-                        unds[i].GetComponent<BannerContainer>().SetScore("+" + firstRunnerupScore.ToString());
+                        resultBanners[i].GetComponent<BannerContainer>().SetScore("+" + firstRunnerupScore.ToString());
                         break;
                     case (3):
-                        unds[i].GetComponent<BannerContainer>().SetScore("+" + secondRunnerupScore.ToString());
+                        resultBanners[i].GetComponent<BannerContainer>().SetScore("+" + secondRunnerupScore.ToString());
                         break;
                     case (4):
-                        unds[i].GetComponent<BannerContainer>().SetScore("0");
+                        resultBanners[i].GetComponent<BannerContainer>().SetScore("0");
                         break;
                     case (5):
-                        unds[i].GetComponent<BannerContainer>().SetScore("-");
+                        resultBanners[i].GetComponent<BannerContainer>().SetScore("-");
                         break;
                 }
 
