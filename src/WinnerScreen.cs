@@ -758,8 +758,7 @@ public class WinnerScreen : MonoBehaviour
                     // The challenger is counted as already accepted, so the wait-timeout lookup
                     // does not report them as missing.
                     playersAcceptedRematch.Add(PlayersManager.Instance.players[Multiplayer.Instance.currentTurn]);
-                    string challengerNameTemp = shorten(challengerName, 8);
-                    this.challengerName.text = challengerNameTemp + " wants a";
+                    this.challengerName.text = shorten(challengerName, 8) + " wants a";
                     rematchInvitePanel.SetActive(true);
                     rematchWaitingPanel.SetActive(false);
                     rematchInfoPanel.SetActive(false);
@@ -771,8 +770,7 @@ public class WinnerScreen : MonoBehaviour
                     timer = 1;
                     startTimer = false;
                     var challengeeName = PlayersManager.Instance.players[Multiplayer.Instance.currentTurn].name.ToString();
-                    var temp = shorten(challengeeName, 8);
-                    this.challengeeName.text = temp;
+                    this.challengeeName.text = shorten(challengeeName, 8);
                     rematchInvitePanel.SetActive(false);
                     rematchWaitingPanel.SetActive(false);
                     rematchInfoPanel.SetActive(true);
