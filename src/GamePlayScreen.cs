@@ -541,23 +541,23 @@ public class GamePlayScreen : MonoBehaviour
         // Maps an absolute turn slot to the local HUD index by rotating so the local player's own
         // slot becomes 0. Example: quitter slot 1, local slot 3 gives 1 + 4 - 3 = 2. The +4 keeps
         // the sum non-negative, and the single subtraction below brings 4..7 back into 0..3.
-        int quitterPlayerSelectedColor = (int)turn + 4 - (int)Multiplayer.Instance.playerTurnDict[Multiplayer.Instance.playerNo];
+        int quitterHudIndex = (int)turn + 4 - (int)Multiplayer.Instance.playerTurnDict[Multiplayer.Instance.playerNo];
 
-        if (quitterPlayerSelectedColor > 3)
+        if (quitterHudIndex > 3)
         {
-            quitterPlayerSelectedColor -= 4;
+            quitterHudIndex -= 4;
         }
 
-        int livesRemaining = playerHUDs[quitterPlayerSelectedColor].RemoveLife();
+        int livesRemaining = playerHUDs[quitterHudIndex].RemoveLife();
 
         // Empties every remaining life, so the leaver's HUD reads zero whatever count they had.
         while (livesRemaining > 0)
         {
-            livesRemaining = playerHUDs[quitterPlayerSelectedColor].RemoveLife();
+            livesRemaining = playerHUDs[quitterHudIndex].RemoveLife();
         }
 
-        UiManager.Instance.gamePlayScreen.GetComponentInChildren<GamePlayScreen>().completeOverlay[quitterPlayerSelectedColor].SetActive(true);
-        UiManager.Instance.gamePlayScreen.GetComponentInChildren<GamePlayScreen>().completeOverlay[quitterPlayerSelectedColor].GetComponent<Overlay>().EnableX();
+        UiManager.Instance.gamePlayScreen.GetComponentInChildren<GamePlayScreen>().completeOverlay[quitterHudIndex].SetActive(true);
+        UiManager.Instance.gamePlayScreen.GetComponentInChildren<GamePlayScreen>().completeOverlay[quitterHudIndex].GetComponent<Overlay>().EnableX();
 
         foreach (GameObject pawn in PlayersManager.Instance.players[(int)turn].pawns)
         {
@@ -935,15 +935,15 @@ public class GamePlayScreen : MonoBehaviour
                     // Same rotation as in RemovePawnsPlayerLeft, so the remote skipper's lost life
                     // lands on the HUD that shows them locally. Example: skipper slot 2, local
                     // slot 0 gives 2 + 4 - 0 = 6, reduced to 2.
-                    int quitterPlayerSelectedColor = (int)Multiplayer.Instance.playerTurnDict[turnPlayerNo] + 4-
+                    int skipperHudIndex = (int)Multiplayer.Instance.playerTurnDict[turnPlayerNo] + 4-
                                                      (int)Multiplayer.Instance.playerTurnDict[Multiplayer.Instance.playerNo];
 
-                    if (quitterPlayerSelectedColor > 3)
+                    if (skipperHudIndex > 3)
                     {
-                        quitterPlayerSelectedColor -= 4;
+                        skipperHudIndex -= 4;
                     }
 
-                    int livesRemaining = playerHUDs[quitterPlayerSelectedColor].RemoveLife();
+                    int livesRemaining = playerHUDs[skipperHudIndex].RemoveLife();
 
                     GamePlayManager.Instance.gameMode = GamePlayManager.GameMode.dice;
                     PulsatingColorManager.Instance.StopAllPulsatingObjects();
@@ -986,17 +986,17 @@ public class GamePlayScreen : MonoBehaviour
                 {
                     // Rotates the sender's slot onto the local HUD layout, the same way as the
                     // skip handling, so the emoji shows beside the right player.
-                    int playerSelectedColor = (int)Multiplayer.Instance.playerTurnDict[turnPlayerNo] + 4-
+                    int senderHudIndex = (int)Multiplayer.Instance.playerTurnDict[turnPlayerNo] + 4-
                                               (int)Multiplayer.Instance.playerTurnDict[Multiplayer.Instance.playerNo];
-                    if (playerSelectedColor > 3)
+                    if (senderHudIndex > 3)
                     {
-                        playerSelectedColor -= 4;
+                        senderHudIndex -= 4;
                     }
                     object chat = PhotonNetwork.room.customProperties["Chat"];
                     if (chat is int && Enum.IsDefined(typeof(ChatEmojiEnum), (int)chat)
-                        && playerSelectedColor >= 0 && playerSelectedColor < playerHUDs.Length)
+                        && senderHudIndex >= 0 && senderHudIndex < playerHUDs.Length)
                     {
-                        playerHUDs[playerSelectedColor].ShowChat((ChatEmojiEnum)(int)chat);
+                        playerHUDs[senderHudIndex].ShowChat((ChatEmojiEnum)(int)chat);
                     }
                 }
             }
