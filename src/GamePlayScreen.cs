@@ -1026,24 +1026,24 @@ public class GamePlayScreen : MonoBehaviour
         key += "Status";
 
 
-        object name = null;
-        string msg = string.Empty;
-        bool isValid = PhotonNetwork.room.CustomProperties.TryGetValue(key, out name);
-        if (isValid && name != null)
+        object statusValue = null;
+        string status = string.Empty;
+        bool isValid = PhotonNetwork.room.CustomProperties.TryGetValue(key, out statusValue);
+        if (isValid && statusValue != null)
         {
-            msg = name.ToString();
+            status = statusValue.ToString();
 
             // A missing or empty status counts as in progress, so the confirmation dialog is
             // closed unless the opponent reported "Done".
-            if (string.IsNullOrEmpty(msg))
+            if (string.IsNullOrEmpty(status))
             {
-                msg = "InProgress";
+                status = "InProgress";
             }
         }
         else
-            msg = "InProgress";
+            status = "InProgress";
 
-        if (msg == "Done")
+        if (status == "Done")
             return;
 
         confirmationScreen.SetActive(false);
