@@ -212,7 +212,7 @@ public class GamePlayScreen : MonoBehaviour
 
         // The board prefab, the winner anchor positions and the turn length all follow the game
         // type, so they are set together here.
-        bool isNormalBoard = GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Normal ? true : false;
+        bool isNormalBoard = GameStateManager.Instance.CurrentGameType == GameStateManager.GameType.Normal;
         normalBoard.SetActive(isNormalBoard);
         blitzBoard.SetActive(!isNormalBoard);
         blitzTimer.SetActive(false);
@@ -607,9 +607,8 @@ public class GamePlayScreen : MonoBehaviour
         }
         else
         {
-            int valueAnim = 0;
             vsGameTextAnim.gameObject.SetActive(true);
-            vsGameTextAnim.GetComponent<Animator>().SetInteger("vsAnimValue", valueAnim);
+            vsGameTextAnim.GetComponent<Animator>().SetInteger("vsAnimValue", 0);
             yield return new WaitForSeconds(2.9f);
         }
 
