@@ -15,7 +15,7 @@ public class GamePlayScreen : MonoBehaviour
         public Color bgColor;
     }
 
-    private float timePerTurn = 20f;
+    private float timePerTurn = GameConfig.turnTimerNormal;
     private float bufferTime = 1f;
 
 
