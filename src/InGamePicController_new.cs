@@ -56,8 +56,8 @@ public class InGamePicController_new : MonoBehaviour
                     object propertyValue = null;
 					// Reached for non-bot opponents while another Photon player is in the room; once
 					// the opponent has left, the anonymous picture stays.
-					bool playerExists = PhotonNetwork.otherPlayers [0].customProperties.TryGetValue ("ProfilePic", out propertyValue);
-                    if (playerExists)
+					bool hasProfilePic = PhotonNetwork.otherPlayers [0].customProperties.TryGetValue ("ProfilePic", out propertyValue);
+                    if (hasProfilePic)
                     {
 						picNameToUse = propertyValue.ToString();
 						// An empty ProfilePic property leaves the anonymous picture in place.
