@@ -139,11 +139,11 @@ public class PlayerHUDController : MonoBehaviour {
     }
 
 	/// <summary>
-	/// Resets this HUD for seat num; call it after the player data for that seat is filled in,
+	/// Resets this HUD for seat newPlayerNumber; call it after the player data for that seat is filled in,
 	/// since it reads mode, name and picture from it.
 	/// </summary>
-	public void ChangePlayerNumber(int num){
-		playerNumber=num;
+	public void ChangePlayerNumber(int newPlayerNumber){
+		playerNumber=newPlayerNumber;
 		gameObject.GetComponent<CanvasGroup>().alpha=1f;
 		lifeContainer.gameObject.SetActive(true);
 		playerName.gameObject.SetActive(true);
