@@ -91,9 +91,9 @@ public class DoubleDiceCounterController : MonoBehaviour
     private void ReduceDoubleRollChance()
     {
         // Caller must ensure the list is not empty.
-        GameObject tempGo = availableImageList[availableImageList.Count - 1];
-        tempGo.GetComponent<Image>().color = Color.black;
-        availableImageList.Remove(tempGo);
+        GameObject lastAvailableImage = availableImageList[availableImageList.Count - 1];
+        lastAvailableImage.GetComponent<Image>().color = Color.black;
+        availableImageList.Remove(lastAvailableImage);
     }
 
     public void ImageHighlight(bool state)
