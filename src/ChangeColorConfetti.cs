@@ -9,7 +9,7 @@ public class ChangeColorConfetti : MonoBehaviour
 	ParticleSystem ps;
 	Color psColor;
 	float time;
-	float color1, color2, color3;
+	float red, green, blue;
 
 	void Start()
 	{
@@ -29,11 +29,11 @@ public class ChangeColorConfetti : MonoBehaviour
 	void Update()
 	{
 		time = time + Time.deltaTime;
-		color1 = UnityEngine.Random.Range(0.1f, 1f);
-		color2 = UnityEngine.Random.Range(0.1f, 1f);
-		color3 = UnityEngine.Random.Range(0.1f, 1f);
+		red = UnityEngine.Random.Range(0.1f, 1f);
+		green = UnityEngine.Random.Range(0.1f, 1f);
+		blue = UnityEngine.Random.Range(0.1f, 1f);
 
-		psColor = new Color(color1, color2, color3);
+		psColor = new Color(red, green, blue);
 
 		ps.startColor = psColor;
 
