@@ -336,29 +336,29 @@ public class LocalGameSetup : MonoBehaviour
     }
 
     /// <summary>
-    /// num is the seat index (0..3). The other arguments are that seat's own widgets. Each tap
+    /// seatIndex is the seat (0..3). The other arguments are that seat's own widgets. Each tap
     /// moves the seat one step on the Off, Human, Computer cycle and also moves the tutorial along.
     /// </summary>
-    private void OnPlayerButtonClicked(int num, Text playerStatus, InputField playerInput, 
+    private void OnPlayerButtonClicked(int seatIndex, Text playerStatus, InputField playerInput, 
         GameObject offOverlay, Image imagetoChange)
     {
         ftueTapCount += 1;
 
-        int mode = (int)Core.Singleton<PlayersManager>.Instance.players[num].mode;
+        int mode = (int)Core.Singleton<PlayersManager>.Instance.players[seatIndex].mode;
 
-        Core.Singleton<PlayersManager>.Instance.players[num].mode =
+        Core.Singleton<PlayersManager>.Instance.players[seatIndex].mode =
             SelectPlayer(mode, 1);
 
-        playerStatus.text = Core.Singleton<PlayersManager>.Instance.players[num].mode.ToString();
+        playerStatus.text = Core.Singleton<PlayersManager>.Instance.players[seatIndex].mode.ToString();
 
-        if (Core.Singleton<PlayersManager>.Instance.players[num].mode == PlayerMode.Human)
+        if (Core.Singleton<PlayersManager>.Instance.players[seatIndex].mode == PlayerMode.Human)
         {
             playerInput.gameObject.SetActive(true);
             playerStatus.gameObject.SetActive(false);
             offOverlay.gameObject.SetActive(false);
             imagetoChange.sprite = humanImageReference.sprite;
         }
-        else if (Core.Singleton<PlayersManager>.Instance.players[num].mode == PlayerMode.Computer)
+        else if (Core.Singleton<PlayersManager>.Instance.players[seatIndex].mode == PlayerMode.Computer)
         {
             playerInput.gameObject.SetActive(false);
             playerStatus.gameObject.SetActive(true);
@@ -370,7 +370,7 @@ public class LocalGameSetup : MonoBehaviour
             offOverlay.gameObject.SetActive(false);
             imagetoChange.sprite = botImageReference.sprite;
         }
-        else if (Core.Singleton<PlayersManager>.Instance.players[num].mode == PlayerMode.Off)
+        else if (Core.Singleton<PlayersManager>.Instance.players[seatIndex].mode == PlayerMode.Off)
         {
             playerInput.gameObject.SetActive(false);
             playerStatus.gameObject.SetActive(true);
@@ -485,20 +485,20 @@ public class LocalGameSetup : MonoBehaviour
     }
 
     /// <summary>
-    /// Steps a mode code by b and wraps it into 0..2: Off, then Human, then Computer, then back to
-    /// Off. With a = 2 and b = 1, a becomes 3 and wraps to 0, which is Off. The int codes here must
+    /// Steps modeCode by step and wraps it into 0..2: Off, then Human, then Computer, then back to
+    /// Off. With modeCode = 2 and step = 1, it becomes 3 and wraps to 0, which is Off. The int codes must
     /// match the PlayerMode values, since the caller passes in the cast of the current mode.
     /// </summary>
-    private PlayerMode SelectPlayer(int a, int b)
+    private PlayerMode SelectPlayer(int modeCode, int step)
     {
-        a += b;
+        modeCode += step;
 
-        if (a > 2) a = 0;
-        if (a < 0) a = 2;
+        if (modeCode > 2) modeCode = 0;
+        if (modeCode < 0) modeCode = 2;
 
         PlayerMode playerModeEnum = PlayerMode.Off;
 
-        switch (a)
+        switch (modeCode)
         {
             case 0:
                 playerModeEnum = PlayerMode.Off;
@@ -553,9 +553,9 @@ public class LocalGameSetup : MonoBehaviour
     /// removing it when it is absent, leaves the list as it was. The other three toggle handlers
     /// follow the same rule for their own number and list.
     /// </summary>
-    void OnStartRollSelectedOne(bool val)
+    void OnStartRollSelectedOne(bool isOn)
     {
-        if (val)
+        if (isOn)
         {
             if (!customNumbersToExitBase.Contains(1))
             {
@@ -571,9 +571,9 @@ public class LocalGameSetup : MonoBehaviour
         }
     }
 
-    void OnStartRollSelectedSix(bool val)
+    void OnStartRollSelectedSix(bool isOn)
     {
-        if (val)
+        if (isOn)
         {
             if (!customNumbersToExitBase.Contains(6))
             {
@@ -589,9 +589,9 @@ public class LocalGameSetup : MonoBehaviour
         }
     }
 
-    void OnExtraTurnSelectedOne(bool val)
+    void OnExtraTurnSelectedOne(bool isOn)
     {
-        if (val)
+        if (isOn)
         {
             if (!customNumbersForExtraTurn.Contains(1))
             {
@@ -607,9 +607,9 @@ public class LocalGameSetup : MonoBehaviour
         }
     }
 
-    void OnExtraTurnSelectedSix(bool val)
+    void OnExtraTurnSelectedSix(bool isOn)
     {
-        if (val)
+        if (isOn)
         {
             if (!customNumbersForExtraTurn.Contains(6))
             {
