@@ -724,8 +724,7 @@ public class LocalGameSetup : MonoBehaviour
             // min. With min 2, max 6 and a slider at 0.5, that gives 0.5 * 4 + 2 = 4. A slider at
             // 0 gives exactly min, which is also what LoadRulesOptions shows when no speed was
             // saved.
-            float pawnSpeedTemp = (pawnSpeedSlider.value * (Core.Singleton<GamePlayManager>.Instance.maxPawnMoveSpeed_Classic - Core.Singleton<GamePlayManager>.Instance.minPawnMoveSpeed_Classic)) + Core.Singleton<GamePlayManager>.Instance.minPawnMoveSpeed_Classic;
-            Core.Singleton<GamePlayManager>.Instance.pawnMoveSpeed_Classic = pawnSpeedTemp;
+            Core.Singleton<GamePlayManager>.Instance.pawnMoveSpeed_Classic = (pawnSpeedSlider.value * (Core.Singleton<GamePlayManager>.Instance.maxPawnMoveSpeed_Classic - Core.Singleton<GamePlayManager>.Instance.minPawnMoveSpeed_Classic)) + Core.Singleton<GamePlayManager>.Instance.minPawnMoveSpeed_Classic;
         }
 
         else
@@ -733,8 +732,7 @@ public class LocalGameSetup : MonoBehaviour
             // Any game type other than Normal takes the Blitz range. Only the speed for the
             // current type is written, so the other type keeps its old speed until this runs again
             // under that type.
-            float pawnSpeedTemp = (pawnSpeedSlider.value * (Core.Singleton<GamePlayManager>.Instance.maxPawnMoveSpeed_Blitz - Core.Singleton<GamePlayManager>.Instance.minPawnMoveSpeed_Blitz)) + Core.Singleton<GamePlayManager>.Instance.minPawnMoveSpeed_Blitz;
-            Core.Singleton<GamePlayManager>.Instance.pawnMoveSpeed_Blitz = pawnSpeedTemp;
+            Core.Singleton<GamePlayManager>.Instance.pawnMoveSpeed_Blitz = (pawnSpeedSlider.value * (Core.Singleton<GamePlayManager>.Instance.maxPawnMoveSpeed_Blitz - Core.Singleton<GamePlayManager>.Instance.minPawnMoveSpeed_Blitz)) + Core.Singleton<GamePlayManager>.Instance.minPawnMoveSpeed_Blitz;
         }
     }
 
