@@ -113,14 +113,14 @@ public class GamePlayManager : Singleton<GamePlayManager> {
 
         gameMode = GameMode.dice;
         throwNo = 1;
-        int numberOfPlayers = 0;
+        int numberOfHumans = 0;
         for (int i = 0; i < 4; i++) {
             if (PlayersManager.Instance.players[i].mode == PlayerMode.Human)
-                numberOfPlayers++;
+                numberOfHumans++;
         }
 
         // The turn timer is on only when two or more humans share the game.
-        timer = numberOfPlayers > 1;
+        timer = numberOfHumans > 1;
 
         PulsatingColorManager.Instance.Init();
 
@@ -588,15 +588,15 @@ public class GamePlayManager : Singleton<GamePlayManager> {
 
     public bool CheckForWinner() {
         // check for winner
-        int num = 0;
+        int packedPawnCount = 0;
         for (int i = 0; i < 4; i++) {
             // Assumes all four pawn slots of the current player are filled. A null slot would
             // throw here.
             if (PlayersManager.Instance.players[(int) PlayersManager.Instance.playerTurn].pawns[i].GetComponent<Pawn>().packedPlayer)
-                num++;
+                packedPawnCount++;
         }
 
-        if (num == 4) {
+        if (packedPawnCount == 4) {
             Core.Singleton<Metrics>.Instance.OneGameCompletedThisSession = true;
             GamePlayManager.Instance.AddAndFlushRecordString();
             winner = (int) PlayersManager.Instance.playerTurn + 1;
