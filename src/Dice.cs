@@ -14,7 +14,7 @@ public class Dice : MonoBehaviour
 
     int[] numbersForExtraTurn;
 
-    string[] RolledNumber;
+    string[] diceFaceTriggers;
 
     public int rolledNumber;
     private bool diceClicked = false;
@@ -94,7 +94,7 @@ public class Dice : MonoBehaviour
         // Indices 0-5 are the rolling triggers for faces 1-6 and 6-11 the idle triggers for the
         // same faces. A face value v maps to index v - 1 for a roll and 6 + v - 1 to show it at
         // rest, e.g. a picked 4 uses index 9, "fourIdle".
-        RolledNumber = new string[] { "one", "two", "three", "four", "five", "six", "oneIdle", "twoIdle", "threeIdle", "fourIdle", "fiveIdle", "sixIdle" };
+        diceFaceTriggers = new string[] { "one", "two", "three", "four", "five", "six", "oneIdle", "twoIdle", "threeIdle", "fourIdle", "fiveIdle", "sixIdle" };
         CPU.Instance.Init();
         doubleRollButton.GetComponent<Button>().onClick.AddListener(OnDoubleRollButtonClicked);
 
@@ -159,19 +159,19 @@ public class Dice : MonoBehaviour
         pulsate = false;
 
         //Calculating how many time a user can get get the double rolls
-        int tempMultiplier = 0;
-        int tempRolledCount = 0;
+        int totalCost = 0;
+        int affordableRollCount = 0;
         for (int i = 1; i < 10000; i++)
         {
             // Counts another roll while the cost so far still fits in the wallet. The sum only
             // grows, so the loop ends long before 10000 for any realistic gem count.
-            if (tempMultiplier <= Wallet.Instance.GemCount)
+            if (totalCost <= Wallet.Instance.GemCount)
             {
-                tempMultiplier += (i * doubleRollMultiplierValue);
+                totalCost += (i * doubleRollMultiplierValue);
             }
             else
             {
-                tempRolledCount = i - 1;
+                affordableRollCount = i - 1;
                 break;
             }
         }
@@ -179,10 +179,10 @@ public class Dice : MonoBehaviour
         // The per-game cap from PlayerPrefs wins over what the wallet allows. A stored cap of 0
         // also hides the double roll, because UpdateDoubleRollUI checks maxDoubleRollCountPerGame
         // != 0.
-        if (tempRolledCount < maxDoubleRollCountPerGame)
+        if (affordableRollCount < maxDoubleRollCountPerGame)
         {
-            doublRollCount.text = tempRolledCount.ToString();
-            maximumDoubleRollCountForCurrentGame = tempRolledCount;
+            doublRollCount.text = affordableRollCount.ToString();
+            maximumDoubleRollCountForCurrentGame = affordableRollCount;
         }
         else
         {
@@ -300,7 +300,7 @@ public class Dice : MonoBehaviour
 
                 GamePlayManager.Instance.AppendToTurnRecordString("D" + rolledNumber);
                 // Indices 0-5 hold the rolling animations, so face v uses v - 1.
-                singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(RolledNumber[rolledNumber - 1]);
+                singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(diceFaceTriggers[rolledNumber - 1]);
 
                 GamePlayManager.Instance.throwNo = 0;
                 GamePlayManager.Instance.diceNo = rolledNumber;
@@ -457,8 +457,8 @@ public class Dice : MonoBehaviour
         {
             for (int j = 0; j < 4; j++)
             {
-                int tempField = PlayersManager.Instance.players[(int)PlayersManager.Instance.playerTurn].pawns[j].GetComponent<Pawn>().GetTargetField(PlayersManager.Instance.players[(int)PlayersManager.Instance.playerTurn].pawns[j].GetComponent<Pawn>().currentField, i);
-                if (!GamePlayManager.Instance.safeFields.Contains(tempField) && tempField < maxFieldValue && GamePlayManager.Instance.fields[tempField] == (int)PlayersManager.Instance.playerTurn)
+                int targetField = PlayersManager.Instance.players[(int)PlayersManager.Instance.playerTurn].pawns[j].GetComponent<Pawn>().GetTargetField(PlayersManager.Instance.players[(int)PlayersManager.Instance.playerTurn].pawns[j].GetComponent<Pawn>().currentField, i);
+                if (!GamePlayManager.Instance.safeFields.Contains(targetField) && targetField < maxFieldValue && GamePlayManager.Instance.fields[targetField] == (int)PlayersManager.Instance.playerTurn)
                     toRemoveList.Add(i);
             }
         }
@@ -483,7 +483,7 @@ public class Dice : MonoBehaviour
         moveablePawns.Clear();
         rolledNumber = rolledNo;
         GamePlayManager.Instance.AppendToTurnRecordString("D" + rolledNumber);
-        singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(RolledNumber[rolledNumber - 1]);
+        singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(diceFaceTriggers[rolledNumber - 1]);
         GamePlayManager.Instance.throwNo = 0;
         GamePlayManager.Instance.diceNo = rolledNumber;
 
@@ -554,7 +554,7 @@ public class Dice : MonoBehaviour
         }
 
         GamePlayManager.Instance.AppendToTurnRecordString("D" + rolledNumber);
-        singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(RolledNumber[rolledNumber - 1]);
+        singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(diceFaceTriggers[rolledNumber - 1]);
         GamePlayManager.Instance.throwNo = 0;
         GamePlayManager.Instance.diceNo = rolledNumber;
 
@@ -669,10 +669,10 @@ public class Dice : MonoBehaviour
     }
 
     /// <summary>
-    /// Fills moveablePawns with the current player's pawns that can move by rn, turns on their
+    /// Fills moveablePawns with the current player's pawns that can move by diceNumber, turns on their
     /// colliders and starts their pulsing. Returns false while this object is inactive.
     /// </summary>
-    public bool CheckForMove(int rn)
+    public bool CheckForMove(int diceNumber)
     {
         if (gameObject.activeInHierarchy)
         {
@@ -689,7 +689,7 @@ public class Dice : MonoBehaviour
             {
             foreach (var pawn in allPawns)
             {
-                canMove = pawn.GetComponent<Pawn>().CanMove(rn, (int)PlayersManager.Instance.playerTurn);
+                canMove = pawn.GetComponent<Pawn>().CanMove(diceNumber, (int)PlayersManager.Instance.playerTurn);
 
                 if (canMove)
                 {
@@ -820,7 +820,7 @@ public class Dice : MonoBehaviour
 
 
                     doubleDice1Value = rolledNumber;
-                    doubleDice1.transform.Find("Parent/Dice").gameObject.GetComponent<Animator>().SetTrigger(RolledNumber[rolledNumber - 1]);
+                    doubleDice1.transform.Find("Parent/Dice").gameObject.GetComponent<Animator>().SetTrigger(diceFaceTriggers[rolledNumber - 1]);
 
 
                     moveablePawns.Clear();
@@ -842,7 +842,7 @@ public class Dice : MonoBehaviour
                     }
 
                     doubleDice2Value = rolledNumber;
-                    doubleDice2.transform.Find("Parent/Dice").gameObject.GetComponent<Animator>().SetTrigger(RolledNumber[rolledNumber - 1]);
+                    doubleDice2.transform.Find("Parent/Dice").gameObject.GetComponent<Animator>().SetTrigger(diceFaceTriggers[rolledNumber - 1]);
                 }
                 else
                 {
@@ -852,14 +852,14 @@ public class Dice : MonoBehaviour
                     moveablePawns.Clear();
                     rolledNumber = RollANumber();
                     doubleDice1Value = rolledNumber;
-                    doubleDice1.transform.Find("Parent/Dice").gameObject.GetComponent<Animator>().SetTrigger(RolledNumber[rolledNumber - 1]);
+                    doubleDice1.transform.Find("Parent/Dice").gameObject.GetComponent<Animator>().SetTrigger(diceFaceTriggers[rolledNumber - 1]);
 
                     moveablePawns.Clear();
                     // The second die excludes the first die's face, so the player gets two
                     // different values whenever the removal rules leave more than one face.
                     rolledNumber = RollANumber(rolledNumber);
                     doubleDice2Value = rolledNumber;
-                    doubleDice2.transform.Find("Parent/Dice").gameObject.GetComponent<Animator>().SetTrigger(RolledNumber[rolledNumber - 1]);
+                    doubleDice2.transform.Find("Parent/Dice").gameObject.GetComponent<Animator>().SetTrigger(diceFaceTriggers[rolledNumber - 1]);
 
                     // The price goes up only after the gems are taken, so this click pays the old
                     // price.
@@ -1118,7 +1118,7 @@ public class Dice : MonoBehaviour
             diceClicked = true;
             EnableDoubleDice(false);
             // Indices 6-11 show the face at rest, e.g. a picked 3 uses index 8, "threeIdle".
-            singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(RolledNumber[6 + doubleDice1Value - 1]);
+            singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(diceFaceTriggers[6 + doubleDice1Value - 1]);
             doubleRollFX.SetActive(false);
             pulsate = false;
             Multiplayer.Instance.ChangeDiceProperties("DiceNo", rolledNumber, Multiplayer.Instance.playerNo);
@@ -1162,7 +1162,7 @@ public class Dice : MonoBehaviour
             GamePlayManager.Instance.diceNo = doubleDice2Value;
             diceClicked = true;
             EnableDoubleDice(false);
-            singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(RolledNumber[6 + doubleDice2Value - 1]);
+            singleDice.transform.Find("Dice").gameObject.GetComponent<Animator>().SetTrigger(diceFaceTriggers[6 + doubleDice2Value - 1]);
             doubleRollFX.SetActive(false);
             pulsate = false;
             Multiplayer.Instance.ChangeDiceProperties("DiceNo", rolledNumber, Multiplayer.Instance.playerNo);
@@ -1182,7 +1182,7 @@ public class Dice : MonoBehaviour
     /// Read-only move check. Unlike CheckForMove, it leaves moveablePawns, the colliders and the
     /// pulsing unchanged, so both dice can be tested without side effects.
     /// </summary>
-    public bool CheckForMoveDoubleDiceRoll(int rn)
+    public bool CheckForMoveDoubleDiceRoll(int diceNumber)
     {
         if (gameObject.activeInHierarchy)
         {
@@ -1197,7 +1197,7 @@ public class Dice : MonoBehaviour
             {
                 foreach (var pawn in allPawns)
                 {
-                    canMove = pawn.GetComponent<Pawn>().CanMove(rn, (int)PlayersManager.Instance.playerTurn);
+                    canMove = pawn.GetComponent<Pawn>().CanMove(diceNumber, (int)PlayersManager.Instance.playerTurn);
 
                     if (canMove)
                     {
