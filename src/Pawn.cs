@@ -353,7 +353,7 @@ public class Pawn : MonoBehaviour
                 {
                     Core.Singleton<PulsatingColorManager>.Instance.StopAllPulsatingObjects();
 
-                    Vector3 target2 = new Vector3(0f, 0f, 0f);
+                    Vector3 entryPosition = new Vector3(0f, 0f, 0f);
 
                     // Each player's entry field has a different tag on the normal board and on the
                     // blitz board. These tags must exist in the scene, or FindWithTag returns null
@@ -363,16 +363,16 @@ public class Pawn : MonoBehaviour
                         switch (Core.Singleton<PlayersManager>.Instance.playerTurn)
                         {
                             case PlayersManager.Turn.Player1:
-                                target2 = GameObject.FindWithTag("38").transform.position;
+                                entryPosition = GameObject.FindWithTag("38").transform.position;
                                 break;
                             case PlayersManager.Turn.Player2:
-                                target2 = GameObject.FindWithTag("56").transform.position;
+                                entryPosition = GameObject.FindWithTag("56").transform.position;
                                 break;
                             case PlayersManager.Turn.Player3:
-                                target2 = GameObject.FindWithTag("2").transform.position;
+                                entryPosition = GameObject.FindWithTag("2").transform.position;
                                 break;
                             case PlayersManager.Turn.Player4:
-                                target2 = GameObject.FindWithTag("20").transform.position;
+                                entryPosition = GameObject.FindWithTag("20").transform.position;
                                 break;
                         }
                     }
@@ -381,28 +381,28 @@ public class Pawn : MonoBehaviour
                         switch (Core.Singleton<PlayersManager>.Instance.playerTurn)
                         {
                             case PlayersManager.Turn.Player1:
-                                target2 = GameObject.FindWithTag("18").transform.position;
+                                entryPosition = GameObject.FindWithTag("18").transform.position;
                                 break;
                             case PlayersManager.Turn.Player2:
-                                target2 = GameObject.FindWithTag("26").transform.position;
+                                entryPosition = GameObject.FindWithTag("26").transform.position;
                                 break;
                             case PlayersManager.Turn.Player3:
-                                target2 = GameObject.FindWithTag("2").transform.position;
+                                entryPosition = GameObject.FindWithTag("2").transform.position;
                                 break;
                             case PlayersManager.Turn.Player4:
-                                target2 = GameObject.FindWithTag("10").transform.position;
+                                entryPosition = GameObject.FindWithTag("10").transform.position;
                                 break;
                         }
                     }
 
                     comeOut = true;
-                    comeOutTarget = target2;
+                    comeOutTarget = entryPosition;
                     // eatMovelist starts with the base position and the entry point. If the pawn
                     // is captured later, the reversed list walks it back along this same path.
                     startPosition = transform.position;
                     eatMovelist.Clear();
                     eatMovelist.Add(startPosition);
-                    eatMovelist.Add(target2);
+                    eatMovelist.Add(entryPosition);
 
                     mode = PlayersManager.PawnMode.ingame;
                     currentField = startField;
@@ -527,23 +527,23 @@ public class Pawn : MonoBehaviour
             {
                 Core.Singleton<PulsatingColorManager>.Instance.StopAllPulsatingObjects();
 
-                Vector3 target2 = new Vector3(0f, 0f, 0f);
+                Vector3 entryPosition = new Vector3(0f, 0f, 0f);
 
                 if (Core.Singleton<GameStateManager>.Instance.CurrentGameType == GameStateManager.GameType.Normal)
                 {
                     switch (Core.Singleton<PlayersManager>.Instance.playerTurn)
                     {
                         case PlayersManager.Turn.Player1:
-                            target2 = GameObject.FindWithTag("38").transform.position;
+                            entryPosition = GameObject.FindWithTag("38").transform.position;
                             break;
                         case PlayersManager.Turn.Player2:
-                            target2 = GameObject.FindWithTag("56").transform.position;
+                            entryPosition = GameObject.FindWithTag("56").transform.position;
                             break;
                         case PlayersManager.Turn.Player3:
-                            target2 = GameObject.FindWithTag("2").transform.position;
+                            entryPosition = GameObject.FindWithTag("2").transform.position;
                             break;
                         case PlayersManager.Turn.Player4:
-                            target2 = GameObject.FindWithTag("20").transform.position;
+                            entryPosition = GameObject.FindWithTag("20").transform.position;
                             break;
                     }
                 }
@@ -552,26 +552,26 @@ public class Pawn : MonoBehaviour
                     switch (Core.Singleton<PlayersManager>.Instance.playerTurn)
                     {
                         case PlayersManager.Turn.Player1:
-                            target2 = GameObject.FindWithTag("18").transform.position;
+                            entryPosition = GameObject.FindWithTag("18").transform.position;
                             break;
                         case PlayersManager.Turn.Player2:
-                            target2 = GameObject.FindWithTag("26").transform.position;
+                            entryPosition = GameObject.FindWithTag("26").transform.position;
                             break;
                         case PlayersManager.Turn.Player3:
-                            target2 = GameObject.FindWithTag("2").transform.position;
+                            entryPosition = GameObject.FindWithTag("2").transform.position;
                             break;
                         case PlayersManager.Turn.Player4:
-                            target2 = GameObject.FindWithTag("10").transform.position;
+                            entryPosition = GameObject.FindWithTag("10").transform.position;
                             break;
                     }
                 }
 
                 comeOut = true;
-                comeOutTarget = target2;
+                comeOutTarget = entryPosition;
                 startPosition = transform.position;
                 eatMovelist.Clear();
                 eatMovelist.Add(startPosition);
-                eatMovelist.Add(target2);
+                eatMovelist.Add(entryPosition);
 
                 mode = PlayersManager.PawnMode.ingame;
                 currentField = startField;
