@@ -590,16 +590,16 @@ public class Pawn : MonoBehaviour
     /// <summary>
     /// Checks if a pawn can make a move
     /// </summary>
-    /// <param name="dc"></param>
-    /// <param name="p"></param>
+    /// <param name="diceNumber"></param>
+    /// <param name="playerIndex"></param>
     /// <returns></returns>
-    public bool CanMove(int dc, int p)
+    public bool CanMove(int diceNumber, int playerIndex)
     {
         int target = 0;
 
         if (mode == PlayersManager.PawnMode.base_)
         {
-            if (numbersToExitBase.Contains(dc))
+            if (numbersToExitBase.Contains(diceNumber))
             {
                 return true;
             }
@@ -609,7 +609,7 @@ public class Pawn : MonoBehaviour
         else if (mode == PlayersManager.PawnMode.ingame)
         {
             // Landing exactly on totalNumberOfMoves is allowed, since that is the move into pack.
-            target = targetNumberOfMoves + dc;
+            target = targetNumberOfMoves + diceNumber;
 
             if (target > totalNumberOfMoves)
             {
@@ -788,9 +788,9 @@ public class Pawn : MonoBehaviour
     /// <summary>
     /// Moves the piece with LERP for animating the movement vertically and horizotally.
     /// </summary>
-    /// <param name="ep"></param>
-    /// <param name="ef"></param>
-    private void MovePiece(int ep, int ef)
+    /// <param name="eatPlayer"></param>
+    /// <param name="eatField"></param>
+    private void MovePiece(int eatPlayer, int eatField)
     {
         float u, us;
 
@@ -909,7 +909,7 @@ public class Pawn : MonoBehaviour
                 {
                     // The capture comes before ChangeMode, because eatenPlayer decides whether
                     // this player gets another roll.
-                    EatPiece(ep, ef);
+                    EatPiece(eatPlayer, eatField);
                     toEatPlayer = -1;
                     toEatF = 0;
                 }
@@ -922,33 +922,33 @@ public class Pawn : MonoBehaviour
     /// <summary>
     /// Performs the actions relating to eating a pawn.
     /// </summary>
-    /// <param name="player_"></param>
-    /// <param name="b"></param>
-    private void EatPiece(int player_, int b)
+    /// <param name="rivalIndex"></param>
+    /// <param name="field"></param>
+    private void EatPiece(int rivalIndex, int field)
     {
-        GameObject[] pw = Core.Singleton<PlayersManager>.Instance.players[player_].pawns;
+        GameObject[] rivalPawns = Core.Singleton<PlayersManager>.Instance.players[rivalIndex].pawns;
 
-        foreach (GameObject w in pw)
+        foreach (GameObject rivalPawn in rivalPawns)
         {
-            int ec = w.GetComponent<Pawn>().currentField;
+            int rivalField = rivalPawn.GetComponent<Pawn>().currentField;
 
-            if (ec == b && !w.GetComponent<Pawn>().safe)
+            if (rivalField == field && !rivalPawn.GetComponent<Pawn>().safe)
             {
-                print(ec);
+                print(rivalField);
                 print("eating piece");
                 eatenPlayer = true;
                 Core.Singleton<GameStateManager>.Instance.EatingPawn();
 
-                Core.Singleton<GamePlayManager>.Instance.fieldDictionary[b].Remove(w);
-                w.GetComponent<Pawn>().meshObject.transform.localScale = new Vector3(1f, 1f, 1f);
+                Core.Singleton<GamePlayManager>.Instance.fieldDictionary[field].Remove(rivalPawn);
+                rivalPawn.GetComponent<Pawn>().meshObject.transform.localScale = new Vector3(1f, 1f, 1f);
 
                 Core.Singleton<GamePlayManager>.Instance.UpdateScaleOfPawns();
 
                 // Field 0 and a move count of 0 mark a pawn in base. GetTargetField returns 0 for
                 // such a pawn.
-                w.GetComponent<Pawn>().currentField = 0;
-                w.GetComponent<Pawn>().targetNumberOfMoves = 0;
-                w.GetComponent<Pawn>().gotEaten = true;
+                rivalPawn.GetComponent<Pawn>().currentField = 0;
+                rivalPawn.GetComponent<Pawn>().targetNumberOfMoves = 0;
+                rivalPawn.GetComponent<Pawn>().gotEaten = true;
 
                 AudioManager.Instance.killSource.pitch = 1f;
 
@@ -956,35 +956,35 @@ public class Pawn : MonoBehaviour
 
                 // The victim's recorded path is reversed, so its gotEaten animation walks from its
                 // current position back toward where it entered.
-                w.GetComponent<Pawn>().eatMovelist.Reverse();
-                w.GetComponent<Pawn>().mode = PlayersManager.PawnMode.base_;
+                rivalPawn.GetComponent<Pawn>().eatMovelist.Reverse();
+                rivalPawn.GetComponent<Pawn>().mode = PlayersManager.PawnMode.base_;
 
-                int bf = 0;
-                string bn = string.Empty;
+                int baseSlot = 0;
+                string baseName = string.Empty;
 
-                bf = w.GetComponent<Pawn>().baseField;
+                baseSlot = rivalPawn.GetComponent<Pawn>().baseField;
 
                 // The base slot name is looked up by player index and baseField. An index outside
                 // 0 to 3 leaves an empty name for GameObject.Find.
-                switch (player_)
+                switch (rivalIndex)
                 {
                     case 0:
-                        bn = Core.Singleton<GamePlayManager>.Instance.player1Base[bf];
+                        baseName = Core.Singleton<GamePlayManager>.Instance.player1Base[baseSlot];
                         break;
                     case 1:
-                        bn = Core.Singleton<GamePlayManager>.Instance.player2Base[bf];
+                        baseName = Core.Singleton<GamePlayManager>.Instance.player2Base[baseSlot];
                         break;
                     case 2:
-                        bn = Core.Singleton<GamePlayManager>.Instance.player3Base[bf];
+                        baseName = Core.Singleton<GamePlayManager>.Instance.player3Base[baseSlot];
                         break;
                     case 3:
-                        bn = Core.Singleton<GamePlayManager>.Instance.player4Base[bf];
+                        baseName = Core.Singleton<GamePlayManager>.Instance.player4Base[baseSlot];
                         break;
                     default:
                         break;
                 }
 
-                Vector3 target = GameObject.Find(bn).transform.position;
+                Vector3 target = GameObject.Find(baseName).transform.position;
                 toEatPlayer = -1;
                 toEatF = 0;
 
@@ -1087,7 +1087,7 @@ public class Pawn : MonoBehaviour
     }
 
     /// <summary>
-    /// Asks the gameManager for a target field [by passing a's value (i.e, current pawn field)]. If the targetField is occupied by another player, return true.
+    /// Asks the gameManager for a target field [by passing fromField's value (i.e, current pawn field)]. If the targetField is occupied by another player, return true.
     /// </summary>
     /// <returns></returns>
     public bool CanCPUEat()
@@ -1282,19 +1282,19 @@ public class Pawn : MonoBehaviour
         return false;
     }
 
-    public int GetTargetField(int a, int b)
+    public int GetTargetField(int fromField, int steps)
     {
         bool skipExpression = true;
 
-        if (a != 0)
+        if (fromField != 0)
         {
             int target = 0;
             bool skipPrevious = false;
             bool matchedSkips = false;
 
-            for (int i = 1; i <= b; i++)
+            for (int i = 1; i <= steps; i++)
             {
-                target = a + i;
+                target = fromField + i;
 
                 matchedSkips = CheckField(target);
                 if (!matchedSkips)
