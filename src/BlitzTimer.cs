@@ -380,7 +380,7 @@ public class BlitzTimer : MonoBehaviour {
         // Holds the distinct progressions of seated, non-quitting players, sorted from highest to
         // lowest. Each index is one rank tier, and tied players share a tier.
         List<int> progressionList = new List<int>();
-        bool firstIsQuitter = false;
+        bool anyIsQuitter = false;
         foreach (Player player in PlayersManager.Instance.players)
         {
             if (player.GameResult != GameResultEnum.Quitter && player.PlayerID != null)
@@ -392,7 +392,7 @@ public class BlitzTimer : MonoBehaviour {
             }
             else if (player.GameResult == GameResultEnum.Quitter)
             {
-                firstIsQuitter = true;
+                anyIsQuitter = true;
             }
         }
 
@@ -405,8 +405,8 @@ public class BlitzTimer : MonoBehaviour {
         int thirdCount = 0;
         int fourthCount = 0;
 
-        int agonyLoserIndex = 0;
-        bool break1 = false;
+        int tierIndex = 0;
+        bool noMoreTiers = false;
 
         int resultCounter = 0;
         for(int p =0; p< progressionList.Count;++p)
@@ -416,7 +416,7 @@ public class BlitzTimer : MonoBehaviour {
         // Assumes at least one non-quitter has a PlayerID. An empty list would throw on index 0.
         foreach (Player player in PlayersManager.Instance.players)
         {
-            if ((player.playerProgression == progressionList[agonyLoserIndex]) && resultCounter < noOfPlayers && player.GameResult != GameResultEnum.Quitter && player.PlayerID != null)
+            if ((player.playerProgression == progressionList[tierIndex]) && resultCounter < noOfPlayers && player.GameResult != GameResultEnum.Quitter && player.PlayerID != null)
             {
                 player.GameResult = GameResultEnum.Winner;
                 firstCount++;
@@ -424,12 +424,12 @@ public class BlitzTimer : MonoBehaviour {
             }
 
         }
-        agonyLoserIndex++;
-        if (agonyLoserIndex < progressionList.Count)
+        tierIndex++;
+        if (tierIndex < progressionList.Count)
         {
             foreach (Player player in PlayersManager.Instance.players)
             {
-                if ((player.playerProgression == progressionList[agonyLoserIndex]) && resultCounter < noOfPlayers && player.GameResult != GameResultEnum.Quitter && player.PlayerID != null)
+                if ((player.playerProgression == progressionList[tierIndex]) && resultCounter < noOfPlayers && player.GameResult != GameResultEnum.Quitter && player.PlayerID != null)
                 {
                     player.GameResult = GameResultEnum.FirstRunnerUp;
                     secondCount++;
@@ -440,16 +440,16 @@ public class BlitzTimer : MonoBehaviour {
         }
         else
         {
-            break1 = true;
+            noMoreTiers = true;
         }
-        if (!break1)
+        if (!noMoreTiers)
         {
-            agonyLoserIndex++;
-            if (agonyLoserIndex < progressionList.Count)
+            tierIndex++;
+            if (tierIndex < progressionList.Count)
             {
                 foreach (Player player in PlayersManager.Instance.players)
                 {
-                    if ((player.playerProgression == progressionList[agonyLoserIndex]) && resultCounter < noOfPlayers && player.GameResult != GameResultEnum.Quitter && player.PlayerID != null)
+                    if ((player.playerProgression == progressionList[tierIndex]) && resultCounter < noOfPlayers && player.GameResult != GameResultEnum.Quitter && player.PlayerID != null)
                     {
                         player.GameResult = GameResultEnum.SecondRunnerUp;
                         thirdCount++;
@@ -460,17 +460,17 @@ public class BlitzTimer : MonoBehaviour {
             }
             else
             {
-                break1 = true;
+                noMoreTiers = true;
             }
         }
-        if (!break1)
+        if (!noMoreTiers)
         {
-            agonyLoserIndex++;
-            if (agonyLoserIndex < progressionList.Count)
+            tierIndex++;
+            if (tierIndex < progressionList.Count)
             {
                 foreach (Player player in PlayersManager.Instance.players)
                 {
-                    if ((player.playerProgression == progressionList[agonyLoserIndex]) && resultCounter < noOfPlayers && player.GameResult != GameResultEnum.Quitter && player.PlayerID != null)
+                    if ((player.playerProgression == progressionList[tierIndex]) && resultCounter < noOfPlayers && player.GameResult != GameResultEnum.Quitter && player.PlayerID != null)
                     {
                         player.GameResult = GameResultEnum.Loser;
                         fourthCount++;
@@ -483,7 +483,7 @@ public class BlitzTimer : MonoBehaviour {
         int counterforAgonyLoser = 0;
         // An index still at 1 means there was only one tier: everyone tied, so every seated player
         // gets Draw.
-        if(agonyLoserIndex == 1)
+        if(tierIndex == 1)
         {
             foreach (Player player in PlayersManager.Instance.players)
             {
@@ -498,18 +498,18 @@ public class BlitzTimer : MonoBehaviour {
                 }
             }
         }      
-        else if (agonyLoserIndex == 2 && secondCount == 1)
+        else if (tierIndex == 2 && secondCount == 1)
         {
             foreach (Player player in PlayersManager.Instance.players)
             {
-                if (player.playerProgression == progressionList[progressionList.Count - 1] && !firstIsQuitter && player.PlayerID != null)
+                if (player.playerProgression == progressionList[progressionList.Count - 1] && !anyIsQuitter && player.PlayerID != null)
                 {
                     player.GameResult = GameResultEnum.Loser;
                 }
                 ++counterforAgonyLoser;
             }
         }
-        else if (agonyLoserIndex == 3 && thirdCount == 1 && !firstIsQuitter)
+        else if (tierIndex == 3 && thirdCount == 1 && !anyIsQuitter)
         {
             foreach (Player player in PlayersManager.Instance.players)
             {
