@@ -165,8 +165,7 @@ public class CPU : Singleton<CPU>
 				// ranking.
 				if (score > -10000)
 				{
-					CPU.PieceAndScore PS = new CPU.PieceAndScore(i, score);
-					pS.Add(PS);
+					pS.Add(new CPU.PieceAndScore(i, score));
 				}
 			}
 
