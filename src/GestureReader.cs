@@ -64,8 +64,7 @@ public class GestureReader
 		float x = deltaPosition.x;
 
 		double h = Math.Sqrt (y * y + x * x);
-		double cosine = x / h;
-		return cosine;
+		return x / h;
 	}
 
 	private void HandleOnGameEnd ()
