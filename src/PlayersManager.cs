@@ -62,9 +62,9 @@ public class PlayersManager : Singleton<PlayersManager> {
 	public void ResetPlayers() {
 
 		for(int i=0;i<4;i++){
-			foreach(GameObject playerPawns in players[i].pawns){
-				if(playerPawns!=null){
-					Destroy(playerPawns);
+			foreach(GameObject pawn in players[i].pawns){
+				if(pawn!=null){
+					Destroy(pawn);
 				}
 			}
 		}
